@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

@@ -1,4 +1,4 @@
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using daldaTia.iwObjects;
 using daldaTia.IWInterfaces;
 using daldaTia.Utilities;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using daldaTia.Utilities;
 using Ram = daldaTia.AddinCommon;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using daldaTia.iwObjects;
 using Microsoft.VisualStudio.Tools.Applications.Runtime;
 using System.Collections;
@@ -11,9 +11,9 @@ using System.Windows.Forms;
 
 using daldaTia.IWInterfaces;
 using OL = Microsoft.Office.Interop.Outlook;
-using ZV = iManEMMRes;
-using Ext = iwAddinExtension;
-using Commands = iwCommands;
+using ZV = pelveVioEMMRes;
+using Ext = Com.daldaTia.iwAddinExtension;
+using Commands = daldaTia.iwCommands;
 using System.Threading;
 using System.Runtime.InteropServices;
 
@@ -538,7 +538,7 @@ namespace teldeRa
                 {
                     // The timer is off during the work so a long run cannot overlap the next tick.
                     m_oEMailFilingTimer.Enabled = false;
-                    if (!iManFiling.BackgroundFilingThread.m_bIsThreadRunning)
+                    if (!pelveVioFiling.BackgroundFilingThread.m_bIsThreadRunning)
                     {
                         StartOfflineRequests(0, true);
                         m_oEMailFilingTimer.Interval = ConfigFileReader.OfflineFilingInterval * 1000;

@@ -14,7 +14,7 @@ using daldaTia.Work.Tools.Copy;
 using daldaTia.Work.Tools.Email;
 using daldaTia.Work.Tools.InboundSave;
 using daldaTia.Work.Tools.Save;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

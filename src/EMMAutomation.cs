@@ -2,7 +2,7 @@ using DevComponents.DotNetBar.Metro;
 using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

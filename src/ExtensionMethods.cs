@@ -6,13 +6,13 @@ using System.Security;
 using System.Security.Permissions;
 using System.Text;
 using System.Windows.Forms;
-using Ext = iwAddinExtension;
-using Commands = iwCommands;
+using Ext = Com.daldaTia.iwAddinExtension;
+using Commands = daldaTia.iwCommands;
 using SC = System.Collections;
 using daldaTia.Utilities;
-using iManEMMRes;
+using pelveVioEMMRes;
 using daldaTia.IWInterfaces;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

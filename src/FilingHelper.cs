@@ -8,14 +8,14 @@ using daldaTia;
 using daldaTia.Utilities;
 using daldaTia.iwObjects;
 using daldaTia.IWInterfaces;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using IMANFILINGLib;
 using System.Linq;
 using Interop.IMANMAPI;
 using System.Runtime.InteropServices;
 using IMANCONTAINERSLib;
 using IMANDATASERVERLib;
-using iManFiling;
+using pelveVioFiling;
 
 namespace teldeRa
 {

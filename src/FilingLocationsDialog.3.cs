@@ -5,10 +5,10 @@ using System.Diagnostics;
 using System.Windows.Forms;
 using System.Windows.Forms.TreeListView;
 using daldaTia.IWInterfaces;
-using dradaBexCommon;
+using pelveVioEMMCommon;
 using daldaTia.Utilities;
 using daldaTia.IManExportMessages;
-using daldaTia.iwForms;
+using iwForms;
 using daldaTia.iwObjects;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -16,7 +16,7 @@ using System.Globalization;
 using iwEnums = daldaTia.IWInterfaces.Enumerations;
 using iwObjects = daldaTia.iwObjects;
 using System.Linq;
-using dradaBexCommonObjects;
+using pelveVioEMMCommonObjects;
 
 namespace teldeRa
 {
@@ -908,7 +908,7 @@ namespace teldeRa
         {
             bool reachable = false;
             // A null or empty id means no server lookup, and the result is false.
-            var server = !string.IsNullOrEmpty(objectID) ? (WDaldaTiaServer)dradaBexCommon.ConnectionMgr.GetServerByID(objectID) : null;
+            var server = !string.IsNullOrEmpty(objectID) ? (WDaldaTiaServer)pelveVioEMMCommon.ConnectionMgr.GetServerByID(objectID) : null;
             if (server != null && server.IsReachable)
             {
                 reachable = true;

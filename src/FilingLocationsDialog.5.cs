@@ -11,17 +11,17 @@ namespace teldeRa
     using daldaTia.iwRestClient;
     using daldaTia.Utilities;
     using iManEMM;
-    using iManEMMCommon;
-    using iManEMMCommonObjects;
-    using iManFiling;
-    using iWInterfaces;
+    using pelveVioEMMCommon;
+    using pelveVioEMMCommonObjects;
+    using pelveVioFiling;
+    using daldaTia.IWInterfaces;
     using System;
     using System.Drawing;
     using System.Windows.Forms;
     using System.Globalization;
     using System.Linq;
     using System.Runtime.InteropServices;
-    using daldaTia.iwAddinExtension;
+    using Com.daldaTia.iwAddinExtension;
 
     /// <summary>
     /// FilingLocationsDialog
@@ -335,13 +335,13 @@ namespace teldeRa
                     // DefaultFilingAction is read first, and the last filing action overrides it
                     // when enabled. Negative stored values mean "unset" and leave
                     // currentFilingAction as it was.
-                    FilingLocationsDialog.enumFilingOptions enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)iManEMMCommon.ConfigFileReader.DefaultFilingAction;
+                    FilingLocationsDialog.enumFilingOptions enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)pelveVioEMMCommon.ConfigFileReader.DefaultFilingAction;
                     if (enumStoredFilingActions >= 0)
                     {
                         currentFilingAction = enumStoredFilingActions;
                     }
 
-                    if (iManEMMCommon.ConfigFileReader.EnableLastFilingAction)
+                    if (pelveVioEMMCommon.ConfigFileReader.EnableLastFilingAction)
                     {
                         enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)Preferences.FilingLocationsDialog.LastFilingAction;
                         if (enumStoredFilingActions >= 0)
@@ -645,13 +645,13 @@ namespace teldeRa
             {
                 // This mirrors the stored-action lookup in EnableSplitButton. The default applies
                 // first, and the last action overrides it when enabled.
-                FilingLocationsDialog.enumFilingOptions enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)iManEMMCommon.ConfigFileReader.DefaultFilingAction;
+                FilingLocationsDialog.enumFilingOptions enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)pelveVioEMMCommon.ConfigFileReader.DefaultFilingAction;
                 if (enumStoredFilingActions >= 0)
                 {
                     currentFilingAction = enumStoredFilingActions;
                 }
 
-                if (iManEMMCommon.ConfigFileReader.EnableLastFilingAction)
+                if (pelveVioEMMCommon.ConfigFileReader.EnableLastFilingAction)
                 {
                     enumStoredFilingActions = (FilingLocationsDialog.enumFilingOptions)Preferences.FilingLocationsDialog.LastFilingAction;
                     if (enumStoredFilingActions >= 0)

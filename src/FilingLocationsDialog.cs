@@ -1,4 +1,4 @@
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using daldaTia.IWInterfaces;
 using System;
 using System.Collections;

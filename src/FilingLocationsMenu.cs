@@ -1,6 +1,6 @@
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
-using iManFiling;
+using pelveVioFiling;
 using Interop.IMANMAPI;
 using Microsoft.Office.Interop.Outlook;
 using System;

@@ -26,7 +26,7 @@ namespace teldeRa
         /// Carries the display order next to a stored column so the columns read from the top pane
         /// can be sorted before they are saved.
         /// </summary>
-        public class GridColumnEx : iManEMMCommon.GridColumn
+        public class GridColumnEx : pelveVioEMMCommon.GridColumn
         {
             public int DisplayIndex { get; set; }
         }
@@ -42,7 +42,7 @@ namespace teldeRa
         #region public methods
 
         // Add a column to the Workspace Locations header, and add the corresponding column to the EMM profile grid (bottom pane) 
-        public void AddColumn(iManEMMCommon.GridColumn gCol)
+        public void AddColumn(pelveVioEMMCommon.GridColumn gCol)
         {
             string caption = gCol.Caption;
             // The top pane gets the column first; the bottom header and every row's sub-item are
@@ -66,14 +66,14 @@ namespace teldeRa
                 // Rows whose tag is not a location, or whose location has no profile, get no new
                 // sub-item and stay one cell short. RemoveColumn checks the sub-item count for
                 // that reason.
-                iManEMMCommon.ILocation loc = item.Tag as iManEMMCommon.ILocation;
+                pelveVioEMMCommon.ILocation loc = item.Tag as pelveVioEMMCommon.ILocation;
                 if (loc != null)
                 {
                     daldaTia.IWInterfaces.IWProfile prof = loc.Profile;
 
                     if (prof != null)
                     {
-                        string value = iManEMMCommon.EMMUtilities.FormatValue(prof?.GetAttributeValueByID(attributeID));
+                        string value = pelveVioEMMCommon.EMMUtilities.FormatValue(prof?.GetAttributeValueByID(attributeID));
 
                         // Date attributes are formatted again with the "d" format, which keeps
                         // only the short date and overwrites the general value.
@@ -82,7 +82,7 @@ namespace teldeRa
                             || attributeID == WSProfileAttributeID.WSProfileAttributeID_DocRevisionDate
                             || attributeID == WSProfileAttributeID.WSProfileAttributeID_DocAccessDate)
                         {
-                            value = iManEMMCommon.EMMUtilities.FormatValue(prof?.GetAttributeValueByID(attributeID), "d");
+                            value = pelveVioEMMCommon.EMMUtilities.FormatValue(prof?.GetAttributeValueByID(attributeID), "d");
                         }
 
                         item.SubItems.Add(value);
@@ -123,7 +123,7 @@ namespace teldeRa
 
         public void SetInitialColumns()
         {
-            foreach (iManEMMCommon.GridColumn col in Preferences.WorkspaceView.GridColumns)
+            foreach (pelveVioEMMCommon.GridColumn col in Preferences.WorkspaceView.GridColumns)
             {
                 AddColumn(col);
             }
@@ -255,7 +255,7 @@ namespace teldeRa
         private void OnColumnAdded(object sender, WSProfileAttributeID attributeID)
         {
             // A column the user adds in the top pane gets the fixed width of 100 in both panes.
-            AddColumn(new iManEMMCommon.GridColumn
+            AddColumn(new pelveVioEMMCommon.GridColumn
             {
                 AttributeID = attributeID,
                 Width = 100,
@@ -287,7 +287,7 @@ namespace teldeRa
         }
 
         //Compare stored grid colum preferences with curent grid columns for the primary explorer.
-        private bool ColumnsMatch(iManEMMCommon.GridColumn[] currentColumns, iManEMMCommon.GridColumn[] storedColumns)
+        private bool ColumnsMatch(pelveVioEMMCommon.GridColumn[] currentColumns, pelveVioEMMCommon.GridColumn[] storedColumns)
         {
             // Two lists match only if they have the same length and the same attribute and width
             // at each position, so the order of columns counts.
@@ -313,7 +313,7 @@ namespace teldeRa
         }
 
 
-        private iManEMMCommon.GridColumn[] GetGridColumnsFromCurrentColumns()
+        private pelveVioEMMCommon.GridColumn[] GetGridColumnsFromCurrentColumns()
         {
             // Display indexes are refreshed before they are read, so the sort below uses the
             // current order.
@@ -343,7 +343,7 @@ namespace teldeRa
             // GridColumnEx objects, each typed as its base class.
             displayedColumns.Sort((x, y) => x.DisplayIndex.CompareTo(y.DisplayIndex));
 
-            var cols = new List<iManEMMCommon.GridColumn>();
+            var cols = new List<pelveVioEMMCommon.GridColumn>();
             foreach (var gridColumn in displayedColumns)
             {
                 cols.Add(gridColumn);

@@ -156,7 +156,7 @@ namespace teldeRa
             // windows trigger only one check.
             m_inspectorTimer?.Stop();
 
-            if (iManEMMCommon.ConfigFileReader.CheckInspectorEMMToolbar)
+            if (pelveVioEMMCommon.ConfigFileReader.CheckInspectorEMMToolbar)
             {
                 //we should have active inspector set
                 m_inspectorTimer?.Start();

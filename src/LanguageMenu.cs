@@ -59,7 +59,7 @@ namespace teldeRa
 
                 // Names in the configured list must match the dictionary keys exactly, in upper
                 // case and with no spaces; any other name is skipped.
-                foreach (string s in iManEMMCommon.ConfigFileReader.LanguagesMenu.Split(','))
+                foreach (string s in pelveVioEMMCommon.ConfigFileReader.LanguagesMenu.Split(','))
                 {
                     if (m_languageIDIndex.ContainsKey(s))
                     {

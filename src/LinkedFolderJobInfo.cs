@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Office.Interop.Outlook;
-using iManage.IWInterfaces;
+using daldaTia.IWInterfaces;
 
 
 namespace teldeRa

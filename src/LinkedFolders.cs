@@ -7,7 +7,7 @@ using teldeRa.Properties;
 using Log = daldaTia.Utilities.Log;
 using daldaTia.iwObjects;
 using daldaTia.IWInterfaces;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

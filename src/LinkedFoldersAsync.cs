@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
 using pelveVioEMMCommon;
-using daldaTia.iwForms;
+using iwForms;
 using System.Diagnostics;
 using System.Windows.Forms;
 

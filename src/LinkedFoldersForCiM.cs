@@ -18,8 +18,8 @@ using daldaTia.iwObjects;
 using daldaTia.IWServices;
 using Interop.IMANMAPI;
 using daldaTia.iwto;
-using iManFiling;
-using iManEMMCommon;
+using pelveVioFiling;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using iManage.IWInterfaces;
-using iManage.iwObjects;
-using iManage.Work;
-using iManage.Work.iwRestCloudEM;
-using iManage.iwWPF;
-using iManage.iwCommands;
-using iManage.Utilities;
-using iManage.Common.Properties;
-using iManEMMCommon;
+using daldaTia.IWInterfaces;
+using daldaTia.iwObjects;
+using daldaTia.Work;
+using daldaTia.Work.iwRestCloudEM;
+using daldaTia.iwWPF;
+using daldaTia.iwCommands;
+using daldaTia.Utilities;
+using daldaTia.Common.Properties;
+using pelveVioEMMCommon;
 using Microsoft.Office.Interop.Outlook;
 using Interop.IMANMAPI;
-using iManage.Common;
+using daldaTia.Common;
 using Exception = System.Exception;
 
 namespace teldeRa
@@ -145,7 +145,7 @@ namespace teldeRa
         {
           // A reply whose JobId is empty is still reported as success here, but AddToQueue then
           // queues nothing.
-          AddToQueue(oMAPIFolder, oMappedFolderInfo, result as iManage.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData, sMAPIFolderID, LINKED_FOLDER_JOBTYPE.LINK_FOLDER);
+          AddToQueue(oMAPIFolder, oMappedFolderInfo, result as daldaTia.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData, sMAPIFolderID, LINKED_FOLDER_JOBTYPE.LINK_FOLDER);
           bRetVal = true;
         }
         else
@@ -164,7 +164,7 @@ namespace teldeRa
     /// </summary>
     private static void AddToQueue(object objMAPIFolder,
                                    MappedFolderInfo oMappedFolderInfo,
-                                   iManage.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData oResult,
+                                   daldaTia.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData oResult,
                                    string sMAPIFolderID,
                                    LINKED_FOLDER_JOBTYPE eJobType)
     {
@@ -206,7 +206,7 @@ namespace teldeRa
           return;
         }
 
-        iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = GetLinkedFolderInfo(oMAPIFolder) as iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData;
+        daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = GetLinkedFolderInfo(oMAPIFolder) as daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData;
         if (oResult == null || oResult.Folder == null)
         {
           iwMessageBox.Show(LocalizableResources.LabelEditLinkNotResolved, LocalizableResources.iManageLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -243,7 +243,7 @@ namespace teldeRa
     /// </summary>
     public object DeleteLinkedFolder(object objMAPIFolder)
     {
-      iManage.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData jobPostResponseData = null;
+      daldaTia.Work.iwRestCloudEM.WRestResponseContracts.JobPostResponseData jobPostResponseData = null;
       try
       {
         Microsoft.Office.Interop.Outlook.MAPIFolder oMAPIFolder = objMAPIFolder as Microsoft.Office.Interop.Outlook.MAPIFolder;
@@ -291,7 +291,7 @@ namespace teldeRa
       try
       {
         iwovEFSWrapper oSuggestionDB = Globals.SuggestionDB;
-        iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = (iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData)GetLinkedFolderInfo(oMAPIFolder);
+        daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = (daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData)GetLinkedFolderInfo(oMAPIFolder);
         string workFolderId = oResult?.Folder?.Target?.FolderId;
 
         if (!string.IsNullOrEmpty(workFolderId))
@@ -315,7 +315,7 @@ namespace teldeRa
     /// </summary>
     public static object GetLinkedFolderInfo(object objMAPIFolder)
     {
-      iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = null;
+      daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = null;
       try
       {
         Microsoft.Office.Interop.Outlook.MAPIFolder oMAPIFolder = objMAPIFolder as Microsoft.Office.Interop.Outlook.MAPIFolder;
@@ -395,7 +395,7 @@ namespace teldeRa
     /// </summary>
     protected WObjects GetAllLinkedFolders(List<string> listStoreIDs)
     {
-      iManage.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult = null;
+      daldaTia.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult = null;
       WObjects listLinkedFolders = new WObjects();
       try
       {
@@ -426,7 +426,7 @@ namespace teldeRa
     }
 
     protected static void AddToLinkedFolderLists(ref WObjects listLinkedFolders,
-                                    iManage.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult)
+                                    daldaTia.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult)
     {
 
       if (oResult == null || oResult.Folders == null || oResult.Folders.Length == 0)
@@ -439,9 +439,9 @@ namespace teldeRa
       }
     }
 
-    protected static iManage.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData GetAllLinkedFolders(iManage.Work.iwRestCloudEM.IWCloudEMConnector iWCloudEMConnector, string sToken, string sMailboxID)
+    protected static daldaTia.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData GetAllLinkedFolders(daldaTia.Work.iwRestCloudEM.IWCloudEMConnector iWCloudEMConnector, string sToken, string sMailboxID)
     {
-      iManage.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult = null;
+      daldaTia.Work.iwRestCloudEM.WRestResponseContracts.SyncLinkedFoldersGetData oResult = null;
 
       try
       {
@@ -592,7 +592,7 @@ namespace teldeRa
     /// Same mapping as GetFilingFolder, using a service link. Null DeleteAfterFiling or
     /// FileAsPrivate counts as false.
     /// </summary>
-    protected static IWFilingFolder ConvertToFilingFolder(iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFilingFolder oLinkedFolder)
+    protected static IWFilingFolder ConvertToFilingFolder(daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFilingFolder oLinkedFolder)
     {
       IWFilingFolder oFilingFolder = new WFilingFolder();
       try
@@ -635,7 +635,7 @@ namespace teldeRa
           return null;
         }
 
-        iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = GetLinkedFolderInfo(oFolder) as iManage.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData;
+        daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = GetLinkedFolderInfo(oFolder) as daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData;
         if (oResult == null || oResult.Folder == null)
         {
           WProdCloudLog.Error("GetWorkLinkedFolder - unable to get Folder object", true);

@@ -1,4 +1,4 @@
-using iManEMMCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

@@ -30,7 +30,7 @@ namespace teldeRa
 
                 // The domain list is read once and passed down, so it is not fetched again for
                 // each recipient.
-                List<string> eMailDomains = iManEMMCommon.ServerSettings.AllEmailDomains;
+                List<string> eMailDomains = pelveVioEMMCommon.ServerSettings.AllEmailDomains;
 
                 for (int i = 1; i <= recipients.Count; i++)
                 {
@@ -54,7 +54,7 @@ namespace teldeRa
             if (rec != null)
             {
                 if (EmailDomains == null)
-                    EmailDomains = iManEMMCommon.ServerSettings.AllEmailDomains;
+                    EmailDomains = pelveVioEMMCommon.ServerSettings.AllEmailDomains;
                 foreach (string domain in EmailDomains)
                 {
                     // The domain is compared with its case unchanged against the lowercased

@@ -1,6 +1,6 @@
 using Interop.IMANMAPI;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using System;
 using System.Threading;
 using System.Collections;

@@ -1,5 +1,5 @@
 using daldaTia.IWInterfaces;
-using dradaBexCommon;
+using pelveVioEMMCommon;
 using System.Collections;
 using System.Linq;
 

@@ -1,7 +1,7 @@
 using daldaTia.IWInterfaces;
 using teldeRa;
-using iManEMMCommon;
-using iManEMMCommonObjects;
+using pelveVioEMMCommon;
+using pelveVioEMMCommonObjects;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -355,7 +355,7 @@ namespace teldeRa
                                 if (nIndex != 0)
                                 {
                                     // find the new storage count
-                                    int nMaxRecentSearches = iManEMMCommon.ConfigFileReader.MaxRecentSearches;
+                                    int nMaxRecentSearches = pelveVioEMMCommon.ConfigFileReader.MaxRecentSearches;
                                     // Found and below the limit keeps the length unchanged. For
                                     // example, [a,b,c] with c reused becomes [c,a,b].
                                     if (nIndex != -1 && nCount < nMaxRecentSearches)

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using daldaTia.iwObjects;
 using daldaTia.IWInterfaces;
 using daldaTia.Utilities;
-using dalveMex;
+using pelveVioEMMCommon;
 namespace teldeRa
 {
     public static class SendAndFileHandler

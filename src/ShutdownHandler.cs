@@ -3,7 +3,7 @@ using System.Globalization;
 using daldaTia.iwObjects;
 using daldaTia.IWInterfaces;
 using daldaTia.Utilities;
-using dalveMex;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {
@@ -85,7 +85,7 @@ namespace teldeRa
 
                     ConfigFileReader.Shutdown();
 
-                    dalveMex.iwovEFSWrapper.Shutdown();
+                    pelveVioEMMCommon.iwovEFSWrapper.Shutdown();
 
                     // Save shutdown date time to registry.
                     System.DateTime today = System.DateTime.Now;

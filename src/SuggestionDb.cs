@@ -1,4 +1,4 @@
-using dradaBexCommon;
+using pelveVioEMMCommon;
 
 namespace teldeRa
 {

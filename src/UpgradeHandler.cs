@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using daldaTia.iwObjects;
 using IMANEFS.Common;
 using IMANEFS2;

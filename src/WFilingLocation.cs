@@ -17,7 +17,7 @@ namespace teldeRa
         public WFilingLocation(System.Collections.Hashtable ht)
         {
             // Values come from the parser; the moniker becomes the location ID.
-            dalveMex.HashTableParser parser = new dalveMex.HashTableParser(ht);
+            pelveVioEMMCommon.HashTableParser parser = new pelveVioEMMCommon.HashTableParser(ht);
 
             m_oProfile = new WFilingProfile(parser.Profile);
             m_sFolderName = parser.FolderName;
@@ -26,7 +26,7 @@ namespace teldeRa
             m_sID = parser.Moniker;
         }
 
-        public WFilingLocation(dalveMex.TagItems tagItems)
+        public WFilingLocation(pelveVioEMMCommon.TagItems tagItems)
         {
             m_oProfile = new WFilingProfile(tagItems.Profile);
             m_sFolderName = tagItems.FolderName;

@@ -2,7 +2,7 @@ using daldaTia.Common.Properties;
 using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using teldeRa;
-using dalveMex;
+using pelveVioEMMCommon;
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -10,7 +10,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using static daldaTia.Common.Properties.LocalizableResources;
-using static dalveMex.CONSTANTS;
+using static pelveVioEMMCommon.CONSTANTS;
 
 namespace teldeRa
 {

@@ -10,17 +10,17 @@ namespace teldeRa
     using daldaTia.iwObjects;
     using daldaTia.Common.Properties;
 
-    using EMMRes;
+    using pelveVioEMMRes;
 
     using iwForms;
-    using iwto;
+    using daldaTia.iwto;
     using daldaTia;
     using daldaTia.AddInCommon;
     using daldaTia.IWInterfaces;
     using daldaTia.Utilities;
     using MessageBox = System.Windows.MessageBox;
     using static daldaTia.iwObjects.WProdCloudLog;
-    using iManEMMCommon;
+    using pelveVioEMMCommon;
 
     public class WorkPaneDialog : daldaTia.iwObjects.BaseResizableForm, IfiwWorkPaneDialog, IWorkPaneDlgAutomation
     {

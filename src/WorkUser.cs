@@ -1,6 +1,6 @@
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using System;
 using System.Collections.Generic;
 using IWInterfaces = daldaTia.IWInterfaces;

@@ -17,7 +17,7 @@ using daldaTia.Common.Properties;
 using Interop.IMANMAPI;
 using iWCommandMgr;
 using Microsoft.Office.Tools.Common;
-using iManEMMCommon;
+using pelveVioEMMCommon;
 using dgSupport;
 using TaskPanelActionHandler;
 using ARDGUtilityCommon;
