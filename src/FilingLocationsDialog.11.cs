@@ -24,7 +24,7 @@ namespace teldeRa
 {
     public partial class FilingLocationsDialog : LocalizableFilingLocationsDialog, daldaTia.IWInterfaces.IFilingLocationsDialogAutomation, daldaTia.IWInterfaces.IFilingLocationsDialogHostCallback
     {
-        public delegate void FilingDialogEventDelegate(ref daldaTia.IWInterfaces.FilingDialogEventArgs EventArgs);
+        public delegate void FilingDialogEventDelegate(ref FilingDialogEventArgs EventArgs);
 
         /// <summary>
         /// SendOnly, SendAndFile and File are distinct bits (1, 2, 4), so they can be combined.
@@ -46,18 +46,10 @@ namespace teldeRa
 
         private bool IsInvokedFromExplorer { get; set; }
 
-        internal SendAndFileSearchBoxControl sendAndFileSearchBoxControl1;
 
-        protected IWorkspaceLocationsUserControl advTreeWorkSpaceLocations;
 
-        private SplitButton splitButtonSendAndFile;
 
-        private SplitButton splitButtonBrowse;
 
-        private AutoCompleteWrapper.IAutoComplete2 iAutoComplete2Custom1;
-        private AutoCompleteWrapper.IAutoComplete2 iAutoComplete2Custom2;
-        private AutoCompleteWrapper.IAutoCompleteDropDown iAutoCompleteDropDownCustom2;
-        private AutoCompleteWrapper.IAutoCompleteDropDown iAutoCompleteDropDownCustom1;
 
         private enum enumBrowseOptions
         {
@@ -89,20 +81,9 @@ namespace teldeRa
             FileToMultiple
         }
 
-        private GridColumnManager columnManager = null;
-        private bool m_bSendfile = false;
-        protected bool bDisposedThisLayer = false;
-        private enumFilingOptions currentFilingAction;
 
-        private readonly ToolTip m_oToggleClientMatterToolTip;
-        private readonly ToolStripMenuItem m_oTreeContextItemAddToSelection;
-        private readonly ToolStripMenuItem m_oTreeContextItemRemoveSuggestion;
-        private readonly ToolStripMenuItem m_oTreeContextItemGoToLocation;
 
-        private readonly System.Timers.Timer oSearchClientTimer;
-        private readonly System.Timers.Timer oSearchMatterTimer;
 
-        private readonly FilingLocations m_oSelectedLocationsObject;
 
         #region Overrides
 

@@ -32,31 +32,6 @@ namespace teldeRa
     #endregion
     {
         #region Variables
-        internal SendAndFileSearchBoxControl sendAndFileSearchBoxControl1;
-        protected IWorkspaceLocationsUserControl advTreeWorkSpaceLocations;
-        private SplitButton splitButtonSendAndFile;
-        protected OutlookItem oMailBeingSentOrFiled = null;
-        // for client and matter label keyboard navigation on Filing Locations Dialog
-        private Keys clientHotKey;
-        private Keys matterHotKey;
-        protected volatile bool IsSuggestionsShowing;
-        readonly int originalFlowLayOutFooterOptionsWidth;
-        readonly double _scalingRatio;
-        private string custom1Caption;
-        private string custom2Caption;
-        FilingLocationsDialog.enumFilingOptions currentFilingAction;
-        readonly private FilingLocations m_oSelectedLocationsObject;
-
-        readonly private int m_nMinWidth;
-        readonly private int m_nMinHeight;
-        private string tooltipFileDelete;
-        private string tooltipFileAsPrivate;
-        private string tooltipFilePrint;
-        protected FilingDialogModes DialogMode { get; set; }
-        private string ApproveButtonText { get; set; }
-        public SelectedFilingOptions PreSelectedFilingOptions { get; set; }
-        public ISelectedFilingOptions CustomFilingOptions { get; set; }
-        private bool IsInvokedFromExplorer { get; set; }
         #endregion Variables
 
         #region Methods

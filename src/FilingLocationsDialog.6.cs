@@ -23,7 +23,7 @@ using DevComponents.DotNetBar;
 
 namespace teldeRa
 {
-    public partial class FilingLocationsDialog : pelveVioEMMCommon.LocalizableFilingLocationsDialog, pelveVioEMMCommon.IFilingLocationsDialogAutomation, pelveVioEMMCommon.IFilingLocationsDialogHostCallback
+    public partial class FilingLocationsDialog : pelveVioEMMCommon.LocalizableFilingLocationsDialog, IFilingLocationsDialogAutomation, IFilingLocationsDialogHostCallback
     {
         private void OnLoad(object sender, EventArgs e)
         {
