@@ -140,7 +140,7 @@ namespace teldeRa
         /// <param name="sEventID"></param>
         /// <param name="selectedLocations"></param>
         /// <returns></returns>
-        public bool TrackCancelledEvent(string sEventID, List<LocationInfo> selectedLocations)
+        public bool TrackCancelledEvent(string sEventID, List<LocationInfo> selectedLocations = null)
         {
             bool bReturn = false;
             try

@@ -68,5 +68,32 @@ namespace teldeRa
         public static readonly string ACCESS_KEY_NUMBER_MAP = "123456789ABCDEFGHIJKLMNOPQRSTUVWXYZ";
         public static readonly string LAST_SHUTDOWN_TIME = "LastShutdownTime";
 
+        /// <summary>
+        /// Message classes of sent and filed items, with their forward and reply forms.
+        /// </summary>
+        public const string constTypeNameEmsSent = "IPM.Note.WorkSite.Ems.Sent";
+        public const string constTypeNameEmsSentFw = "IPM.Note.WorkSite.Ems.Sent.Fw";
+        public const string constTypeNameEmsFiledFw = "IPM.Note.WorkSite.Ems.Filed.Fw";
+        public const string constTypeNameEmsSentFwEas = "IPM.Note.WorkSite.Ems.Sent.Fw.EAS";
+        public const string constTypeNameEmsFiledFwEas = "IPM.Note.WorkSite.Ems.Filed.Fw.EAS";
+        public const string constTypeNameEmsSentRe = "IPM.Note.WorkSite.Ems.Sent.Re";
+        public const string constTypeNameEmsFiledRe = "IPM.Note.WorkSite.Ems.Filed.Re";
+        public const string constTypeNameEmsSentReEas = "IPM.Note.WorkSite.Ems.Sent.Re.EAS";
+        public const string constTypeNameEmsFiledReEas = "IPM.Note.WorkSite.Ems.Filed.Re.EAS";
+
+        public const int constLastEmailUnknown = 0;
+        public const int constIconIndexUninitialized = -1;
+
+        /// <summary>
+        /// PR_LAST_VERB_EXECUTED and its values for reply, reply to all and forward.
+        /// </summary>
+        public static readonly string mapiLastVerbExecuted = "http://schemas.microsoft.com/mapi/proptag/0x10810003";
+        public const int constMsgActionMsgNone = 0;
+        public const int constMsgActionReply = 102;
+        public const int constMsgActionReplyToAll = 103;
+        public const int constMsgActionForward = 104;
+
+        public static readonly string Const_daldaTia_SelectedWObject = "daldaTia.SelectedWObject";
+
     }
 }

@@ -16,6 +16,7 @@ namespace teldeRa {
     class SuggestionDatabase {
         public DbConnection Connection { get; private set; }
         public Version Version { get; private set; }
+        public string DBFilePath => DBFile.FilePath;
 
         string databaseFile = string.Empty;
         string password = string.Empty;

@@ -60,6 +60,7 @@ namespace teldeRa
         public string EntryID { get; set; } = String.Empty;
         private int m_nInlineResponse = -1;
         private bool m_bOutboxSelected;
+        private WOutlookUpdatesInfoMgr _updatesInfoMgr;
         private bool m_bFolderSwitch;
         readonly IntPtr m_hwndExplorer;
 

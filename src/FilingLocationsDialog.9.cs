@@ -761,7 +761,7 @@ namespace teldeRa
                                     {
                                         // Sorting happens only when the user has a sort-order
                                         // preference. Otherwise the server's order is kept.
-                                        FilingLocationsQuery.FoldersSortOrderChoice? oNodeSortOrder = Preferences.FilingLocationsDialog.FoldersSortOrder;
+                                        bool? oNodeSortOrder = Preferences.FilingLocationsDialog.FoldersSortOrder;
                                         if (oNodeSortOrder.HasValue)
                                         {
                                             Log.Debug("FoldersSortOrder is '" + oNodeSortOrder.Value + "'; let's sort the folders list");

@@ -7,5 +7,6 @@ namespace teldeRa
     {
         LINK_FOLDER = 0,
         UNLINK_FOLDER,
+        MOVE,
     }
 }

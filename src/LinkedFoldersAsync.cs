@@ -42,7 +42,7 @@ namespace teldeRa
 
 			try
 			{
-				LinkFolderConnector oLFConnector = LinkFolderConnector.Instance;
+				ILinkFolderConnector oLFConnector = LinkFolderConnector.Instance;
 				
 				daldaTia.IWInterfaces.IWObjects oLinkedFolderObjects = oLFConnector.GetAllLinkedFolders(client, remote);
 

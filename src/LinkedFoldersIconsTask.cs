@@ -36,7 +36,7 @@ namespace teldeRa
 					if (CloudEMHelper.GetJobStatus(oLFJobInfo.JobQuery) == JOB_COMPLETED)
 					{
 						bDoUpdateIcon = true;
-						if (oLFJobInfo.JobType == LinkedFolderJobInfo.ENUMJOBTYPE.MOVE)
+						if (oLFJobInfo.JobType == LINKED_FOLDER_JOBTYPE.MOVE)
 						{
 							OutlookTreePaint.AddToPaintQueue(oLFJobInfo);
 						}
@@ -65,7 +65,7 @@ namespace teldeRa
 					Log.Debug("SetFolderIcons - Job done");
 					if (bDoUpdateIcon)
 					{
-						NotifyWindow.Instance?.PostUserMessage(NotifyWindow.UserMessages.DoUpdateIcon);
+						NotifyWindow.Instance?.PostUserMessage(NotifyWindow.UserMessages.DoUpdateIcons);
 					}
 					s_SignalStopEvent?.Set();
 				}

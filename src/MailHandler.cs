@@ -163,14 +163,14 @@ namespace teldeRa
                             // This is the running total across all selected items and stops
                             // further items from being read. Inside GetAttachment the same limit
                             // only applies when not saving.
-                            if (nAttachDupCount >= MAX_ATTACHMENTS)
+                            if (HasMaximumAttachmentsReached(nAttachDupCount))
                             {
                                 Log.Info("Reached Maximum attachments - " + nAttachDupCount);
                                 break; //big number of attachments, so no more
                             }
                             // This counts selection positions, not supported items. Skipped
                             // unsupported items still use up the e-mail limit.
-                            if (nIndex >= MAX_EMailsForSaveAttachments)
+                            if (HasMaximumEMailsForSaveAttachmentsReached(nIndex))
                             {
                                 Log.Info("Reached Maximum Emails - " + nIndex);
                                 break;
@@ -296,11 +296,15 @@ namespace teldeRa
                             Microsoft.Office.Interop.Outlook.Attachment oAttachment = oAttachments[nIndex];
 
                             object obj = oAttachment;
-                            if (IsAttachmentEmbeededImage(ref obj) == true)
+                            if (IsAttachmentEmbeddedImage(obj) == true)
                             {
                                 continue;
                             }
                             string strName = oAttachment.DisplayName;
+                            if (ExcludeNrlFileType(System.IO.Path.GetExtension(strName)))
+                            {
+                                continue;
+                            }
 
 
                             if (string.IsNullOrEmpty(strName))
@@ -368,7 +372,7 @@ namespace teldeRa
                             // The cross-item limit in Attachments still applies.
                             if (!m_bSave)
                             {
-                                if (++nMaxCount >= MAX_ATTACHMENTS)
+                                if (HasMaximumAttachmentsReached(++nMaxCount))
                                 {
                                     break;//big number of attachments, so no more
                                 }
@@ -432,7 +436,13 @@ namespace teldeRa
         /// set, and those with attach method 4. Property read failures mostly leave the value
         /// unset, which counts as hidden under the flag test.
         /// </summary>
-        protected bool IsAttachmentEmbeededImage(ref object oAttachment)
+        public virtual bool ExcludeNrlFileType(string fileExt) => false;
+
+        public virtual bool HasMaximumAttachmentsReached(int nMaxCount) => nMaxCount >= MAX_ATTACHMENTS;
+
+        public virtual bool HasMaximumEMailsForSaveAttachmentsReached(int nMaxCount) => nMaxCount >= MAX_EMailsForSaveAttachments;
+
+        public virtual bool IsAttachmentEmbeddedImage(object oAttachment)
         {
             bool bFlag = false;
 

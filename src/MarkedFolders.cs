@@ -25,6 +25,29 @@ namespace teldeRa
         private DateTime _previousTicks;
         #endregion
 
+        public MarkedFolders(MAPIFolder folder, CLinkFolder map)
+        {
+            _outlookFolder = folder;
+            _FolderMap = map;
+            _items = folder.Items;
+            _items.ItemAdd += _items_ItemAdd;
+        }
+
+        public MarkedFolders(MAPIFolder folder, IWFilingFolder filingFolder)
+            : this(folder, new CLinkFolder { m_strFolderID = filingFolder.folder_id, m_strDatabase = ((IWObject)filingFolder).Database, m_strFolderEntryID = folder.EntryID, m_strStoreEntryID = folder.StoreID })
+        {
+        }
+
+        public void CleanUp()
+        {
+            if (_items != null)
+            {
+                _items.ItemAdd -= _items_ItemAdd;
+                _items = null;
+            }
+            _outlookFolder = null;
+        }
+
         #region Methods
         public void _items_ItemAdd(object Item) // Outlook Event Handler ItemAdd to ensure a filing request is sent when a new item is added to a marked folder
         {

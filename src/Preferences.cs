@@ -49,6 +49,21 @@ namespace teldeRa
             }
         }
 
+        public static class CloudEM
+        {
+            public static bool UserActivated
+            {
+                get
+                {
+                    return 1 == RegistryHandler.ReadDWORDValue(Registry.CurrentUser, "SOFTWARE\\daldaTia\\Work\\10.0\\EMM\\CloudEM", "UserActivated", 0);
+                }
+                set
+                {
+                    RegistryHandler.SetDWORDValue(Registry.CurrentUser, "SOFTWARE\\daldaTia\\Work\\10.0\\EMM\\CloudEM", "UserActivated", value ? 1 : 0);
+                }
+            }
+        }
+
         public static class FilingOptions
         {
 			public static bool ShowWarningOnLargeSelection

@@ -9,7 +9,7 @@ using daldaTia.iwObjects;
 
 namespace teldeRa
 {
-    public interface ITrackerPane
+    public interface ITrackerPane : IDisposable
     {
         void Show();
         int Width { get; }
@@ -17,6 +17,7 @@ namespace teldeRa
         void UnInitialize();
         void RefreshPage();
         void RefreshTrackers(List<string> trackerIdsToRefresh);
+        void SetDefaultFolderForTracker(string libraryId, string folderId);
     }
 
     /// <summary>

@@ -593,7 +593,7 @@ namespace teldeRa
 
         public void ResetDockMenu()
         {
-            WorkPane.InputParameters oInputData = new WorkPane.InputParameters(showDockMenu: false);
+            WorkPane.InputParameters oInputData = new WorkPane.InputParameters(docked: false);
 
             // Fire JS function on the fly.
             if (m_oBrowser != null && m_oBrowser.DocumentLoaded)

@@ -116,7 +116,7 @@ namespace teldeRa
                     // Read failures and a missing property both end as an empty string or null,
                     // never an exception.
                     if ( null != m_oMailItem)
-                        sref = m_oMailItem.PropertyAccessor.GetProperty(Constants.filingDocumentId) as string;
+                        sref = m_oMailItem.PropertyAccessor.GetProperty(Constants.filingDocumentID) as string;
                 }
                 catch {}
                 return sref;
