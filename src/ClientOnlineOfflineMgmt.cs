@@ -299,6 +299,15 @@ namespace teldeRa
         }
 
         /// <summary>
+        /// Watches a folder again after its link changed.
+        /// </summary>
+        public static void UpdateMarkedFolder(object oMapiFolder, IWFilingFolder objFilingFolder)
+        {
+            UnSubscribe(oMapiFolder, objFilingFolder);
+            Subscribe(oMapiFolder, objFilingFolder);
+        }
+
+        /// <summary>
         /// This function is called when a folder is deleted or when a folder is 
         /// unlinked (in the AdminTool).
         /// </summary>

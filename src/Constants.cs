@@ -47,7 +47,7 @@ namespace teldeRa
         public static readonly string LOCAL_EMMTEMP = "\\daldaTia\\Work\\EMM\\tempfiles\\";
         public static readonly string LOCAL_WATCHFOLDER = "\\daldaTia\\Work\\EMM\\WatchFolder\\";
         public static readonly string EMM_JSON = "\\daldaTia\\Work\\Configs\\imEMM.config";
-        public static readonly string BROWSER_CACHE = @"\iManage\Work\EMM\BrowserCache\";
+        public static readonly string BROWSER_CACHE = @"\daldaTia\Work\EMM\BrowserCache\";
         /// <summary>
         /// Registry subkeys with no hive; the caller picks the hive, and Windows registry keys
         /// ignore case, so "SOFTWARE" and "Software" open the same key.

@@ -2,6 +2,7 @@ using daldaTia.IWInterfaces;
 using daldaTia.Utilities;
 using daldaTia.Common.Properties;
 using daldaTia.iwObjects;
+using daldaTia.iwCommands;
 using pelveVioEMMCommon;
 using System;
 using System.Collections.Generic;
@@ -1526,6 +1527,79 @@ namespace teldeRa
         /// <summary>
         /// The entry ID of the last folder prompted for linking, used to suppress repeated prompts.
         /// </summary>
+        public static string GetPrimaryMailboxId()
+        {
+            return MAPISession.DefaultStoreOwnerSmtpAddress;
+        }
+
+        /// <summary>
+        /// Asks the Graph connector for a token for the primary mailbox; null when it gives none.
+        /// </summary>
+        public static string GetGraphAuthToken()
+        {
+            WOutlookGraphConnectorCmd oCmd = new WOutlookGraphConnectorCmd();
+            IWContextItems oCtx = new WContextItems();
+            oCtx.Add("daldaTia.MailboxID", GetPrimaryMailboxId());
+            oCmd.Initialize(oCtx);
+            oCmd.Execute();
+            return oCtx.ObjectByName("daldaTia.GraphAuthToken")?.ToString();
+        }
+
+        public static IWFilingFolder[] GetFilingFolders(IiClientV2 clt, string sDatabase, string sUser)
+        {
+            string sXML = string.Empty;
+            clt.GetFilingFolders(sDatabase, sUser, out IWObjects pFolders, ref sXML);
+            return pFolders?.ToArray();
+        }
+
+        /// <summary>
+        /// An Outlook folder keeps only its first link: the server records of the others are
+        /// deleted and left out of the result.
+        /// </summary>
+        public static IWFilingFolder[] DisableMultipleLinks(IiClientV2 clt, string sDatabase, IWFilingFolder[] folders)
+        {
+            if (folders == null)
+            {
+                return null;
+            }
+            var kept = new List<IWFilingFolder>();
+            foreach (IWFilingFolder folder in folders)
+            {
+                if (kept.Any(k => k.folder_entryid == folder.folder_entryid))
+                {
+                    string errMsg = string.Empty;
+                    clt.DeleteFilingFolder(sDatabase, folder.sid, ref errMsg);
+                }
+                else
+                {
+                    kept.Add(folder);
+                }
+            }
+            return kept.ToArray();
+        }
+
+        public static bool IsOutlookInOnlineMode()
+        {
+            OlExchangeConnectionMode mode = OutlookApplication.Instance.Session.ExchangeConnectionMode;
+            return mode == OlExchangeConnectionMode.olOnline || IsOutlookInCacheMode();
+        }
+
+        public static bool IsOutlookInCacheMode()
+        {
+            OlExchangeConnectionMode mode = OutlookApplication.Instance.Session.ExchangeConnectionMode;
+            return mode == OlExchangeConnectionMode.olCachedConnectedFull || mode == OlExchangeConnectionMode.olCachedConnectedDrizzle || mode == OlExchangeConnectionMode.olCachedConnectedHeaders;
+        }
+
+        public static string LocalizedForwardPrefix()
+        {
+            return LocalizableResources.outFW;
+        }
+
+        public static string LocalizedReplyPrefix()
+        {
+            return LocalizableResources.outRE;
+        }
+
         public static string s_lastFolderEntryid { get; set; } = null;
 
         public static readonly string CU_EMM = @"SOFTWARE\daldaTia\Work\10.0\EMM\";

@@ -287,59 +287,7 @@ namespace teldeRa
             client.InsertFilingFolder(wsFolder.Database, ref newFolder, ref errMsg);
             if (client.LastHttpStatusCode == 200)
             {
-                // The suffix is added only once, so linking the same folder again does not stack
-                // suffixes.
-                Helper.ReplaceOldFolderSuffix(mapiFolder);
-                if (!mapiFolder.Name.Contains(ConfigFileReader.FolderSuffix))
-                {
-                    string name = mapiFolder.Name + ConfigFileReader.FolderSuffix;
-                    mapiFolder.Name = name;
-                }
-                OutlookTreePaint.SetLinkedFolderIcon(mapiFolder, true);
-                CLinkFolder folder = new CLinkFolder()
-                {
-                    m_strFolderID = newFolder.folder_id,
-                    m_iServerSid = newFolder.sid,
-                    m_strDatabase = newFolder.Database,
-                    m_strStoreEntryID = newFolder.store_entryid,
-                    m_strFolderEntryID = newFolder.folder_entryid,
-                    m_strFolderName = newFolder.folder_name
-                };
-                OutlookTreePaint.Folders.Add(folder);
-                Globals.SuggestionDB.InsertLinkFolder(folder);
-                
-                OutlookFolderSubscriptions.Subscribe(mapiFolder, newFolder);
-
-                Interop.IMANMAPI.MAPIExFolder wmapi = (Interop.IMANMAPI.MAPIExFolder)MAPILoader.New_MAPIExFolder();
-                object mapiexfolder = mapiFolder.MAPIOBJECT;
-                if (mapiexfolder != null)
-                {
-                    wmapi.MAPIOBJECT = mapiexfolder;
-                    Interop.IMANMAPI.MAPIExMessage message = wmapi.FindAssociatedMessage("IPM.Note.imFolderLinkInfo", false);
-                    if (message != null)
-                    {
-                        string locationsStr = (string)message.FilingLocations;
-                        if (locationsStr.Length > 0 && previous_linked_foldId.Length > 0)
-                        {
-                            locationsStr = Regex.Replace(locationsStr, previous_linked_foldId, "", RegexOptions.IgnoreCase);
-                        }
-                        if (locationsStr.Length > 1)
-                            message.FilingLocations = locationsStr + "," + newFolder.Database + "!" + newFolder.folder_id;
-                        else
-                            message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
-                        message.SaveChanges();
-                    }
-                    else if (wmapi != null)
-                    {
-                        message = wmapi.CreateAssociatedMessage("IPM.Note.imFolderLinkInfo");
-                        if (message != null)
-                        {
-                            message.Subject = "Linked Folders Info";
-                            message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
-                            message.SaveChanges();
-                        }
-                    }
-                }
+                UpdateCreatedLinkedFolder(mapiFolder, newFolder, previous_linked_foldId);
             }
             // A bitwise & on two bools, so both sides are evaluated and the result is the same as
             // &&.
@@ -425,6 +373,77 @@ namespace teldeRa
                                 MapOutlookFolderToWorkSiteFolder(dlg, childFolder, newWsFolder, true);
                             }
                         }
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Marks a folder that the server now links: its name suffix, icon, local link record,
+        /// new-mail watch and hidden link-info message.
+        /// </summary>
+        internal static void UpdateCreatedLinkedFolder(Microsoft.Office.Interop.Outlook.MAPIFolder mapiFolder, IWFilingFolder newFolder, string previous_linked_foldId)
+        {
+            UpdateFolderSuffix(mapiFolder);
+            OutlookTreePaint.SetLinkedFolderIcon(mapiFolder, true);
+            CLinkFolder folder = new CLinkFolder()
+            {
+                m_strFolderID = newFolder.folder_id,
+                m_iServerSid = newFolder.sid,
+                m_strDatabase = newFolder.Database,
+                m_strStoreEntryID = newFolder.store_entryid,
+                m_strFolderEntryID = newFolder.folder_entryid,
+                m_strFolderName = newFolder.folder_name
+            };
+            OutlookTreePaint.Folders.Add(folder);
+            Globals.SuggestionDB.InsertLinkFolder(folder);
+            
+            OutlookFolderSubscriptions.Subscribe(mapiFolder, newFolder);
+
+            AddHiddenMessageToLinkedFolder(mapiFolder, newFolder, previous_linked_foldId);
+        }
+
+        internal static void UpdateFolderSuffix(Microsoft.Office.Interop.Outlook.MAPIFolder mapiFolder)
+        {
+            // The suffix is added only once, so linking the same folder again does not stack
+            // suffixes.
+            Helper.ReplaceOldFolderSuffix(mapiFolder);
+            if (!mapiFolder.Name.Contains(ConfigFileReader.FolderSuffix))
+            {
+                string name = mapiFolder.Name + ConfigFileReader.FolderSuffix;
+                mapiFolder.Name = name;
+            }
+        }
+
+        internal static void AddHiddenMessageToLinkedFolder(Microsoft.Office.Interop.Outlook.MAPIFolder mapiFolder, IWFilingFolder newFolder, string previous_linked_foldId)
+        {
+            Interop.IMANMAPI.MAPIExFolder wmapi = (Interop.IMANMAPI.MAPIExFolder)MAPILoader.New_MAPIExFolder();
+            object mapiexfolder = mapiFolder.MAPIOBJECT;
+            if (mapiexfolder != null)
+            {
+                wmapi.MAPIOBJECT = mapiexfolder;
+                Interop.IMANMAPI.MAPIExMessage message = wmapi.FindAssociatedMessage("IPM.Note.imFolderLinkInfo", false);
+                if (message != null)
+                {
+                    string locationsStr = (string)message.FilingLocations;
+                    if (locationsStr.Length > 0 && previous_linked_foldId.Length > 0)
+                    {
+                        locationsStr = Regex.Replace(locationsStr, previous_linked_foldId, "", RegexOptions.IgnoreCase);
+                    }
+                    if (locationsStr.Length > 1)
+                        message.FilingLocations = locationsStr + "," + newFolder.Database + "!" + newFolder.folder_id;
+                    else
+                        message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
+                    message.SaveChanges();
+                }
+                else if (wmapi != null)
+                {
+                    message = wmapi.CreateAssociatedMessage("IPM.Note.imFolderLinkInfo");
+                    if (message != null)
+                    {
+                        message.Subject = "Linked Folders Info";
+                        message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
+                        message.SaveChanges();
                     }
                 }
             }

@@ -149,7 +149,7 @@ namespace teldeRa
           bRetVal = true;
         }
         else
-          iwMessageBox.Show(LocalizableResources.W_DOC_500, LocalizableResources.iManageLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          iwMessageBox.Show(LocalizableResources.W_DOC_500, LocalizableResources.daldaTiaLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
       }
       catch (Exception ex)
       {
@@ -209,7 +209,7 @@ namespace teldeRa
         daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData oResult = GetLinkedFolderInfo(oMAPIFolder) as daldaTia.Work.iwRestCloudEM.WRestResponseContracts.LinkedFolderGetData;
         if (oResult == null || oResult.Folder == null)
         {
-          iwMessageBox.Show(LocalizableResources.LabelEditLinkNotResolved, LocalizableResources.iManageLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          iwMessageBox.Show(LocalizableResources.LabelEditLinkNotResolved, LocalizableResources.daldaTiaLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
           WProdCloudLog.Error("EditLinkedFolder - unable to get Folder object", true);
           return;
         }
@@ -271,7 +271,7 @@ namespace teldeRa
         }
         else
         {
-          iwMessageBox.Show(LocalizableResources.W_DOC_500, LocalizableResources.iManageLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          iwMessageBox.Show(LocalizableResources.W_DOC_500, LocalizableResources.daldaTiaLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
         }
       }
       catch (Exception ex)
@@ -501,20 +501,20 @@ namespace teldeRa
         WOutlookGraphConnectorCmd oCmd = new WOutlookGraphConnectorCmd();
         IWContextItems oCtx = new WContextItems();
 
-        oCtx.Add("iManage.MailboxID", sMailboxID);
-        oCtx.Add("iManage.MAPIEntryID", sDecodedEntryID);
+        oCtx.Add("daldaTia.MailboxID", sMailboxID);
+        oCtx.Add("daldaTia.MAPIEntryID", sDecodedEntryID);
 
         oCmd.Initialize(oCtx);
         oCmd.Execute();
 
-        id = oCtx.ObjectByName("iManage.MailGraphID")?.ToString();
+        id = oCtx.ObjectByName("daldaTia.MailGraphID")?.ToString();
         if (!string.IsNullOrEmpty(id))
         {
           CacheGraphIDs.Add(sMailFolderID, id);
         }
         // Overwrites the shared token even with null when the command gives none, which makes
         // IsServerConnected fetch it again.
-        _GraphAuthToken = oCtx.ObjectByName("iManage.GraphAuthToken")?.ToString();
+        _GraphAuthToken = oCtx.ObjectByName("daldaTia.GraphAuthToken")?.ToString();
       }
       catch (Exception ex)
       {
@@ -801,7 +801,7 @@ namespace teldeRa
         if (LinkedFoldersList.IsOutlookFolderInProcess(GlobalFunctions.GetFolderEntryId(oFolder)))
         {
           Log.Info("CheckLinkedFolderInProcess - " + oFolder.Name + " is in process...");
-          iwMessageBox.Show(LocalizableResources.W_DOC_400, LocalizableResources.iManageLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          iwMessageBox.Show(LocalizableResources.W_DOC_400, LocalizableResources.daldaTiaLabel, MessageBoxButtons.OK, MessageBoxIcon.Warning);
           bInprocess = true;
         }
       }
