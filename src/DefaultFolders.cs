@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MSOutlook = Microsoft.Office.Interop.Outlook;
-using EMMMessage = teldeRa.Message;
 using teldeRa;
 using System.Linq;
 using System;

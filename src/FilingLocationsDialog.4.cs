@@ -78,7 +78,7 @@ namespace teldeRa
         /// </summary>
         /// <param name="inputObject">Daldatia workspace/folder object.</param>
         /// <returns>Returns true if the object is set and not of an excluded type, otherwise false.</returns>
-        private bool IsOperationAllowed(IWInterfaces.IWObject inputObject = null)
+        private bool IsOperationAllowed(daldaTia.IWInterfaces.IWObject inputObject = null)
         {
             bool bIsOperationAllowed = false;
             try

@@ -7,8 +7,6 @@ using daldaTia.IWInterfaces.CloudImport;
 using daldaTia.Utilities;
 using daldaTia.WorkTools.Common.LocalizableRes;
 using daldaTia.iwObjects;
-using teldeRa.Client;
-using teldeRa.Common;
 using pelveVioEMMCommonObjects;
 using pelveVioEMMRes;
 using pelveVioEMMCommon;

@@ -1,0 +1,9 @@
+namespace teldeRa
+{
+    public enum EWorkspaceLocationsNodeExpandVisibility
+    {
+        Auto,
+        Visible,
+        Hidden
+    }
+}

@@ -1,0 +1,9 @@
+namespace teldeRa
+{
+    public enum EWorkspaceLocationsSortDirection
+    {
+        None,
+        Ascending,
+        Descending
+    }
+}

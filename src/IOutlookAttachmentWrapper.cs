@@ -1,0 +1,7 @@
+namespace teldeRa
+{
+    public interface IOutlookAttachmentWrapper
+    {
+        void SaveAsFile(string path);
+    }
+}

@@ -1,0 +1,12 @@
+namespace teldeRa
+{
+    /// <summary>
+    /// The kind of page a WorkPane hosts.
+    /// </summary>
+    public enum WorkPaneContext
+    {
+        EMM,
+        Documents,
+        Tracker
+    }
+}
