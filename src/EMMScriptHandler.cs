@@ -21,11 +21,6 @@ namespace teldeRa
             m_oExplorerWrapper = explorerWrapper;
         }
 
-        public ExplorerWrapper ExplorerWrapper
-        {
-            get { return m_oExplorerWrapper; }
-        }
-
         public void imSendMessage(string strJson)
         {
             if (m_oBrowser == null || string.IsNullOrEmpty(strJson))

@@ -29,13 +29,16 @@ namespace teldeRa
         private readonly ExplorerWrapper m_oExplorerWrapper;
         private readonly MailItemWrapper m_oMailItemWrapper;
         private readonly ControlContext m_eContext;
+        private readonly int m_nUIThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId;
 
         private readonly object m_oSuggestionLock = new object();
         private Hashtable m_htSuggestion;
         private Hashtable[] m_arSuggestions;
         private string m_sFilingLocation = string.Empty;
+        private volatile bool m_bFileTo;
         private FilingLocations m_oSelectedFolders = new FilingLocations();
         private WorkspaceSearchPresenter m_oSearchPresenter;
+        private WFilingSuggestionPresenter m_oSuggestionPresenter;
         private bool m_bLoadingOptions;
 
         public List<TagItems> m_oSelectedOfflineFolders = new List<TagItems>();
@@ -60,6 +63,7 @@ namespace teldeRa
         private Button m_btnSecureSend;
         private CustomActionMenu m_customActions;
         private ContextMenuStrip m_menu;
+        private ToolTip m_toolTip;
 
         public EmmTaskPaneUserControl(ExplorerWrapper owner, bool bPreviewPlaceVisible)
         {
@@ -78,6 +82,7 @@ namespace teldeRa
         private void InitializeComponent(bool bPreviewPlaceVisible)
         {
             SuspendLayout();
+            m_toolTip = new ToolTip();
             m_panel = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true, WrapContents = false, Name = "panelToolbar" };
             if (bPreviewPlaceVisible)
             {
@@ -104,6 +109,7 @@ namespace teldeRa
             m_customActions = new CustomActionMenu { Name = "btnCustomActions" };
             m_menu = new ContextMenuStrip();
 
+            m_chkFileTo.CheckedChanged += (s, e) => m_bFileTo = m_chkFileTo.Checked;
             m_btnSuggestions.Click += (s, e) => ShowSuggestionAndRecentLocations();
             m_btnQuickFile.Click += idQuickFile_Click;
             m_btnBrowse.Click += (s, e) => BrowseSelectOrFile();
@@ -138,7 +144,7 @@ namespace teldeRa
         private CheckBox NewOption(string name, string text, string tooltip)
         {
             var option = new CheckBox { Name = name, Text = text, AutoSize = true, AccessibleName = text };
-            new ToolTip().SetToolTip(option, tooltip);
+            m_toolTip.SetToolTip(option, tooltip);
             return option;
         }
 
@@ -149,14 +155,26 @@ namespace teldeRa
             return width > 0 ? width : 300;
         }
 
+        /// <summary>
+        /// Runs the action now on the UI thread, or posts it there from another thread. Before
+        /// the window exists a posted update is dropped; OnHandleCreated shows the state then.
+        /// </summary>
         private void RunOnUIThread(Action action)
         {
             if (IsDisposed)
                 return;
-            if (InvokeRequired && IsHandleCreated)
-                BeginInvoke(action);
-            else
+            if (System.Threading.Thread.CurrentThread.ManagedThreadId == m_nUIThreadId)
                 action();
+            else if (IsHandleCreated)
+                BeginInvoke(action);
+        }
+
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            base.OnHandleCreated(e);
+            m_chkFileTo.Checked = m_bFileTo;
+            m_txtLocation.Text = m_sFilingLocation;
+            EnableControls();
         }
 
         #region Filing options
@@ -228,17 +246,19 @@ namespace teldeRa
 
         public bool FileToChecked
         {
-            get { return m_chkFileTo.Checked; }
+            get { return m_bFileTo; }
         }
 
         public void CheckFileToCheckBox()
         {
-            RunOnUIThread(() => m_chkFileTo.Checked = true);
+            m_bFileTo = true;
+            RunOnUIThread(() => m_chkFileTo.Checked = m_bFileTo);
         }
 
         public void UnCheckFileToCheckBox()
         {
-            RunOnUIThread(() => m_chkFileTo.Checked = false);
+            m_bFileTo = false;
+            RunOnUIThread(() => m_chkFileTo.Checked = m_bFileTo);
         }
 
         public FilingLocations SelectedFolders
@@ -383,7 +403,16 @@ namespace teldeRa
         /// </summary>
         private void QuickFile(IWEnumerableProfile profile)
         {
-            FilingLocations locations = GetTargetLocations();
+            FilingLocations locations;
+            try
+            {
+                locations = GetTargetLocations();
+            }
+            catch (Exception ex)
+            {
+                WProdCloudLog.PublishException(ExceptionType.AppException, ex, "EmmTaskPaneUserControl.QuickFile");
+                return;
+            }
             if ((locations == null || locations.Count == 0) && m_oSelectedOfflineFolders.Count == 0)
             {
                 Log.Info("EmmTaskPaneUserControl.QuickFile: no filing location");
@@ -442,6 +471,8 @@ namespace teldeRa
             if (m_eContext == ControlContext.Explorer)
             {
                 var explorer = m_oExplorerWrapper?.Explorer as Outlook.Explorer;
+                if (explorer == null)
+                    return;
                 ShowBrowseAndFileDialog(explorer, ExplorerWrapper.GetCurrentSelectedItem(explorer), null);
             }
             else if (m_oMailItemWrapper != null)
@@ -514,19 +545,54 @@ namespace teldeRa
 
         public void ShowSuggestionAndRecentLocations()
         {
-            var presenter = WFilingSuggestionPresenter.CreateInstance(new Func<string, bool>[0]) as WFilingSuggestionPresenter;
-            if (presenter == null)
-                return;
-            presenter.SuggestedLocations = Suggestions;
-            presenter.RecentLocations = Globals.SuggestionDB?.GetRecentLocationsEx()?.ToArray();
-            presenter.ViewOwner = this;
-            presenter.ObjectSelected += (s, e) =>
+            if (m_oSuggestionPresenter == null)
             {
-                UseLocation(presenter.SelectedWObject, presenter.SelectedLocation);
-                presenter.ShowView(false);
-            };
-            presenter.SetViewLocation(m_txtLocation.PointToScreen(new Point(0, m_txtLocation.Height)));
-            presenter.ShowView(true);
+                var commands = new Func<string, bool>[] { GoToLocation, RemoveSuggestion };
+                m_oSuggestionPresenter = WFilingSuggestionPresenter.CreateInstance(commands) as WFilingSuggestionPresenter;
+                if (m_oSuggestionPresenter == null)
+                    return;
+                m_oSuggestionPresenter.ViewOwner = this;
+                m_oSuggestionPresenter.ObjectSelected += (s, e) =>
+                {
+                    UseLocation(m_oSuggestionPresenter.SelectedWObject, m_oSuggestionPresenter.SelectedLocation);
+                    m_oSuggestionPresenter.ShowView(false);
+                };
+            }
+            m_oSuggestionPresenter.SuggestedLocations = Suggestions;
+            m_oSuggestionPresenter.RecentLocations = Globals.SuggestionDB?.GetRecentLocationsEx()?.ToArray();
+            m_oSuggestionPresenter.SetViewLocation(m_txtLocation.PointToScreen(new Point(0, m_txtLocation.Height)));
+            m_oSuggestionPresenter.ShowView(true);
+        }
+
+        /// <summary>
+        /// Opens the location (a folder or workspace id) in the explorer's work pane.
+        /// </summary>
+        private bool GoToLocation(string sLocationID)
+        {
+            ExplorerWrapper explorerWrapper = m_oExplorerWrapper ?? ActiveExplorers.CurrentExplorerWrapper;
+            if (explorerWrapper == null || string.IsNullOrEmpty(sLocationID))
+                return false;
+            explorerWrapper.ShowWorkPane(sLocationID);
+            return true;
+        }
+
+        /// <summary>
+        /// Drops a suggestion (by moniker) from this toolbar's suggestions.
+        /// </summary>
+        private bool RemoveSuggestion(string sMoniker)
+        {
+            if (string.IsNullOrEmpty(sMoniker))
+                return false;
+            lock (m_oSuggestionLock)
+            {
+                if (m_arSuggestions == null)
+                    return false;
+                int nBefore = m_arSuggestions.Length;
+                m_arSuggestions = m_arSuggestions.Where(ht => ht?[CONSTANTS.Moniker]?.ToString() != sMoniker).ToArray();
+                if (m_htSuggestion?[CONSTANTS.Moniker]?.ToString() == sMoniker)
+                    m_htSuggestion = null;
+                return m_arSuggestions.Length != nBefore;
+            }
         }
 
         public void ShowRecentSearchs()
@@ -684,6 +750,7 @@ namespace teldeRa
             if (response.DestinationIDs != null && response.DestinationIDs.Count > 0)
             {
                 var locations = new FilingLocations();
+                IWFolder firstFolder = null;
                 foreach (string sID in response.DestinationIDs)
                 {
                     IiClientV2 restClient = ConnectionMgr.GetRestClientByObjectID(sID);
@@ -692,11 +759,14 @@ namespace teldeRa
                     string err = "";
                     restClient.GetFolder(new WObject(null, sID), out IWFolder folder, ref err);
                     if (folder is WFolder)
+                    {
                         locations.Add(folder as WFolder);
+                        firstFolder = firstFolder ?? folder;
+                    }
                 }
                 if (locations.Count > 0)
                 {
-                    SetFilingLocation(locations.PrimaryLocation?.Folder?.Name, true);
+                    SetFilingLocation(firstFolder?.Name, true);
                     m_oSelectedFolders = locations;
                     CheckFileToCheckBox();
                 }
@@ -738,7 +808,10 @@ namespace teldeRa
             {
                 m_oSearchPresenter?.Dispose();
                 m_oSearchPresenter = null;
+                m_oSuggestionPresenter?.Dispose();
+                m_oSuggestionPresenter = null;
                 m_menu?.Dispose();
+                m_toolTip?.Dispose();
             }
             base.Dispose(disposing);
         }

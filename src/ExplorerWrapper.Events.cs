@@ -21,7 +21,7 @@ namespace teldeRa
             m_hwndExplorer = GetWindowHandleFromExplorer(explorer);
             // The explorer's window handle is its key in ActiveExplorers; an explorer without a
             // window handle is keyed by the object itself.
-            m_nHashCode = m_hwndExplorer != IntPtr.Zero ? (int)m_hwndExplorer : explorer.GetHashCode();
+            m_nHashCode = m_hwndExplorer != IntPtr.Zero ? unchecked((int)m_hwndExplorer.ToInt64()) : explorer.GetHashCode();
             if (s_EntryidandSid == null)
             {
                 s_EntryidandSid = new Dictionary<string, string>();

@@ -26,6 +26,7 @@ using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using Interop.IMANMAPI;
 using iwForms;
+using Com.daldaTia.WorkOfficeAddIn;
 
 namespace teldeRa
 {
@@ -2192,7 +2193,7 @@ namespace teldeRa
 
                 if (mapiFolder != null)
                 {
-                    RegistryOptions.SetEMailFilingFailuresID(store.StoreID, mapiFolder.EntryID);
+                    StoreRegistryOptions.SetEMailFilingFailuresID(store.StoreID, mapiFolder.EntryID);
                 }
                 else
                 {
@@ -2207,7 +2208,7 @@ namespace teldeRa
             Outlook.Store store = GetCurrentStore() as Outlook.Store;
             if (store != null)
             {
-                string sEntryID = RegistryOptions.GetEMailFilingFailuresID(store.StoreID);
+                string sEntryID = StoreRegistryOptions.GetEMailFilingFailuresID(store.StoreID);
                 // No recorded ID, or a recorded folder no longer among the store's search folders,
                 // gives false. ShowFilingErrors then creates the folder again.
                 if (string.IsNullOrEmpty(sEntryID))

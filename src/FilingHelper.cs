@@ -648,7 +648,7 @@ namespace teldeRa
 
                     // A false result means either the rename option was not selected or the rename
                     // was cancelled. Only a cancel stops the send-and-file.
-                    if(!this.RenameEmailsSubject(oMailItem.Subject, ref EventArgs))
+                    if(!RenameEmailsSubject(oMailItem.Subject, ref EventArgs))
                     {
                         if (EventArgs.FilingEvent == FilingEvents.Cancel)
                         {

@@ -86,8 +86,8 @@ namespace teldeRa
                 // Only a non-null object that is neither a workspace nor a document is allowed, so
                 // filing can target folders but not a bare workspace or a document. The null
                 // default makes a call with no argument return false.
-                if (null != inputObject && IWInterfaces.WSTypes.WSTYPE_WORKSPACE != inputObject.ObjectType
-                    && IWInterfaces.WSTypes.WSTYPE_DOCUMENT != inputObject.ObjectType)
+                if (null != inputObject && daldaTia.IWInterfaces.WSTypes.WSTYPE_WORKSPACE != inputObject.ObjectType
+                    && daldaTia.IWInterfaces.WSTypes.WSTYPE_DOCUMENT != inputObject.ObjectType)
                 {
                     bIsOperationAllowed = true;
                 }

@@ -1549,7 +1549,7 @@ namespace teldeRa
         {
             string sXML = string.Empty;
             clt.GetFilingFolders(sDatabase, sUser, out IWObjects pFolders, ref sXML);
-            return pFolders?.ToArray();
+            return pFolders?.OfType<IWFilingFolder>().ToArray();
         }
 
         /// <summary>

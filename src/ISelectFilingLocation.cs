@@ -7,7 +7,9 @@ namespace teldeRa
     public interface ISelectFilingLocation
     {
         bool FireOpenSelectFilingLocation(object sender);
+
         void FireCloseSelectFilingLocation(object sender);
+
         void FireOnSearchCompleted(object sender);
     }
 }

@@ -34,6 +34,29 @@ namespace teldeRa
         private static Dictionary<int, MailItemWrapper> m_mailitems = new Dictionary<int, MailItemWrapper>();
         private static System.Windows.Forms.Timer m_inspectorTimer = null;
 
+        public static void Initialize(Inspectors inspectors)
+        {
+            m_inspectors = inspectors;
+            m_inspectors.NewInspector += Inspectors_NewInspector;
+            m_inspectorTimer = new System.Windows.Forms.Timer { Interval = 1000 };
+            m_inspectorTimer.Tick += CheckInspectorEMMToolbar;
+        }
+
+        public static void DetachEvents()
+        {
+            if (m_inspectors != null)
+            {
+                m_inspectors.NewInspector -= Inspectors_NewInspector;
+            }
+            if (m_inspectorTimer != null)
+            {
+                m_inspectorTimer.Stop();
+                m_inspectorTimer.Tick -= CheckInspectorEMMToolbar;
+                m_inspectorTimer.Dispose();
+                m_inspectorTimer = null;
+            }
+        }
+
         static void Inspectors_NewInspector(object Inspector)
         {
             Microsoft.Office.Interop.Outlook.Inspector inspector = Inspector as Microsoft.Office.Interop.Outlook.Inspector;

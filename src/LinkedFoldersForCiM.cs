@@ -395,7 +395,7 @@ namespace teldeRa
                  // than as an error.
                  if (GetFilingFolder(outlookFolder) != null)
                  {
-                     LinkedFolders.LinkFolder(outlookFolder, null, true);
+                     LinkedFolders.LinkFolder(outlookFolder, null);
 
                      StdPicture pic = (StdPicture)GlobalFunctions.getImages("FolderWorksite");
                      outlookFolder.SetCustomIcon(pic);
@@ -438,7 +438,7 @@ namespace teldeRa
                          clt.GetDmsFolder(wsObj, "EMM.036", out wsFolder, ref strError);
                          // The fetched folder is cast without a check, so a failed lookup passes
                          // null into LinkFolder.
-                         LinkedFolders.LinkFolder(outlookFolder, (WFolder)wsFolder, true);
+                         LinkedFolders.LinkFolder(outlookFolder, (WFolder)wsFolder);
                      }
                 }
                 else
@@ -624,7 +624,7 @@ namespace teldeRa
                     UpdateLinkInfoInAssociatdEmail(outlookFolder, wffld);
 
                     // Delete the vfolder subscription
-                    OutlookFolderSubscriptions.UnSubscribe(wffld);
+                    OutlookFolderSubscriptions.UnSubscribe(outlookFolder, wffld);
 
                     // Remove the local survey table entry
                     OutlookTreePaint.Folders.RemoveAllMatching(sAvatorEntryId);
@@ -992,7 +992,7 @@ namespace teldeRa
                 return false;
             if (!ServerSettings.IsServerSideFilingEnabled() && !ConfigFileReader.EnableMappedFolder)
                 return false;
-            if (GlobalFunctions.IsLinkedFolder(outlookFolder))
+            if (OutlookExtensionMethods.IsLinkedFolder(outlookFolder as Outlook.Folder))
                 return false;
             Outlook.MAPIFolder parent = outlookFolder.Parent;
             if (parent != null)
@@ -1167,7 +1167,7 @@ namespace teldeRa
 
                     // A child that already carries a link is left unchanged rather than being
                     // re-pointed to a matching server subfolder.
-                    if (!GlobalFunctions.IsLinkedFolder(childOLFolder))
+                    if (!OutlookExtensionMethods.IsLinkedFolder(childOLFolder as Outlook.Folder))
                     {
                         string nextStart = string.Empty;
                         bool bFound = false;

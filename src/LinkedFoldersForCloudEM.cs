@@ -228,7 +228,7 @@ namespace teldeRa
         if (iiClient != null)
         {
           iiClient.GetDmsFolder(new WObject(sDatabase, sTargetFolderEntryID), "EMM.036", out wFolder, ref sLastToken);
-          LinkedFolders.LinkFolder(oMAPIFolder, wFolder as WFolder, true, oLinkedFolder.Options);
+          LinkedFolders.LinkFolder(oMAPIFolder, wFolder as WFolder);
         }
       }
       catch (Exception ex)

@@ -18,7 +18,7 @@ namespace teldeRa
         /// </summary>
         /// <param name="mailItem">Microsoft.Office.Interop.Outlook.MailItem</param>
         /// <returns>bool</returns>
-        public static bool HasNonFolderBCCRecipient(object mailItem)
+        public static bool HasNonFolderBCCRecipient(this object mailItem)
         {
             bool retVal = false;
             Microsoft.Office.Interop.Outlook.MailItem mail = mailItem as Microsoft.Office.Interop.Outlook.MailItem;

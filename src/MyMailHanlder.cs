@@ -28,7 +28,7 @@ namespace teldeRa
         {
             Log.TraceEnter();
             object obj = oAtt;
-            bool result = IsAttachmentEmbeededImage(ref obj);
+            bool result = base.IsAttachmentEmbeddedImage(obj);
             
             if (result)
             {

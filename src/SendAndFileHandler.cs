@@ -77,7 +77,7 @@ namespace teldeRa
                             // Type 1 (olTo for mail) and the originator are skipped, so only the
                             // other recipient types, such as CC and BCC, are checked against the
                             // filing domains.
-                            if (recipient != null && (!string.IsNullOrEmpty(recipient.Address)) && (1 != recipient.Type && (int)OlMeetingRecipientType.olOriginator != recipient.Type))
+                            if (recipient != null && (!string.IsNullOrEmpty(recipient.Address)) && (1 != recipient.Type && (int)OlMailRecipientType.olOriginator != recipient.Type))
                             {
                                 foreach (string emailDom in ServerSettings.AllEmailDomains)
                                 {
@@ -198,6 +198,12 @@ namespace teldeRa
                 }
             }
             return isInlineResponse;
+        }
+
+        public static void Initialize(Application application)
+        {
+            m_oApplication = application;
+            m_oApplication.ItemSend += Application_ItemSend;
         }
 
         /// <summary>   

@@ -4,10 +4,10 @@ using System.Windows.Forms;
 namespace teldeRa
 {
     /// <summary>
-    /// A button with a drop-down arrow on its right side. A click on the arrow opens
-    /// SplitMenuStrip (or, when that is not set, the ContextMenuStrip) below the button instead of
-    /// raising Click; a click elsewhere is a normal button click. With ShowSplit off it is a plain
-    /// button.
+    /// A button with a drop-down arrow on its right side. A press on the arrow (or the Down key)
+    /// opens SplitMenuStrip (or, when that is not set, the ContextMenuStrip) below the button
+    /// instead of raising Click; a click elsewhere is a normal button click. With ShowSplit off
+    /// it is a plain button.
     /// </summary>
     public class SplitButton : Button
     {
@@ -61,18 +61,18 @@ namespace teldeRa
                 ShowDropDown();
                 return;
             }
-            m_bSplitClicked = false;
             base.OnMouseDown(mevent);
         }
 
-        protected override void OnClick(System.EventArgs e)
+        protected override void OnMouseUp(MouseEventArgs mevent)
         {
             if (m_bSplitClicked)
             {
+                // The press opened the drop-down; its release is no button click.
                 m_bSplitClicked = false;
                 return;
             }
-            base.OnClick(e);
+            base.OnMouseUp(mevent);
         }
 
         protected override void OnKeyDown(KeyEventArgs kevent)

@@ -1,3 +1,4 @@
+using daldaTia.iwObjects;
 using daldaTia.Utilities;
 using System;
 using Interop.IMANMAPI;

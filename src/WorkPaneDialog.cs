@@ -281,7 +281,7 @@ namespace teldeRa
 
         public void OnRefreshToken()
         {
-            string strUrl = WorkPane.GetStartUrl(ConnectionMgr.CurrentServer, "true", refreshToken: true);
+            string strUrl = WorkPane.GetStartUrl(ConnectionMgr.CurrentServer, "true", restored: true);
             if (!string.IsNullOrEmpty(strUrl))
                 m_oBrowser.OnRefreshToken(strUrl, ConnectionMgr.GetToken(false));
         }
@@ -565,7 +565,7 @@ namespace teldeRa
             var start = start_object as TaskPanelActionHandler.StartObject;
             if (start != null)
             {
-                WorkPane.InputParameters oInputData = new WorkPane.InputParameters(start);
+                WorkPane.InputParameters oInputData = new WorkPane.InputParameters(start, false);
 
                 // A loaded page is reset in place through script instead of being reloaded. If no
                 // page is loaded, a StartObject is dropped.

@@ -10,7 +10,7 @@ namespace teldeRa.AttachmentManager
 {
     public class AttachmentManagerWindowPresenter:IiwAttachmentManagerWindow
     {
-        private readonly AttachmentManagerMainWindow _attachmentManagerWindow = new AttachmentManagerMainWindow();
+        private readonly AttachmentManagerMainWindow _attachmentManagerWindow = new AttachmentManagerMainWindow { DataContext = new AttachmentManagerWindowViewModel() };
         public IWDaldaTiaServer ServerInstance
         {
             get => MainViewModel?.ServerInstance;
