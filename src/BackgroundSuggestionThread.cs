@@ -246,24 +246,22 @@ namespace teldeRa
             }
 
             /// <summary>
-            /// For a received item: the sender, then the recipients; the first four, separated by
-            /// ';'.
+            /// For an unsent item (a draft) the sender is the user, so only the recipients count;
+            /// the first four, separated by ';'.
             /// </summary>
             public string GetActors()
+            {
+                return JoinActors(GetRecipientAddresses());
+            }
+
+            /// <summary>
+            /// For a sent or received item: the sender, then the recipients; the first four.
+            /// </summary>
+            public string GetActorsEx()
             {
                 var actors = new List<string>();
                 actors.Add(m_oItem.SenderSMTPAddress);
                 actors.AddRange(GetRecipientAddresses());
-                return JoinActors(actors);
-            }
-
-            /// <summary>
-            /// For a sent item the sender is the user, so the recipients come first.
-            /// </summary>
-            public string GetActorsEx()
-            {
-                var actors = GetRecipientAddresses();
-                actors.Add(m_oItem.SenderSMTPAddress);
                 return JoinActors(actors);
             }
 
