@@ -62,7 +62,6 @@ namespace daldaTia.Common.Properties
         public static string btnCancel => nameof(btnCancel);
         public static string btnOK => nameof(btnOK);
         public static string daldaTiaLabel => nameof(daldaTiaLabel);
-        public static string iManageLabel => nameof(iManageLabel);
         public static string labelAddToFilingLocations => nameof(labelAddToFilingLocations);
         public static string labelAnyLanguages => nameof(labelAnyLanguages);
         public static string labelBrowse => nameof(labelBrowse);

@@ -158,14 +158,14 @@ namespace daldaTia.iwCommands
         public void Execute()
         {
             if (m_context == null) return;
-            string entryId = m_context.ObjectByName("iManage.MAPIEntryID")?.ToString();
+            string entryId = m_context.ObjectByName("daldaTia.MAPIEntryID")?.ToString();
             string token = ConnectionMgr.GetToken();
             if (!string.IsNullOrEmpty(entryId) && !string.IsNullOrEmpty(token))
             {
                 string graphId = entryId.TrimEnd('=').Replace('+', '-').Replace('/', '_');
-                m_context.Add("iManage.MailGraphID", graphId);
+                m_context.Add("daldaTia.MailGraphID", graphId);
             }
-            m_context.Add("iManage.GraphAuthToken", token);
+            m_context.Add("daldaTia.GraphAuthToken", token);
         }
     }
 }
