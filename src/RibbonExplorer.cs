@@ -328,6 +328,23 @@ namespace teldeRa
             }
         }
 
+        /// <summary>
+        /// Opens the Attachment Manager on the item of the active mail window
+        /// (idManageAttachments, idManageAttachments1).
+        /// </summary>
+        public void OnManageAttachments(IRibbonControl control)
+        {
+            object window = control?.Context ?? ActiveWindow.GetActiveInspector();
+            Outlook.Inspector inspector = window as Outlook.Inspector;
+            if (inspector?.CurrentItem != null)
+            {
+                var wrapper = new AttachmentManager.Views.Helpers.OutlookItemWrapper(inspector.CurrentItem);
+                var presenter = new AttachmentManager.AttachmentManagerWindowPresenter { ServerInstance = ConnectionMgr.CurrentServer };
+                presenter.PopulateAttachments(wrapper, AttachmentManager.Models.OutlookAttachment.FromItem(wrapper));
+                presenter.ShowDialog();
+            }
+        }
+
         #endregion
 
         #region Folder context menu
