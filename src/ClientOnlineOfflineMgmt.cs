@@ -401,7 +401,10 @@ namespace teldeRa
                     {
                         MarkedFolders CLFolder = GetMarkedFolder(folder);
                         if (CLFolder != null)
+                        {
                             CLFolder.NotifyMarkedFolderIsDirtyFilingRequest();
+                            CLFolder.CleanUp();
+                        }
                     }
                 }
             }

@@ -356,10 +356,13 @@ namespace teldeRa
                                 }
 
                                 // For example, a second "a.pdf" with the counter at 1 becomes
-                                // "a_1.pdf" and the counter moves to 2. A third name that happens
-                                // to equal an earlier renamed one is not checked again, and Add
-                                // below would throw.
-                                strName = strTempName + "_" + nAttachDupCount++ + strExtension;
+                                // "a_1.pdf" and the counter moves to 2. A new name that is already
+                                // listed takes the next counter.
+                                do
+                                {
+                                    strName = strTempName + "_" + nAttachDupCount++ + strExtension;
+                                }
+                                while (AttachmentList.Contains(strName));
                             }
 
                             AttachmentList.Add(strName);

@@ -29,6 +29,7 @@ namespace teldeRa
         {
             _outlookFolder = folder;
             _FolderMap = map;
+            EntryiD = folder.EntryID;
             _items = folder.Items;
             _items.ItemAdd += _items_ItemAdd;
         }
