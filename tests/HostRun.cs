@@ -1,0 +1,56 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace teldeRa.Tests
+{
+    /// <summary>
+    /// Runs the host example in its own process, as a user would: the sample mailbox, the commands
+    /// given, one at a time with a pause after each, then quit. The output and the work folder
+    /// (server store, suggestion database, log) are left for the test to read.
+    /// </summary>
+    public sealed class HostRun
+    {
+        public string Folder { get; } = Path.Combine(TestEnvironment.Folder, "host-" + Guid.NewGuid().ToString("N"));
+        public string Output { get; private set; }
+        public string Log => File.ReadAllText(Path.Combine(Folder, "logs", "EMM.log"));
+        public string ServerStore => File.ReadAllText(Path.Combine(Folder, "server", "store.json"));
+
+        public static HostRun Start(params string[] commands)
+        {
+            var run = new HostRun();
+            string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "host.exe") + "\" \"" + Path.Combine(bin, "mailbox") + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true
+            };
+            info.EnvironmentVariables["TELDERA_HOST_DIR"] = run.Folder;
+            foreach (string name in new[] { "TELDERA_SERVER_DIR", "TELDERA_SUGGESTIONDB_DIR", "DALDATIA_LOG_DIR" })
+            {
+                info.EnvironmentVariables.Remove(name);
+            }
+            using (Process process = Process.Start(info))
+            {
+                var output = new System.Text.StringBuilder();
+                process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
+                process.BeginOutputReadLine();
+                foreach (string command in commands)
+                {
+                    process.StandardInput.WriteLine(command);
+                    Thread.Sleep(1500);
+                }
+                process.StandardInput.WriteLine("quit");
+                if (!process.WaitForExit(60000))
+                {
+                    process.Kill();
+                }
+                process.WaitForExit();
+                lock (output) { run.Output = output.ToString(); }
+            }
+            return run;
+        }
+    }
+}
