@@ -48,6 +48,7 @@ namespace teldeRa.Host
             s_addIn.CreateRibbonExtensibilityObject();
             s_addIn.RequestComAddInAutomationService();
             s_addIn.Startup();
+            s_outlook.ActiveExplorer().Display(); // Outlook shows its window once the add-ins have started
             Console.WriteLine("started");
 
             new Thread(ReadCommands) { IsBackground = true }.Start();

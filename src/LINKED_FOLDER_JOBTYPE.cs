@@ -7,6 +7,5 @@ namespace teldeRa
     {
         LINK_FOLDER = 0,
         UNLINK_FOLDER,
-        MOVE,
     }
 }

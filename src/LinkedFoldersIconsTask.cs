@@ -36,10 +36,7 @@ namespace teldeRa
 					if (CloudEMHelper.GetJobStatus(oLFJobInfo.JobQuery) == JOB_COMPLETED)
 					{
 						bDoUpdateIcon = true;
-						if (oLFJobInfo.JobType == LINKED_FOLDER_JOBTYPE.MOVE)
-						{
-							OutlookTreePaint.AddToPaintQueue(oLFJobInfo);
-						}
+						OutlookTreePaint.AddToPaintQueue(oLFJobInfo);
 						LinkedFoldersList.RemoveItem(oLFJobInfo);
 					}
 					else

@@ -18,21 +18,14 @@ namespace teldeRa
 
         public static Func<IWContextItems> CreateWContextItems = () => new WContextItems();
 
-        // The command library has no import, document-import, file-save, remove-smart-tag or
-        // save-as-version command yet; until it has, these makers report that.
-        public static Func<IWCommand> CreateImportCmd = () => throw MissingCommand("import (.msg attachment into a folder)");
+        public static Func<IWCommand> CreateImportCmd = () => new daldaTia.iwCommands.WImportCmd();
 
-        public static Func<IWCommand> CreateDocImportCmd = () => throw MissingCommand("document import");
+        public static Func<IWCommand> CreateDocImportCmd = () => new daldaTia.iwCommands.WDocImportCmd();
 
-        public static Func<IWCommand> CreateFileSaveCmd = () => throw MissingCommand("file save");
+        public static Func<IWCommand> CreateFileSaveCmd = () => new daldaTia.iwCommands.WFileSaveCmd();
 
-        public static Func<IWCommand> CreateRemoveSmartDocumentTagCmd = () => throw MissingCommand("remove smart document tag");
+        public static Func<IWCommand> CreateRemoveSmartDocumentTagCmd = () => new daldaTia.iwCommands.WRemoveSmartDocumentTagCmd();
 
-        public static Func<IWSaveAttAsVersionCmd> CreateSaveAttAsVerCmd = () => throw MissingCommand("save attachment as version");
-
-        private static Exception MissingCommand(string sCommand)
-        {
-            return new NotSupportedException("The " + sCommand + " command is not available.");
-        }
+        public static Func<IWSaveAttAsVersionCmd> CreateSaveAttAsVerCmd = () => new daldaTia.iwCommands.WSaveAttAsVersionCmd();
     }
 }

@@ -351,7 +351,7 @@ namespace teldeRa
 
         public void OnLinkFilingFolderEx(IRibbonControl control, Outlook.Folder folder)
         {
-            GlobalFunctions.LinkFilingFolder(folder);
+            LinkedFolders.LinkFolder(folder, null);
         }
 
         public void OnEditFilingFolder(IRibbonControl control, Outlook.Folder folder)

@@ -6,7 +6,7 @@ namespace teldeRa
     public enum WorkPaneContext
     {
         EMM,
-        Documents,
+        Documents = EMM,
         Tracker
     }
 }

@@ -37,6 +37,17 @@ namespace teldeRa.Tests
                 var output = new System.Text.StringBuilder();
                 process.OutputDataReceived += (s, e) => { lock (output) { output.AppendLine(e.Data); } };
                 process.BeginOutputReadLine();
+                for (int waited = 0; waited < 60000 && !process.HasExited; waited += 100)
+                {
+                    lock (output)
+                    {
+                        if (output.ToString().Contains("started"))
+                        {
+                            break;
+                        }
+                    }
+                    Thread.Sleep(100);
+                }
                 foreach (string command in commands)
                 {
                     process.StandardInput.WriteLine(command);

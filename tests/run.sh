@@ -5,11 +5,26 @@ cd "$(dirname "$0")/.."
 dotnet build tests/teldeRa.Tests.csproj -c Release -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
-status=0
-xvfb-run -a mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml tests/bin/results.xml || status=$?
-python3 - tests/bin/results.xml <<'PY'
+# Mono keeps the registry under the home folder: each run gets a fresh one.
+export HOME="$(mktemp -d)"
+results=tests/bin/results.xml
+rm -f "$results"
+xvfb-run -a mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml "$results" &
+pid=$!
+# The add-in's mail-window threads outlive the tests, as they would in Outlook until it exits:
+# once the results are written, the runner is ended (after 30 minutes in any case).
+for _ in $(seq 1 900); do
+  grep -qs '</assemblies>' "$results" && break
+  kill -0 "$pid" 2>/dev/null || break
+  sleep 2
+done
+sleep 2
+pkill -f 'xunit.console.exe' || true
+wait "$pid" || true
+python3 - "$results" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')
-print(f"{int(a.get('passed'))} passed, {int(a.get('failed')) + int(a.get('errors', 0))} failed, {int(a.get('skipped'))} skipped")
+failed = int(a.get('failed')) + int(a.get('errors', 0))
+print(f"{int(a.get('passed'))} passed, {failed} failed, {int(a.get('skipped'))} skipped")
+sys.exit(1 if failed else 0)
 PY
-exit $status

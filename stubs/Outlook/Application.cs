@@ -23,7 +23,8 @@ namespace Microsoft.Office.Interop.Outlook
             InspectorList = new InspectorsClass(this);
             m_session = new NameSpaceClass(this, userName, userAddress);
             m_session.AddStore(storeDisplayName);
-            ExplorerList.Add(m_session.DefaultStoreClass.DefaultFolder(OlDefaultFolders.olFolderInbox)).Display();
+            // The Inbox explorer is the active window while the add-ins start; the host shows it after.
+            SetActiveWindow(ExplorerList.Add(m_session.DefaultStoreClass.DefaultFolder(OlDefaultFolders.olFolderInbox)));
         }
 
         public Application Application => this;

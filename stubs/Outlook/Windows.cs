@@ -34,6 +34,7 @@ namespace Microsoft.Office.Interop.Outlook
         private readonly OutlookWindowHandle m_window = new OutlookWindowHandle();
         private FolderClass m_folder;
         private readonly List<ItemClassBase> m_selection = new List<ItemClassBase>();
+        private bool m_shown;
         private ExplorerEvents_10_ActivateEventHandler m_activate;
         private ExplorerEvents_10_DeactivateEventHandler m_deactivate;
         private ExplorerEvents_10_CloseEventHandler m_close;
@@ -79,8 +80,12 @@ namespace Microsoft.Office.Interop.Outlook
             }
         }
 
+        // Showing the window the first time activates it, even when it already is the active window.
         public void Display()
         {
+            if (!m_shown && ReferenceEquals(m_app.ActiveWindow(), this))
+                RaiseActivate();
+            m_shown = true;
             Activate();
         }
 

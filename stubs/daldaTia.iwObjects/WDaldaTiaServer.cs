@@ -27,7 +27,7 @@ namespace daldaTia.iwObjects
 
         public string Url => Store.ServerUrl;
         public string RestHostUrl => Url.TrimEnd('/');
-        public string WebUrlPrefix => RestHostUrl + "/work/web";
+        public string WebUrlPrefix => "/work/web";
         public string CustomerID => Store.CustomerId;
 
         public string LoginUserID => m_connected ? LoginUser?.user_id : null;

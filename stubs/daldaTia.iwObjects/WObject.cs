@@ -400,6 +400,8 @@ namespace daldaTia.iwObjects
                 case "database": return Database;
                 case "security": return Security;
                 case "parent": return FolderId;
+                case "sender": return m_attributes.TryGetValue("EmailFrom", out v) ? v : null;
+                case "to": return m_attributes.TryGetValue("EmailTo", out v) ? v : null;
             }
             return null;
         }

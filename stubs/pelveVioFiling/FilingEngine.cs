@@ -71,6 +71,10 @@ namespace pelveVioFiling
                     {
                         folder += " (+" + (outcome.FolderPaths.Count - 1) + ")";
                     }
+                    // The item keeps the locations it was filed to (read by the filing-locations menu).
+                    var stamp = new Interop.IMANMAPI.MAPIExMessage { MAPIOBJECT = ((dynamic)item).MAPIOBJECT };
+                    stamp.FilingLocations = string.Join(",", ParseMonikers(stamp.FilingLocations).Union(monikers, StringComparer.OrdinalIgnoreCase));
+                    stamp.SaveChanges();
                     teldeRa.ExplorerWrapper.s_arrMailItemFiledList.Add(new ItemFiledInfo
                     {
                         m_strEntryid = fields.EntryID,

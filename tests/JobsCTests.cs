@@ -1,0 +1,219 @@
+using System;
+using System.IO;
+using System.Linq;
+using daldaTia.iwCommands;
+using daldaTia.iwObjects;
+using FakeServer;
+using Microsoft.Office.Core;
+using Microsoft.Office.Interop.Outlook;
+using Newtonsoft.Json.Linq;
+using pelveVioEMMCommon;
+using teldeRa.AttachmentManager.Models;
+using teldeRa.AttachmentManager.ViewModels;
+using teldeRa.AttachmentManager.Views.Helpers;
+using Xunit;
+
+namespace teldeRa.Tests
+{
+    /// <summary>
+    /// Jobs 17 to 27: log in, the filing dialog, quick file, filing to a folder, location search,
+    /// the File-To location, suggestions, attachments to and from the server, the Attachment Manager.
+    /// </summary>
+    public class JobsCTests
+    {
+        private const string Budget = "Budget review for the Harbour project";
+
+        // Filing from a mail window: mail 3 through Browse and File to ACTIVE!5, mail 1 opened and
+        // quick-filed to its suggestion, then the suggestion history cleared.
+        private static readonly Lazy<HostRun> s_inspectorRun = new Lazy<HostRun>(() => Start(
+            "open 3", "call EMMUIAutomation ShowBrowseAndFile", "call EMMAutomation SendFileWithDestination ACTIVE!5",
+            "open 1", "call EMMUIAutomation GetSuggestedFilingLocations", "call EMMUIAutomation QuickFile",
+            "call EMMAutomation ClearSuggestions", "call EMMAutomation GetRecentLocations"));
+
+        // Filing from the explorer: File-To location and quick file, Browse and File with a search,
+        // the right-click filing to a folder. (Commands sent while the host starts run at once.)
+        private static readonly Lazy<HostRun> s_explorerRun = new Lazy<HostRun>(() => Start(
+            "list", "select 4", "call EMMUIAutomation SetFilingLocation ACTIVE!6", "call EMMUIAutomation QuickFile",
+            "select 2", "call EMMUIAutomation Ribbon_ShowBrowseAndFile", "call EMMAutomation RunWorkspaceSearch Globex ACTIVE",
+            "call EMMAutomation GetResultList", "call EMMAutomation SendFileWithDestination ACTIVE!2",
+            "select 3", "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3"));
+
+        // Filing options as the user left them (the registry is shared): none, so no mail is
+        // removed from the Inbox and the mail numbers stay.
+        private static HostRun Start(params string[] commands)
+        {
+            SelectedFilingOptions.Store(false, false, false, false);
+            return HostRun.Start(commands);
+        }
+
+        public JobsCTests()
+        {
+            TestEnvironment.Ensure();
+        }
+
+        private static bool Filed(HostRun run, string folderId, string name)
+        {
+            return JObject.Parse(run.ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
+        }
+
+        private sealed class Control : IRibbonControl
+        {
+            public string Id => null;
+            public object Context { get; set; }
+            public string Tag { get; set; }
+        }
+
+        private static MailItemClass NewMail(ApplicationClass outlook, params string[] attachmentNames)
+        {
+            var mail = (MailItemClass)outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Items.Add(OlItemType.olMailItem);
+            mail.Subject = "Minutes " + Guid.NewGuid().ToString("N");
+            string folder = Directory.CreateDirectory(Path.Combine(TestEnvironment.Folder, Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string name in attachmentNames)
+            {
+                File.WriteAllText(Path.Combine(folder, name), name + " text");
+                mail.Attachments.Add(Path.Combine(folder, name));
+            }
+            mail.Sent = true;
+            mail.Save();
+            return mail;
+        }
+
+        /// <summary>Job 17: the Connect automation call logs the user in.</summary>
+        [Fact]
+        public void ConnectHostLogsIn()
+        {
+            ConnectionMgr.Logout();
+            Assert.False(ConnectionMgr.IsCurrentServerConnected());
+            if (RibbonExplorer.Instance == null)
+                new RibbonExplorer();
+            new EMMUIAutomation().ConnectHost();
+            Assert.True(ConnectionMgr.IsCurrentServerConnected());
+            Assert.False(string.IsNullOrEmpty(ConnectionMgr.GetToken()));
+            ConnectionMgr.Logout();
+        }
+
+        /// <summary>Job 18: Browse and File from the ribbon files the explorer's selection.</summary>
+        [Fact]
+        public void BrowseAndFileFilesTheSelection()
+        {
+            Assert.True(Filed(s_explorerRun.Value, "ACTIVE!2", "Hearing date moved to January"), s_explorerRun.Value.Output);
+        }
+
+        /// <summary>Job 19: Quick File in a mail window files the mail to its suggestion.</summary>
+        [Fact]
+        public void QuickFileFilesToTheSuggestion()
+        {
+            HostRun run = s_inspectorRun.Value;
+            Assert.True(Filed(run, "ACTIVE!5", "RE: " + Budget), run.Output);
+            Assert.True(Filed(run, "ACTIVE!5", Budget), run.Output);
+        }
+
+        /// <summary>Job 20: the right-click action files the selection to the named folder.</summary>
+        [Fact]
+        public void RightClickFilesToTheNamedFolder()
+        {
+            Assert.True(Filed(s_explorerRun.Value, "ACTIVE!3", "RE: " + Budget), s_explorerRun.Value.Output);
+        }
+
+        /// <summary>Job 21: a workspace search in the open filing dialog lists the workspace.</summary>
+        [Fact]
+        public void WorkspaceSearchListsTheWorkspace()
+        {
+            Assert.Contains("=> Globex - Litigation", s_explorerRun.Value.Output);
+        }
+
+        /// <summary>Job 22: the File-To location set by automation is where Quick File files.</summary>
+        [Fact]
+        public void QuickFileUsesTheFileToLocation()
+        {
+            HostRun run = s_explorerRun.Value;
+            Assert.Contains("=> True", run.Output);
+            Assert.True(Filed(run, "ACTIVE!6", "Lunch on Friday?"), run.Output);
+        }
+
+        /// <summary>Job 23: a mail window's suggestions come from what was filed before.</summary>
+        [Fact]
+        public void SuggestionsComeFromFilingHistory()
+        {
+            Assert.Contains("\"Moniker\":\"ACTIVE!5\"", s_inspectorRun.Value.Output);
+        }
+
+        /// <summary>Job 24: ClearSuggestions empties the history and the recent locations.</summary>
+        [Fact]
+        public void ClearSuggestionsEmptiesTheHistory()
+        {
+            HostRun run = s_inspectorRun.Value;
+            Assert.EndsWith("=> <locations></locations>", run.Output.Split('\n').Select(l => l.Trim()).Last(l => l.StartsWith("=>")));
+            JObject db = JObject.Parse(File.ReadAllText(Path.Combine(run.Folder, "suggestions", "SuggestionDB.json")));
+            Assert.Empty(db["History"]);
+        }
+
+        /// <summary>Job 25: an attachment saved from the ribbon as a new document, then as its new version.</summary>
+        [Fact]
+        public void AttachmentSavedAsDocumentThenAsVersion()
+        {
+            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
+            MailItemClass mail = NewMail(outlook, "minutes.txt");
+            Explorer explorer = outlook.ActiveExplorer();
+            explorer.AddToSelection(mail);
+            var ribbon = RibbonExplorer.Instance ?? new RibbonExplorer();
+            WFileSaveCmd.DestinationPicker = _ => WObjectFactory.FromStoreId("ACTIVE!3") as WFolder;
+            try
+            {
+                ribbon.OnActionSaveAsDocument(new Control { Context = explorer, Tag = "minutes.txt" });
+                StoreDocument doc = ServerStore.Instance.GetDocuments("ACTIVE!3").Single(d => d.Name == "minutes");
+                WSaveAttAsVersionCmd.DocumentPicker = _ => doc.Id;
+                ribbon.OnActionSaveAsNewVersion(new Control { Context = explorer, Tag = "minutes.txt" });
+                Assert.Equal(2, ServerStore.Instance.GetDocument(doc.Id).Version);
+            }
+            finally
+            {
+                WFileSaveCmd.DestinationPicker = null;
+                WSaveAttAsVersionCmd.DocumentPicker = null;
+                ConnectionMgr.Logout();
+            }
+        }
+
+        /// <summary>Job 26: Insert attaches the chosen server document to the open message.</summary>
+        [Fact]
+        public void InsertAttachesServerDocument()
+        {
+            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
+            MailItemClass mail = NewMail(outlook);
+            string file = Path.Combine(TestEnvironment.Folder, "agenda.txt");
+            File.WriteAllText(file, "agenda");
+            StoreDocument doc = ServerStore.Instance.AddDocument("ACTIVE!2", file, "agenda", null, null, "agenda");
+            mail.Display();
+            WInsertDocumentCmd.DocumentPicker = _ => new[] { doc.Id };
+            try
+            {
+                (RibbonExplorer.Instance ?? new RibbonExplorer()).OnInsertButton(new Control { Context = outlook.ActiveInspector() });
+                Assert.Equal("agenda.txt", ((Attachment)Assert.Single(mail.Attachments.Cast<object>())).FileName);
+            }
+            finally
+            {
+                WInsertDocumentCmd.DocumentPicker = null;
+                ConnectionMgr.Logout();
+            }
+        }
+
+        /// <summary>
+        /// Job 27: the Attachment Manager's window is WPF, which Mono can't show; its view model and
+        /// reorder service run: the second attachment moved to the top is first after Apply.
+        /// </summary>
+        [Fact]
+        public void AttachmentManagerMovesAnAttachmentToTheTop()
+        {
+            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
+            MailItemClass mail = NewMail(outlook, "a.txt", "b.txt");
+            var wrapper = new OutlookItemWrapper(mail);
+            var model = new AttachmentManagerWindowViewModel();
+            model.PopulateAttachments(wrapper, OutlookAttachment.FromItem(wrapper));
+            model.SelectedAttachment = model.Attachments[1];
+            model.MoveToTopCommand.Execute(null);
+            model.ApplyCommand.Execute(null);
+            Assert.True(model.CloseRequested);
+            Assert.Equal(new[] { "b.txt", "a.txt" }, mail.Attachments.Cast<Attachment>().Select(a => a.FileName));
+        }
+    }
+}
