@@ -39,7 +39,7 @@ namespace teldeRa.Host
             SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             s_ui = SynchronizationContext.Current;
 
-            s_outlook = new ApplicationClass("John Smith", "jsmith@work.example", "John Smith");
+            s_outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
             LoadMailbox(mailbox, (Folder)s_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
 
             // As VSTO does: the ribbon and the automation object are asked for, then Startup runs.

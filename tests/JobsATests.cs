@@ -24,7 +24,7 @@ namespace teldeRa.Tests
             TestEnvironment.Ensure();
         }
 
-        private const string Caption = "Inbox - jsmith@work.example - Outlook";
+        private const string Caption = "Inbox - jsmith@example.com - Outlook";
 
         private static readonly string s_workFolder = Path.Combine(TestEnvironment.Folder, "work");
 
