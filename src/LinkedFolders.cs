@@ -160,41 +160,7 @@ namespace teldeRa
                             m_strFolderName = newFolder.folder_name
                         };
                         Globals.SuggestionDB.UpdateLinkFolder(folder.m_strFolderEntryID, folder.m_strStoreEntryID, folder.m_strFolderName, folder.m_strFolderID, folder.m_strDatabase, folder.m_iServerSid);
-                        Interop.IMANMAPI.MAPIExFolder wmapi = (Interop.IMANMAPI.MAPIExFolder)MAPILoader.New_MAPIExFolder();
-                        object mapiexfolder = mapiFolder.MAPIOBJECT;
-                        if (mapiexfolder != null)
-                        {
-                            wmapi.MAPIOBJECT = mapiexfolder;
-                            Interop.IMANMAPI.MAPIExMessage message = wmapi.FindAssociatedMessage("IPM.Note.imFolderLinkInfo", false);
-                            if (message != null)
-                            {
-                                string locationsStr = (string)message.FilingLocations;
-                                // The old id is used as a regex pattern with case ignored.
-                                // Removing it can leave an extra comma in the list.
-                                if (locationsStr.Length > 0 && previous_linked_foldId.Length > 0)
-                                {
-                                    locationsStr = Regex.Replace(locationsStr, previous_linked_foldId, "", RegexOptions.IgnoreCase);
-                                }
-                                // Anything longer than one character is kept and the new location
-                                // appended. A leftover single character, such as a lone comma, is
-                                // replaced.
-                                if (locationsStr.Length > 1)
-                                    message.FilingLocations = locationsStr + "," + newFolder.Database + "!" + newFolder.folder_id;
-                                else
-                                    message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
-                                message.SaveChanges();
-                            }
-                            else if (wmapi != null)
-                            {
-                                message = wmapi.CreateAssociatedMessage("IPM.Note.imFolderLinkInfo");
-                                if (message != null)
-                                {
-                                    message.Subject = "Linked Folders Info";
-                                    message.FilingLocations = newFolder.Database + "!" + newFolder.folder_id;
-                                    message.SaveChanges();
-                                }
-                            }
-                        }
+                        AddHiddenMessageToLinkedFolder(mapiFolder, newFolder, previous_linked_foldId);
                     }
                 }
             }
@@ -426,10 +392,15 @@ namespace teldeRa
                 if (message != null)
                 {
                     string locationsStr = (string)message.FilingLocations;
+                    // The old id is used as a regex pattern with case ignored.
+                    // Removing it can leave an extra comma in the list.
                     if (locationsStr.Length > 0 && previous_linked_foldId.Length > 0)
                     {
                         locationsStr = Regex.Replace(locationsStr, previous_linked_foldId, "", RegexOptions.IgnoreCase);
                     }
+                    // Anything longer than one character is kept and the new location
+                    // appended. A leftover single character, such as a lone comma, is
+                    // replaced.
                     if (locationsStr.Length > 1)
                         message.FilingLocations = locationsStr + "," + newFolder.Database + "!" + newFolder.folder_id;
                     else
