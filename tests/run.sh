@@ -9,7 +9,8 @@ export MONO_IOMAP=all
 export HOME="$(mktemp -d)"
 results=tests/bin/results.xml
 rm -f "$results"
-xvfb-run -a mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml "$results" &
+# The runner gets a process group of its own, so that ending it ends only this run's processes.
+setsid xvfb-run -a mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml "$results" &
 pid=$!
 # The add-in's mail-window threads outlive the tests, as they would in Outlook until it exits:
 # once the results are written, the runner is ended (after 30 minutes in any case).
@@ -19,12 +20,13 @@ for _ in $(seq 1 900); do
   sleep 2
 done
 sleep 2
-pkill -f 'xunit.console.exe' || true
+kill -- -"$pid" 2>/dev/null || true
 wait "$pid" || true
 python3 - "$results" <<'PY'
 import sys, xml.etree.ElementTree as ET
 a = ET.parse(sys.argv[1]).getroot().find('assembly')
 failed = int(a.get('failed')) + int(a.get('errors', 0))
-print(f"{int(a.get('passed'))} passed, {failed} failed, {int(a.get('skipped'))} skipped")
-sys.exit(1 if failed else 0)
+passed = int(a.get('passed'))
+print(f"{passed} passed, {failed} failed, {int(a.get('skipped'))} skipped")
+sys.exit(1 if failed or not passed else 0)
 PY
