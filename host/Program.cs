@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,8 @@ using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools;
+using daldaTia.iwObjects;
+using pelveVioEMMCommon;
 using teldeRa;
 using Application = System.Windows.Forms.Application;
 using Exception = System.Exception;
@@ -20,6 +23,7 @@ namespace teldeRa.Host
     /// </summary>
     public static class Program
     {
+        private static string s_mailbox;
         private static ApplicationClass s_outlook;
         private static ThisAddIn s_addIn;
         private static SynchronizationContext s_ui;
@@ -27,7 +31,7 @@ namespace teldeRa.Host
         [STAThread]
         public static int Main(string[] args)
         {
-            string mailbox = args.Length > 0 ? args[0] : Path.Combine("host", "mailbox");
+            s_mailbox = args.Length > 0 ? args[0] : Path.Combine("host", "mailbox");
             string work = Environment.GetEnvironmentVariable("TELDERA_HOST_DIR") ?? Path.Combine(Path.GetTempPath(), "teldeRa-host-" + DateTime.Now.ToString("yyyyMMdd-HHmmss", CultureInfo.InvariantCulture));
             SetDefault("TELDERA_SERVER_DIR", Path.Combine(work, "server"));
             SetDefault("TELDERA_SUGGESTIONDB_DIR", Path.Combine(work, "suggestions"));
@@ -40,13 +44,18 @@ namespace teldeRa.Host
             s_ui = SynchronizationContext.Current;
 
             s_outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            LoadMailbox(mailbox, (Folder)s_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
+            LoadMailbox(s_mailbox, (Folder)s_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox));
 
             // As VSTO does: the ribbon and the automation object are asked for, then Startup runs.
             var panes = new CustomTaskPaneCollectionClass(() => s_outlook.ActiveWindow());
             s_addIn = new ThisAddIn(s_outlook, panes);
             s_addIn.CreateRibbonExtensibilityObject();
-            s_addIn.RequestComAddInAutomationService();
+            var automation = (MyThisAddIn)s_addIn.RequestComAddInAutomationService();
+            // As a calling program that subscribes to the automation object's events sees them.
+            foreach (EventInfo e in automation.EMMAutomationObject.GetType().GetEvents())
+            {
+                e.AddEventHandler(automation.EMMAutomationObject, Delegate.CreateDelegate(e.EventHandlerType, new EventPrinter(e.Name), nameof(EventPrinter.Fired)));
+            }
             s_addIn.Startup();
             s_outlook.ActiveExplorer().Display(); // Outlook shows its window once the add-ins have started
             Console.WriteLine("started");
@@ -65,21 +74,25 @@ namespace teldeRa.Host
         }
 
         /// <summary>
-        /// Each .txt file is one mail: "From:", "To:", "Subject:", "Date:" and "Attachment:" header
-        /// lines (attachments named relative to the folder), a blank line, then the body.
+        /// Each .txt file that no mail names as its attachment is one mail: "From:", "To:",
+        /// "Subject:", "Date:" and "Attachment:" header lines (attachments named relative to the
+        /// folder), a blank line, then the body. Each subfolder is a subfolder with its own mails.
+        /// Folders and mails get the same entry IDs at every start.
         /// </summary>
-        private static void LoadMailbox(string folder, Folder inbox)
+        private static void LoadMailbox(string folder, Folder outlookFolder)
         {
-            foreach (string file in Directory.GetFiles(folder, "*.txt").OrderBy(f => f))
+            string[] files = Directory.GetFiles(folder, "*.txt").Select(Path.GetFullPath).OrderBy(f => f).ToArray();
+            var attachments = new HashSet<string>(files.SelectMany(f => Headers(File.ReadAllLines(f)).Where(h => h.Key == "Attachment")
+                                                                        .Select(h => Path.GetFullPath(Path.Combine(folder, h.Value)))));
+            foreach (string file in files.Where(f => !attachments.Contains(f)))
             {
-                MailItemClass mail = (MailItemClass)inbox.Items.Add(OlItemType.olMailItem);
+                MailItemClass mail = (MailItemClass)outlookFolder.Items.Add(OlItemType.olMailItem);
+                mail.DeriveEntryID(outlookFolder.EntryID + Path.GetFileName(file));
                 string[] lines = File.ReadAllLines(file);
-                int i = 0;
-                for (; i < lines.Length && lines[i].Length > 0; i++)
+                foreach (KeyValuePair<string, string> header in Headers(lines))
                 {
-                    int colon = lines[i].IndexOf(':');
-                    string value = lines[i].Substring(colon + 1).Trim();
-                    switch (lines[i].Substring(0, colon))
+                    string value = header.Value;
+                    switch (header.Key)
                     {
                         case "From":
                             int open = value.IndexOf('<');
@@ -101,10 +114,23 @@ namespace teldeRa.Host
                             break;
                     }
                 }
-                mail.Body = string.Join(Environment.NewLine, lines.Skip(i + 1));
+                mail.Body = string.Join(Environment.NewLine, lines.SkipWhile(l => l.Length > 0).Skip(1));
                 mail.Sent = true;
                 mail.Save();
             }
+            foreach (string subfolder in Directory.GetDirectories(folder).OrderBy(d => d))
+            {
+                LoadMailbox(subfolder, (Folder)outlookFolder.Folders.Add(Path.GetFileName(subfolder)));
+            }
+        }
+
+        /// <summary>
+        /// The header lines of a mail file (up to the first blank line) that have a colon, as names and values.
+        /// </summary>
+        private static IEnumerable<KeyValuePair<string, string>> Headers(string[] lines)
+        {
+            return lines.TakeWhile(l => l.Length > 0).Where(l => l.IndexOf(':') > 0)
+                        .Select(l => new KeyValuePair<string, string>(l.Substring(0, l.IndexOf(':')), l.Substring(l.IndexOf(':') + 1).Trim()));
         }
 
         private static void ReadCommands()
@@ -136,10 +162,15 @@ namespace teldeRa.Host
                             Console.WriteLine($"{n++}\t{((dynamic)item).MessageClass}\t{((dynamic)item).Subject}");
                         }
                         break;
+                    case "folders":
+                        PrintFolders(string.Empty, s_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Parent);
+                        break;
                     case "folder":
+                        explorer.Activate(); // as clicking the explorer does
                         explorer.CurrentFolder = FindFolder(rest);
                         break;
                     case "select":
+                        explorer.Activate();
                         explorer.ClearSelection();
                         foreach (string index in rest.Split(','))
                         {
@@ -149,12 +180,12 @@ namespace teldeRa.Host
                     case "open":
                         ((dynamic)explorer.CurrentFolder.Items[int.Parse(rest)]).Display();
                         break;
+                    case "compose":
+                        NewMail(rest).Display();
+                        break;
                     case "send":
-                        string[] parts = rest.Split('|');
-                        MailItem mail = (MailItem)s_outlook.CreateItem(OlItemType.olMailItem);
-                        mail.To = parts[0].Trim();
-                        mail.Subject = parts.Length > 1 ? parts[1].Trim() : string.Empty;
-                        mail.Body = parts.Length > 2 ? parts[2].Trim() : string.Empty;
+                        // With no arguments, Send in the active mail window.
+                        MailItem mail = rest.Length == 0 ? (MailItem)((Inspector)s_outlook.ActiveWindow()).CurrentItem : NewMail(rest);
                         mail.Display();
                         mail.Send();
                         break;
@@ -163,8 +194,21 @@ namespace teldeRa.Host
                         ((dynamic)explorer.CurrentFolder.Items[int.Parse(move[0])]).Move(FindFolder(move[1]));
                         break;
                     case "mkfolder":
+                        // As Outlook's New Folder dialog: the explorer gives the focus to it and gets it
+                        // back when it closes, then the folder is added. A folder below the Inbox is kept
+                        // in the mailbox folder, so it is there at the next start.
+                        s_outlook.SetActiveWindow(null);
+                        explorer.Activate();
                         int slash = rest.LastIndexOf('/');
                         FindFolder(rest.Substring(0, slash)).Folders.Add(rest.Substring(slash + 1));
+                        if (rest.StartsWith("Inbox/", StringComparison.Ordinal))
+                        {
+                            Directory.CreateDirectory(Path.Combine(s_mailbox, rest.Substring("Inbox/".Length)));
+                        }
+                        break;
+                    case "server":
+                        // A network change: the server stand-in becomes unreachable or reachable.
+                        ((WDaldaTiaServer)ConnectionMgr.CurrentServer).IsReachable = rest == "online";
                         break;
                     case "call":
                         Console.WriteLine("=> " + Call(rest));
@@ -176,7 +220,7 @@ namespace teldeRa.Host
                         Application.ExitThread();
                         return;
                     default:
-                        Console.WriteLine("commands: list, folder PATH, select N[,N], open N, send TO|SUBJECT|BODY, move N PATH, mkfolder PATH/NAME, call OBJECT METHOD [ARG...], quit");
+                        Console.WriteLine("commands: list, folders, folder PATH, select N[,N], open N, compose TO|SUBJECT|BODY, send [TO|SUBJECT|BODY], move N PATH, mkfolder PATH/NAME, server offline|online, call OBJECT METHOD [ARG...], quit");
                         return;
                 }
                 Console.WriteLine("ok " + words[0]);
@@ -184,6 +228,25 @@ namespace teldeRa.Host
             catch (Exception ex)
             {
                 Console.WriteLine("error " + words[0] + ": " + (ex.InnerException ?? ex).Message);
+            }
+        }
+
+        private static MailItem NewMail(string toSubjectBody)
+        {
+            string[] parts = toSubjectBody.Split('|');
+            MailItem mail = (MailItem)s_outlook.CreateItem(OlItemType.olMailItem);
+            mail.To = parts[0].Trim();
+            mail.Subject = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            mail.Body = parts.Length > 2 ? parts[2].Trim() : string.Empty;
+            return mail;
+        }
+
+        private static void PrintFolders(string path, MAPIFolder parent)
+        {
+            foreach (MAPIFolder folder in parent.Folders)
+            {
+                Console.WriteLine(path + folder.Name + "\t" + folder.EntryID);
+                PrintFolders(path + folder.Name + "/", folder);
             }
         }
 
@@ -211,8 +274,47 @@ namespace teldeRa.Host
             object target = words[0] == "EMMUIAutomation" ? automation.EMMUIAutomationObject : automation.EMMAutomationObject;
             string[] arguments = words.Skip(2).ToArray();
             MethodInfo method = target.GetType().GetMethods().First(m => m.Name == words[1] && m.GetParameters().Length == arguments.Length);
-            object[] values = method.GetParameters().Select((p, i) => Convert.ChangeType(arguments[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
-            return method.Invoke(target, values);
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] values = parameters.Select((p, i) => Argument(arguments[i], p.ParameterType.IsByRef ? p.ParameterType.GetElementType() : p.ParameterType)).ToArray();
+            object result = method.Invoke(target, values);
+            foreach (ParameterInfo p in parameters.Where(p => p.ParameterType.IsByRef))
+            {
+                Console.WriteLine(p.Name + " = " + values[p.Position]);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// A comma-separated argument fills an array parameter.
+        /// </summary>
+        private static object Argument(string text, Type type)
+        {
+            if (!type.IsArray)
+            {
+                return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            }
+            string[] items = text.Split(',');
+            Array array = Array.CreateInstance(type.GetElementType(), items.Length);
+            for (int i = 0; i < items.Length; i++)
+            {
+                array.SetValue(Argument(items[i], type.GetElementType()), i);
+            }
+            return array;
+        }
+
+        private sealed class EventPrinter
+        {
+            private readonly string m_name;
+
+            public EventPrinter(string name)
+            {
+                m_name = name;
+            }
+
+            public void Fired(object sender)
+            {
+                Console.WriteLine("event " + m_name);
+            }
         }
     }
 }

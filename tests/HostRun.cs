@@ -6,13 +6,15 @@ using System.Threading;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Runs the host example in its own process, as a user would: the sample mailbox, the commands
-    /// given, one at a time with a pause after each, then quit. The output and the work folder
-    /// (server store, suggestion database, log) are left for the test to read.
+    /// Runs the host example in its own process, as a user would: a copy of the sample mailbox, the
+    /// commands given, one at a time with a pause after each, then quit. The output and the work
+    /// folder (server store, suggestion database, log) are left for the test to read; Again starts
+    /// the host once more on the same mailbox and work folder.
     /// </summary>
     public sealed class HostRun
     {
         public string Folder { get; } = Path.Combine(TestEnvironment.Folder, "host-" + Guid.NewGuid().ToString("N"));
+        public string Mailbox => Path.Combine(Folder, "mailbox");
         public string Output { get; private set; }
         public string Log => File.ReadAllText(Path.Combine(Folder, "logs", "EMM.log"));
         public string ServerStore => File.ReadAllText(Path.Combine(Folder, "server", "store.json"));
@@ -21,7 +23,19 @@ namespace teldeRa.Tests
         {
             var run = new HostRun();
             string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
-            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "host.exe") + "\" \"" + Path.Combine(bin, "mailbox") + "\"")
+            Directory.CreateDirectory(run.Mailbox);
+            foreach (string file in Directory.GetFiles(Path.Combine(bin, "mailbox")))
+            {
+                File.Copy(file, Path.Combine(run.Mailbox, Path.GetFileName(file)));
+            }
+            return run.Again(commands);
+        }
+
+        public HostRun Again(params string[] commands)
+        {
+            HostRun run = this;
+            string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
+            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(bin, "host.exe") + "\" \"" + Mailbox + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardInput = true,

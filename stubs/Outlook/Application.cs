@@ -3,7 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
+
+// The host example does Outlook's part: it fills the stores and moves the focus between windows.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("host")]
 
 namespace Microsoft.Office.Interop.Outlook
 {
@@ -217,8 +222,19 @@ namespace Microsoft.Office.Interop.Outlook
             return ItemFile.Read(this, Path);
         }
 
-        internal string NewEntryID()
+        // An entry ID derived from the key, the same at every start (a store from its name, a folder
+        // from its store and path); a new random one without a key, or when the derived one is taken.
+        internal string NewEntryID(string key = null)
         {
+            if (key != null)
+            {
+                using (SHA256 sha = SHA256.Create())
+                {
+                    string id = "00000000" + BitConverter.ToString(sha.ComputeHash(Encoding.UTF8.GetBytes(key))).Replace("-", string.Empty);
+                    if (Find(id) == null)
+                        return id;
+                }
+            }
             return "00000000" + Guid.NewGuid().ToString("N").ToUpperInvariant() + Guid.NewGuid().ToString("N").ToUpperInvariant();
         }
 

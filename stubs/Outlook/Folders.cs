@@ -31,7 +31,7 @@ namespace Microsoft.Office.Interop.Outlook
             ParentObject = parent;
             m_name = name;
             DefaultItemType = defaultItemType;
-            EntryID = ns.NewEntryID();
+            EntryID = ns.NewEntryID(store.StoreID + FolderPath);
             m_folders = new FoldersClass(ns, this);
             m_items = new ItemsClass(this);
             Props["0x300B0102"] = NewSearchKey();
@@ -350,7 +350,7 @@ namespace Microsoft.Office.Interop.Outlook
             DisplayName = displayName;
             OwnerAddress = ownerAddress;
             ExchangeStoreType = storeType;
-            StoreID = ns.NewEntryID();
+            StoreID = ns.NewEntryID(displayName);
             m_root = new FolderClass(ns, this, ns, displayName, OlItemType.olMailItem);
             m_searchRoot = new FolderClass(ns, this, m_root, "Finder", OlItemType.olMailItem);
             AddDefault(OlDefaultFolders.olFolderInbox, "Inbox");

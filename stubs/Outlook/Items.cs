@@ -76,6 +76,14 @@ namespace Microsoft.Office.Interop.Outlook
             ns.Register(EntryID, this);
         }
 
+        // Gives the item the entry ID derived from the key (a mail a host loads from a file), the same at every start.
+        internal void DeriveEntryID(string key)
+        {
+            Ns.Unregister(EntryID);
+            EntryID = Ns.NewEntryID(key);
+            Ns.Register(EntryID, this);
+        }
+
         // Creates the item class that matches a message class, as Outlook opens a message.
         internal static ItemClassBase Create(NameSpaceClass ns, string messageClass)
         {

@@ -58,8 +58,7 @@ namespace Microsoft.Office.Tools
             set
             {
                 m_width = value;
-                if (m_form != null)
-                    m_form.Width = value;
+                Fit();
             }
         }
 
@@ -69,8 +68,7 @@ namespace Microsoft.Office.Tools
             set
             {
                 m_height = value;
-                if (m_form != null)
-                    m_form.Height = value;
+                Fit();
             }
         }
 
@@ -86,10 +84,11 @@ namespace Microsoft.Office.Tools
                 {
                     if (m_form == null)
                     {
-                        m_form = new Form { Text = Title, Width = m_width, Height = m_height, ShowInTaskbar = false };
+                        m_form = new Form { Text = Title, ShowInTaskbar = false };
                         Control.Dock = DockStyle.Fill;
                         m_form.Controls.Add(Control);
                         m_form.FormClosing += Form_FormClosing;
+                        Fit();
                     }
                     m_form.Show();
                 }
@@ -99,6 +98,13 @@ namespace Microsoft.Office.Tools
                 }
                 VisibleChanged?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        // The form's client area is the pane's size, never smaller than the control wants: the whole control shows.
+        private void Fit()
+        {
+            if (m_form != null)
+                m_form.ClientSize = new System.Drawing.Size(Math.Max(m_width, Control.PreferredSize.Width), Math.Max(m_height, Control.PreferredSize.Height));
         }
 
         // Closing the form by the user hides the pane, as the close button of a task pane does.

@@ -59,9 +59,6 @@ namespace daldaTia.iwObjects
     {
         private IWContextItems m_context;
 
-        // Opens a help address; replaceable so tests and the host can observe it instead of starting a browser.
-        public static Action<string> HelpOpener { get; set; } = url => Process.Start(url);
-
         public string MenuText => "Help";
         public string Screentip => "Open help";
 
@@ -75,7 +72,8 @@ namespace daldaTia.iwObjects
             string page = m_context?.ObjectByName("daldaTia.HelpFileName")?.ToString() ?? string.Empty;
             var server = WServerMgr.Instance.PreferredServer;
             string root = ServerStore.Instance.GetSetting("help.baseUrl") ?? (server?.Url?.TrimEnd('/') + "/help/");
-            HelpOpener?.Invoke(root + page);
+            // No browser here: the address the help would open is printed.
+            Console.WriteLine("help: " + root + page);
         }
     }
 
