@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
+using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Outlook;
 using Microsoft.Office.Tools;
 using daldaTia.iwObjects;
@@ -27,6 +29,11 @@ namespace teldeRa.Host
         private static ApplicationClass s_outlook;
         private static ThisAddIn s_addIn;
         private static SynchronizationContext s_ui;
+        private static RibbonExplorer s_ribbon;
+        // The explorer's and the mail windows' ribbon XML, as the add-in gave it at start-up.
+        private static readonly List<XElement> s_customUIs = new List<XElement>();
+        // The dynamic menus opened so far, each with the context it was opened in.
+        private static readonly Dictionary<XElement, object> s_menus = new Dictionary<XElement, object>();
 
         [STAThread]
         public static int Main(string[] args)
@@ -49,7 +56,7 @@ namespace teldeRa.Host
             // As VSTO does: the ribbon and the automation object are asked for, then Startup runs.
             var panes = new CustomTaskPaneCollectionClass(() => s_outlook.ActiveWindow());
             s_addIn = new ThisAddIn(s_outlook, panes);
-            s_addIn.CreateRibbonExtensibilityObject();
+            s_ribbon = (RibbonExplorer)s_addIn.CreateRibbonExtensibilityObject();
             var automation = (MyThisAddIn)s_addIn.RequestComAddInAutomationService();
             // As a calling program that subscribes to the automation object's events sees them.
             foreach (EventInfo e in automation.EMMAutomationObject.GetType().GetEvents())
@@ -57,6 +64,13 @@ namespace teldeRa.Host
                 e.AddEventHandler(automation.EMMAutomationObject, Delegate.CreateDelegate(e.EventHandlerType, new EventPrinter(e.Name), nameof(EventPrinter.Fired)));
             }
             s_addIn.Startup();
+            // Outlook loads the explorer's ribbon and the mail windows' (the same for reading and writing).
+            foreach (string ribbonID in new[] { "Microsoft.Outlook.Explorer", "Microsoft.Outlook.Mail.Read" })
+            {
+                XElement customUI = XElement.Parse(s_ribbon.GetCustomUI(ribbonID));
+                s_customUIs.Add(customUI);
+                Callback(customUI, "onLoad", new RibbonUI());
+            }
             s_outlook.ActiveExplorer().Display(); // Outlook shows its window once the add-ins have started
             Console.WriteLine("started");
 
@@ -213,6 +227,13 @@ namespace teldeRa.Host
                     case "call":
                         Console.WriteLine("=> " + Call(rest));
                         break;
+                    case "ribbon":
+                        s_customUIs.ForEach(PrintControls);
+                        break;
+                    case "click":
+                        string[] click = rest.Split(new[] { ' ' }, 2);
+                        Click(click[0], click.Length > 1 ? click[1] : null);
+                        break;
                     case "quit":
                         s_outlook.Quit();
                         s_addIn.Shutdown();
@@ -220,7 +241,7 @@ namespace teldeRa.Host
                         Application.ExitThread();
                         return;
                     default:
-                        Console.WriteLine("commands: list, folders, folder PATH, select N[,N], open N, compose TO|SUBJECT|BODY, send [TO|SUBJECT|BODY], move N PATH, mkfolder PATH/NAME, server offline|online, call OBJECT METHOD [ARG...], quit");
+                        Console.WriteLine("commands: list, folders, folder PATH, select N[,N], open N, compose TO|SUBJECT|BODY, send [TO|SUBJECT|BODY], move N PATH, mkfolder PATH/NAME, server offline|online, call OBJECT METHOD [ARG...], ribbon, click ID [PATH], quit");
                         return;
                 }
                 Console.WriteLine("ok " + words[0]);
@@ -300,6 +321,88 @@ namespace teldeRa.Host
                 array.SetValue(Argument(items[i], type.GetElementType()), i);
             }
             return array;
+        }
+
+        /// <summary>
+        /// Each control of a ribbon or menu with its label (its own, or what its getLabel gives) and its place.
+        /// </summary>
+        private static void PrintControls(XElement ribbon)
+        {
+            foreach (XElement control in ribbon.Descendants().Where(e => e.Attribute("id") != null && e.Name.LocalName != "group"))
+            {
+                string place = (string)control.Ancestors().Select(a => a.Attribute("idMso")).FirstOrDefault(a => a != null) ?? "menu";
+                string label = (string)control.Attribute("label") ?? (string)Callback(control, "getLabel", new RibbonControl(control, null));
+                Console.WriteLine(place + "\t" + (string)control.Attribute("id") + "\t" + label);
+            }
+        }
+
+        /// <summary>
+        /// What Outlook does when a control is clicked: its callbacks get a control with its id, tag
+        /// and context (the folder at PATH in the folder menu, the selection in the mail menus, the
+        /// explorer in its ribbon, the active mail window in the mail windows' ribbon). A hidden or
+        /// disabled control can't be clicked; a dynamic menu's content is printed, and its buttons
+        /// can then be clicked.
+        /// </summary>
+        private static void Click(string id, string path)
+        {
+            XElement control = s_customUIs.Concat(s_menus.Keys).SelectMany(r => r.Descendants()).First(e => (string)e.Attribute("id") == id);
+            XElement root = control.AncestorsAndSelf().Last();
+            XElement menu = control.Ancestors().FirstOrDefault(a => a.Name.LocalName == "contextMenu");
+            object context = s_menus.ContainsKey(root) ? s_menus[root]
+                : menu == null ? (root == s_customUIs[0] ? s_outlook.ActiveExplorer() : (object)(Inspector)s_outlook.ActiveWindow())
+                : (string)menu.Attribute("idMso") == "ContextMenuFolder" ? FindFolder(path) : (object)s_outlook.ActiveExplorer().Selection;
+            var ribbonControl = new RibbonControl(control, context);
+            if (Equals(Callback(control, "getVisible", ribbonControl), false) || Equals(Callback(control, "getEnabled", ribbonControl), false))
+            {
+                throw new InvalidOperationException(id + " is hidden or disabled here");
+            }
+            if (control.Name.LocalName == "dynamicMenu")
+            {
+                XElement content = XElement.Parse((string)Callback(control, "getContent", ribbonControl));
+                s_menus[content] = context;
+                PrintControls(content);
+            }
+            else
+            {
+                Callback(control, "onAction", ribbonControl);
+            }
+        }
+
+        /// <summary>
+        /// Calls the add-in's callback that the attribute names, if it names one.
+        /// </summary>
+        private static object Callback(XElement control, string attribute, object argument)
+        {
+            string name = (string)control.Attribute(attribute);
+            return name == null ? null : s_ribbon.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Length == 1).Invoke(s_ribbon, new[] { argument });
+        }
+
+        private sealed class RibbonControl : IRibbonControl
+        {
+            public RibbonControl(XElement control, object context)
+            {
+                Id = (string)control.Attribute("id");
+                Tag = (string)control.Attribute("tag");
+                Context = context;
+            }
+
+            public string Id { get; }
+            public object Context { get; }
+            public string Tag { get; }
+        }
+
+        // The ribbon object the add-in's onLoad gets: invalidating is printed, as Outlook would then ask the control again.
+        private sealed class RibbonUI : IRibbonUI
+        {
+            public void Invalidate()
+            {
+                Console.WriteLine("ribbon invalidated");
+            }
+
+            public void InvalidateControl(string ControlID)
+            {
+                Console.WriteLine("ribbon invalidated " + ControlID);
+            }
         }
 
         private sealed class EventPrinter

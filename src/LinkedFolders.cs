@@ -42,7 +42,7 @@ namespace teldeRa
                 // children and 50 grandchildren the running total reaches 110, which is more than
                 // 100, so subfolder mapping is refused.
                 _mapSubfoldersAllowed = eMMFilingFolderForm.MapAllSubfolders && !IsSubFoldresExceedMax(mapiFolder, MAX_MAPPED_SUBFOLDERS, ref incrementalSubfoldersCount);
-                DialogSucceded(eMMFilingFolderForm, mapiFolder);
+                LinkFolderConnector.Instance.CreateLinkedFolder(eMMFilingFolderForm, mapiFolder);
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using Newtonsoft.Json;
 using Microsoft.Office.Core;
 using Outlook = Microsoft.Office.Interop.Outlook;
@@ -8,6 +11,7 @@ using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using daldaTia.iwCommands;
 using daldaTia.Utilities;
+using daldaTia.Common.Properties;
 using pelveVioEMMCommon;
 
 namespace teldeRa
@@ -19,7 +23,7 @@ namespace teldeRa
     /// with no control (calls from automation) the active window is used. The add-in creates one
     /// instance, which Instance returns.
     /// </summary>
-    public class RibbonExplorer
+    public class RibbonExplorer : IRibbonExtensibility
     {
         private static RibbonExplorer s_instance;
 
@@ -54,6 +58,47 @@ namespace teldeRa
             {
                 ((dynamic)m_ribbonUI).InvalidateControl(controlId);
             }
+        }
+
+        /// <summary>
+        /// The ribbon XML (src/Ribbon.xml) of the explorer or of the mail windows, with the
+        /// plug-ins' right-click actions in the mail context menus; null for other windows.
+        /// </summary>
+        public string GetCustomUI(string RibbonID)
+        {
+            int index = RibbonID == "Microsoft.Outlook.Explorer" ? 0 : RibbonID.StartsWith("Microsoft.Outlook.Mail.", StringComparison.Ordinal) ? 1 : -1;
+            if (index < 0)
+                return null;
+            using (Stream stream = typeof(RibbonExplorer).Assembly.GetManifestResourceStream("teldeRa.Ribbon.xml"))
+            {
+                return XDocument.Load(stream).Root.Elements().ElementAt(index).ToString()
+                    .Replace("<!--MessageContextMenu-->", CustomRightClickActionHandler.GetMessageContextMenuXML())
+                    .Replace("<!--MessageContextMenuMultiselect-->", CustomRightClickActionHandler.GetMessageContextMenuMultiselectXML());
+            }
+        }
+
+        /// <summary>
+        /// The labels the add-in's resources hold.
+        /// </summary>
+        public string GetLabel(IRibbonControl control)
+        {
+            switch (control.Id)
+            {
+                case "idWorkPaneIcon": return LocalizableResources.labelFilingTaskPane;
+                case "idTrackerPaneIcon": return LocalizableResources.labelTrackerPaneTitle;
+                case "idProperties": return LocalizableResources.labelProperties;
+                case "idGoTodaldaTia": return LocalizableResources.labelGotodaldaTiaFolder;
+                case "idWhereFiled": return LocalizableResources.FilingLocationsLabel;
+                default: return LocalizableResources.daldaTiaLabel;
+            }
+        }
+
+        /// <summary>
+        /// The ribbon's images; a plug-in action's image is named "g" and the action's id.
+        /// </summary>
+        public stdole.IPictureDisp GetImage(string imageID)
+        {
+            return imageID.StartsWith("g", StringComparison.Ordinal) ? CustomRightClickActionHandler.GetCustomActionIcon(imageID) : GlobalFunctions.getImages(imageID);
         }
 
         #region Folder checks
@@ -127,6 +172,11 @@ namespace teldeRa
             GetExplorerWrapper(control)?.ShowWorkPane(null);
         }
 
+        public void OnShowTrackerPane(IRibbonControl control)
+        {
+            ShowTrackerPane(control, true);
+        }
+
         /// <summary>
         /// Shows the tracker pane; with bShow false nothing is shown.
         /// </summary>
@@ -196,7 +246,7 @@ namespace teldeRa
             var assembly = typeof(RibbonExplorer).Assembly.GetName();
             MessageBox.Show(Control.FromHandle(ActiveWindow.GetActiveWindowHandle()),
                             assembly.Name + " " + assembly.Version,
-                            daldaTia.Common.Properties.LocalizableResources.labelFilingTaskPane);
+                            LocalizableResources.labelFilingTaskPane);
         }
 
         #endregion
@@ -247,6 +297,68 @@ namespace teldeRa
         public void OnShowFilingErrors(IRibbonControl control)
         {
             ExplorerWrapper.ShowFilingErrors(control?.Context);
+        }
+
+        #endregion
+
+        #region Mail context menu
+
+        /// <summary>
+        /// The filing-locations menu of the selected mail (control.Context is the selection).
+        /// </summary>
+        public string GetFilingLocationsMenu(IRibbonControl control)
+        {
+            return FilingLocationsMenu.GetLocationsMenu(control);
+        }
+
+        /// <summary>
+        /// A location of the filing-locations menu: the work pane opens at the folder in the Tag.
+        /// </summary>
+        public void OnGoToLocation(IRibbonControl control)
+        {
+            GetExplorerWrapper(control)?.ShowWorkPane(control.Tag);
+        }
+
+        public bool GetReprocessVisible(IRibbonControl control)
+        {
+            return ExplorerWrapper.IsCurrentSelectionEligibleForReprocessing(control.Context);
+        }
+
+        /// <summary>
+        /// Clears the error marks of the selected mails of a linked folder and marks the folder
+        /// dirty, so the server files them again.
+        /// </summary>
+        public void OnReprocess(IRibbonControl control)
+        {
+            if (ExplorerWrapper.ClearErrorIconsOnSelection(control.Context))
+            {
+                LinkFolderConnector.Instance.SyncALinkedFolder(((Outlook.Explorer)((Outlook.Selection)control.Context).Parent).CurrentFolder);
+            }
+        }
+
+        public string CustomActionGetName(IRibbonControl control)
+        {
+            return CustomRightClickActionHandler.GetCustomActionDisplayName(control.Id);
+        }
+
+        public string CustomActionGetTooltip(IRibbonControl control)
+        {
+            return CustomRightClickActionHandler.GetCustomActionTooltip(control.Id);
+        }
+
+        public bool CustomActionGetEnabled(IRibbonControl control)
+        {
+            return CustomRightClickActionHandler.GetCustomActionEnabled(control.Id);
+        }
+
+        public string CustomActionGetMenuContents(IRibbonControl control)
+        {
+            return CustomRightClickActionHandler.GetMenuContents(control.Id);
+        }
+
+        public void OnClickCustomAction(IRibbonControl control)
+        {
+            CustomRightClickActionHandler.OnClickCustomAction(control.Id);
         }
 
         #endregion
@@ -349,6 +461,15 @@ namespace teldeRa
 
         #region Folder context menu
 
+        // The folder menu's controls; control.Context is the folder.
+        public void OnLinkTodaldaTia(IRibbonControl control) => OnLinkFilingFolderEx(control, control.Context as Outlook.Folder);
+        public void OnEditLinkSettings(IRibbonControl control) => OnEditFilingFolder(control, control.Context as Outlook.Folder);
+        public void OnGoTodaldaTia(IRibbonControl control) => OnGotodaldaTiaFolder(control, control.Context as Outlook.Folder);
+        public void OnCopyTodaldaTia(IRibbonControl control) => OnFolderCopyMove(control, true, control.Context as Outlook.Folder);
+        public void OnMoveTodaldaTia(IRibbonControl control) => OnFolderCopyMove(control, false, control.Context as Outlook.Folder);
+        public void OnRetryFiling(IRibbonControl control) => OnFolderRetry(control, control.Context as Outlook.Folder);
+        public void OnUnLinkFromdaldaTia(IRibbonControl control) => LinkFolderConnector.Instance.DeleteLinkedFolder(control.Context);
+
         public void OnLinkFilingFolderEx(IRibbonControl control, Outlook.Folder folder)
         {
             LinkedFolders.LinkFolder(folder, null);
@@ -356,7 +477,7 @@ namespace teldeRa
 
         public void OnEditFilingFolder(IRibbonControl control, Outlook.Folder folder)
         {
-            GlobalFunctions.EditFilingFolder(folder);
+            LinkFolderConnector.Instance.EditLinkedFolder(folder);
         }
 
         public void OnGotodaldaTiaFolder(IRibbonControl control, Outlook.Folder folder)

@@ -9,6 +9,19 @@ namespace Microsoft.Office.Core
         string Tag { get; }
     }
 
+    // The add-in object Office asks for its ribbon XML, once for each kind of window.
+    public interface IRibbonExtensibility
+    {
+        string GetCustomUI(string RibbonID);
+    }
+
+    // What the ribbon's onLoad callback receives: invalidating makes Office ask the control's callbacks again.
+    public interface IRibbonUI
+    {
+        void Invalidate();
+        void InvalidateControl(string ControlID);
+    }
+
     public enum MsoCTPDockPosition
     {
         msoCTPDockPositionLeft = 0,

@@ -254,8 +254,14 @@ namespace pelveVioEMMCommon
             });
         }
 
+        // Replaces the folder's row of the database: an edit may point it at another server folder.
         public bool UpdateLinkFolder(string folderEntryId, string storeEntryId, string folderName, string folderId, string database, int sid)
         {
+            if (string.IsNullOrEmpty(folderEntryId) || string.IsNullOrEmpty(database))
+            {
+                return false;
+            }
+            DeleteLinkFolders(database, null, folderEntryId);
             return InsertLinkFolder(folderEntryId, storeEntryId, folderName, folderId, database, sid);
         }
 
