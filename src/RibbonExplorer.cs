@@ -365,8 +365,9 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// Files every e-mail of the Outlook folder into a server folder the user picks: copied,
-        /// or with bCopy false moved (the e-mails are removed from Outlook).
+        /// Queues the filing of every e-mail of the Outlook folder into a server folder the user
+        /// picks, and starts the offline filer on it: copied, or with bCopy false moved (the
+        /// e-mails and then the emptied folder are removed from Outlook).
         /// </summary>
         public void OnFolderCopyMove(IRibbonControl control, bool bCopy, Outlook.Folder folder)
         {
@@ -376,14 +377,8 @@ namespace teldeRa
             WFolder target = browseFolder.BrowseLocations("getfolder", false, false);
             if (target == null)
                 return;
-            IiClientV2 restClient = ConnectionMgr.GetRestClientByObjectID(target.ID);
-            if (restClient == null)
-                return;
-            var locations = new FilingLocations();
-            locations.Add(target);
-            var request = new CFilingRequest(folder as Outlook.MAPIFolder, null, false);
-            request.SetFilingOptions(!bCopy, false, false, false, false, false, false);
-            request.AddItemsToFilingRequest(restClient, locations, "");
+            var folderInfo = new CFolderInfo { m_sOutlookFolderEntryID = folder.EntryID, m_sStoreEntryID = folder.StoreID, m_sWorkFolderID = target.ID, m_bCopy = bCopy };
+            OfflineFilingHandler.StartOfflineRequests(Globals.SuggestionDB.InsertFolderInfo(folderInfo), true);
         }
 
         /// <summary>

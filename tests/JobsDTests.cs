@@ -124,16 +124,25 @@ namespace teldeRa.Tests
             Assert.Equal(name, folder.Name);
         });
 
-        // Job 31: copying a folder files each of its mails; they stay in Outlook.
+        // Job 31: the offline filer files a copied folder's mails and keeps them; a moved folder's mails are filed and the folder goes.
         [Fact]
-        public void CopyFolderFilesItsMails() => Ui.Run(() =>
+        public void CopyKeepsAndMoveRemovesTheFolder() => Ui.Run(() =>
         {
-            Folder folder = NewFolder(NewOutlook(), 2);
+            ApplicationClass outlook = NewOutlook();
+            Folder copied = NewFolder(outlook, 2), moved = NewFolder(outlook, 2);
             int before = ServerStore.Instance.GetDocuments("ACTIVE!3").Count;
+            Func<bool> done = () => ((daldaTia.IWInterfaces.IWThread)Ui.Field(typeof(OfflineFilingHandler), "s_bgOfflineThread")).ThreadState.HasFlag(System.Threading.ThreadState.Stopped);
             Drive(Step("Browse for location", Pick("ACTIVE", "ACTIVE!1", "ACTIVE!3")));
-            new EMMUIAutomation().OnCopyFolder(folder.EntryID);
-            Assert.True(Ui.WaitFor(() => ServerStore.Instance.GetDocuments("ACTIVE!3").Count == before + 2), "mails not filed");
-            Assert.Equal(2, folder.Items.Count);
+            new EMMUIAutomation().OnCopyFolder(copied.EntryID);
+            Assert.True(Ui.WaitFor(done), "copy not run");
+            Drive(Step("Browse for location", Pick("ACTIVE", "ACTIVE!1", "ACTIVE!3")));
+            new EMMUIAutomation().OnMoveFolder(moved.EntryID);
+            Assert.True(Ui.WaitFor(done), "move not run");
+            Assert.Equal(before + 4, ServerStore.Instance.GetDocuments("ACTIVE!3").Count);
+            Assert.Equal(2, copied.Items.Count);
+            var inbox = outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Folders.Cast<Folder>().Select(f => f.EntryID).ToList();
+            Assert.Contains(copied.EntryID, inbox);
+            Assert.DoesNotContain(moved.EntryID, inbox);
         });
 
         // Job 32: a retry flags a failed sent-items mail and asks for the inbox/sent filer.

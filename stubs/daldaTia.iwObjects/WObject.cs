@@ -107,7 +107,8 @@ namespace daldaTia.iwObjects
         }
     }
 
-    public class WFolder : WObject, IWFolder
+    // A folder is also the filing folder a folder copy or move files into (a plain folder: no Outlook side, no link record).
+    public class WFolder : WObject, IWFolder, IWFilingFolder
     {
         private readonly Dictionary<string, object> m_attributes = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private IWWorkspace m_workspace;
@@ -137,6 +138,16 @@ namespace daldaTia.iwObjects
         public DateTime Modified { get; set; }
 
         public WSTypes WSType => ObjectType;
+
+        public string folder_entryid { get; set; }
+        public string store_entryid { get; set; }
+        public string folder_name { get => Name; set => Name = value; }
+        public string folder_id { get => ID?.Substring(ID.IndexOf('!') + 1); set => ID = Database + "!" + value; }
+        public int sid { get; set; }
+        public long filing_option { get; set; }
+        public string mailbox_owner { get; set; }
+        public bool enabled => true;
+        public IWPropertyList other_properties { get; } = new WOtherProperties();
 
         public string FullPath => string.IsNullOrEmpty(ID) ? Name : ServerStore.Instance.GetFolderPath(ID);
         public string DisplayPath => FullPath;
