@@ -46,11 +46,6 @@ namespace teldeRa
 
         private bool IsInvokedFromExplorer { get; set; }
 
-
-
-
-
-
         private enum enumBrowseOptions
         {
             BrowseLocations = 0x0,
@@ -80,10 +75,6 @@ namespace teldeRa
             Docket = 0x1393,
             FileToMultiple
         }
-
-
-
-
 
         #region Overrides
 

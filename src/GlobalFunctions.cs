@@ -1524,9 +1524,6 @@ namespace teldeRa
             return bDeleted;
         }
 
-        /// <summary>
-        /// The entry ID of the last folder prompted for linking, used to suppress repeated prompts.
-        /// </summary>
         public static string GetPrimaryMailboxId()
         {
             return MAPISession.DefaultStoreOwnerSmtpAddress;
@@ -1600,6 +1597,9 @@ namespace teldeRa
             return LocalizableResources.outRE;
         }
 
+        /// <summary>
+        /// The entry ID of the last folder prompted for linking, used to suppress repeated prompts.
+        /// </summary>
         public static string s_lastFolderEntryid { get; set; } = null;
 
         public static readonly string CU_EMM = @"SOFTWARE\daldaTia\Work\10.0\EMM\";

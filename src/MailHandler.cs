@@ -301,10 +301,6 @@ namespace teldeRa
                                 continue;
                             }
                             string strName = oAttachment.DisplayName;
-                            if (ExcludeNrlFileType(System.IO.Path.GetExtension(strName)))
-                            {
-                                continue;
-                            }
 
 
                             if (string.IsNullOrEmpty(strName))
@@ -433,18 +429,18 @@ namespace teldeRa
 
 
 
-        /// <summary>
-        /// Returns true for attachments that should not be listed: hidden ones, those whose
-        /// attachment flag is neither 1 nor 5, those with both MIME type and subtype properties
-        /// set, and those with attach method 4. Property read failures mostly leave the value
-        /// unset, which counts as hidden under the flag test.
-        /// </summary>
         public virtual bool ExcludeNrlFileType(string fileExt) => false;
 
         public virtual bool HasMaximumAttachmentsReached(int nMaxCount) => nMaxCount >= MAX_ATTACHMENTS;
 
         public virtual bool HasMaximumEMailsForSaveAttachmentsReached(int nMaxCount) => nMaxCount >= MAX_EMailsForSaveAttachments;
 
+        /// <summary>
+        /// Returns true for attachments that should not be listed: hidden ones, those whose
+        /// attachment flag is neither 1 nor 5, those with both MIME type and subtype properties
+        /// set, and those with attach method 4. Property read failures mostly leave the value
+        /// unset, which counts as hidden under the flag test.
+        /// </summary>
         public virtual bool IsAttachmentEmbeddedImage(object oAttachment)
         {
             bool bFlag = false;

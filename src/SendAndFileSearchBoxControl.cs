@@ -67,7 +67,7 @@ namespace teldeRa
             buttonFind = new ButtonX
             {
                 Name = "buttonFind",
-                Text = "Find",
+                Text = LocalizableResources.labelFind,
                 Dock = DockStyle.Right,
                 Width = 50,
                 TabStop = false,
