@@ -176,7 +176,7 @@ namespace teldeRa.Tests
 
         /// <summary>Job 26: Insert attaches the chosen server document to the open message.</summary>
         [Fact]
-        public void InsertAttachesServerDocument()
+        public void InsertAttachesServerDocument() => Ui.Run(() =>
         {
             var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
             MailItemClass mail = NewMail(outlook);
@@ -184,7 +184,11 @@ namespace teldeRa.Tests
             File.WriteAllText(file, "agenda");
             StoreDocument doc = ServerStore.Instance.AddDocument("ACTIVE!2", file, "agenda", null, null, "agenda");
             mail.Display();
-            WInsertDocumentCmd.DocumentPicker = _ => new[] { doc.Id };
+            JobsDTests.Drive(JobsDTests.Step("Insert document", f =>
+            {
+                ((System.Windows.Forms.ListView)f.Controls.Find("listDocuments", true)[0]).Items[doc.Id].Selected = true;
+                JobsDTests.Press("buttonOK")(f);
+            }));
             try
             {
                 (RibbonExplorer.Instance ?? new RibbonExplorer()).OnInsertButton(new Control { Context = outlook.ActiveInspector() });
@@ -192,10 +196,9 @@ namespace teldeRa.Tests
             }
             finally
             {
-                WInsertDocumentCmd.DocumentPicker = null;
                 ConnectionMgr.Logout();
             }
-        }
+        });
 
         /// <summary>
         /// Job 27: the Attachment Manager's window is WPF, which Mono can't show; its view model and

@@ -43,7 +43,7 @@ namespace teldeRa.Tests
 
         // Acts on this thread's modal dialogs as they come up, one step each (form name or caption); an
         // unexpected dialog is closed after 3 s; stops when done and no dialog is open.
-        private static void Drive(params Tuple<string, Action<Form>>[] steps)
+        internal static void Drive(params Tuple<string, Action<Form>>[] steps)
         {
             var queue = new Queue<Tuple<string, Action<Form>>>(steps);
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -61,9 +61,9 @@ namespace teldeRa.Tests
             timer.Start();
         }
 
-        private static Tuple<string, Action<Form>> Step(string form, Action<Form> act) => Tuple.Create(form, act);
+        internal static Tuple<string, Action<Form>> Step(string form, Action<Form> act) => Tuple.Create(form, act);
 
-        private static Action<Form> Press(string button) => f => ((Button)f.Controls.Find(button, true)[0]).PerformClick();
+        internal static Action<Form> Press(string button) => f => ((Button)f.Controls.Find(button, true)[0]).PerformClick();
 
         // Picks a server folder in the browse dialog, opening the tree along the ids.
         private static Action<Form> Pick(params string[] path) => f =>

@@ -35,9 +35,6 @@ namespace daldaTia.iwCommands
 
         private IWContextItems m_context;
 
-        // Stands in for the document picker the real command shows; returns the chosen document ids.
-        public static Func<IWContextItems, IEnumerable<string>> DocumentPicker { get; set; }
-
         public string MenuText => "Insert document";
         public string Screentip => "Insert a document from the server";
 
@@ -57,7 +54,8 @@ namespace daldaTia.iwCommands
             object ids = m_context?.ObjectByName(DocumentIdsItem);
             if (ids is string) return ((string)ids).Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim());
             if (ids is IEnumerable<string>) return (IEnumerable<string>)ids;
-            return DocumentPicker?.Invoke(m_context) ?? Enumerable.Empty<string>();
+            object hWnd = m_context?.ObjectByName("ActiveWindowHWnd");
+            return InsertDocumentDialog.ChooseDocuments(hWnd is IntPtr ? (IntPtr)hWnd : IntPtr.Zero);
         }
 
         public void Execute()
@@ -77,6 +75,12 @@ namespace daldaTia.iwCommands
             {
                 var doc = ServerStore.Instance.GetDocument(id);
                 if (doc == null) continue;
+                if (secureSend && !linksOnly && doc.Size > largeLimit)
+                {
+                    // Shared instead of attached: the add-in puts the share link into the message.
+                    largeFiles.Add(new Uri(new Uri(ServerStore.Instance.GetSetting("im.share.baseUrl")), "/s/" + doc.Id).ToString());
+                    continue;
+                }
                 string tempFolder = Path.Combine(Path.GetTempPath(), "InsertDocument", Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(tempFolder);
                 string safeName = string.Join("_", (doc.Name ?? doc.Id).Split(Path.GetInvalidFileNameChars()));
@@ -88,19 +92,12 @@ namespace daldaTia.iwCommands
                 }
                 else
                 {
-                    file = Path.Combine(tempFolder, safeName + (string.IsNullOrEmpty(doc.Extension) ? string.Empty : "." + doc.Extension));
+                    file = Path.Combine(tempFolder, safeName + (string.IsNullOrEmpty(doc.Extension) || safeName.EndsWith("." + doc.Extension, StringComparison.OrdinalIgnoreCase) ? string.Empty : "." + doc.Extension));
                     string stored = ServerStore.Instance.GetDocumentFile(doc);
                     if (stored == null || !File.Exists(stored)) continue;
                     File.Copy(stored, file, true);
                 }
-                if (secureSend && !linksOnly && largeLimit > 0 && doc.Size > largeLimit)
-                {
-                    largeFiles.Add(file);
-                }
-                else
-                {
-                    item.Attachments.Add(file);
-                }
+                item.Attachments.Add(file);
             }
             if (secureSend)
             {
