@@ -19,16 +19,23 @@ namespace teldeRa.Tests
         public string Log => File.ReadAllText(Path.Combine(Folder, "logs", "EMM.log"));
         public string ServerStore => File.ReadAllText(Path.Combine(Folder, "server", "store.json"));
 
+        /// <summary>
+        /// A run with its own copy of the sample mailbox.
+        /// </summary>
+        public HostRun()
+        {
+            string sample = Path.Combine(Path.GetDirectoryName(typeof(HostRun).Assembly.Location), "mailbox");
+            foreach (string file in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
+            {
+                string copy = Path.Combine(Mailbox, file.Substring(sample.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+        }
+
         public static HostRun Start(params string[] commands)
         {
-            var run = new HostRun();
-            string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
-            Directory.CreateDirectory(run.Mailbox);
-            foreach (string file in Directory.GetFiles(Path.Combine(bin, "mailbox")))
-            {
-                File.Copy(file, Path.Combine(run.Mailbox, Path.GetFileName(file)));
-            }
-            return run.Again(commands);
+            return new HostRun().Again(commands);
         }
 
         public HostRun Again(params string[] commands)
@@ -64,7 +71,14 @@ namespace teldeRa.Tests
                 }
                 foreach (string command in commands)
                 {
-                    process.StandardInput.WriteLine(command);
+                    if (command.StartsWith("press ") || command.StartsWith("keys "))
+                    {
+                        User(command);
+                    }
+                    else
+                    {
+                        process.StandardInput.WriteLine(command);
+                    }
                     Thread.Sleep(1500);
                 }
                 process.StandardInput.WriteLine("quit");
@@ -76,6 +90,36 @@ namespace teldeRa.Tests
                 lock (output) { run.Output = output.ToString(); }
             }
             return run;
+        }
+
+        /// <summary>
+        /// What the user does in a window the host shows, such as a dialog: "press TEXT" clicks the
+        /// newest control of that text, "keys KEY..." types keys (xdotool, on the tests' display).
+        /// </summary>
+        private static void User(string action)
+        {
+            string[] words = action.Split(new[] { ' ' }, 2);
+            if (words[0] == "keys")
+            {
+                XDoTool("key " + words[1]);
+                return;
+            }
+            string[] windows = XDoTool("search --onlyvisible --name \"^" + words[1] + "$\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            if (windows.Length > 0)
+            {
+                XDoTool("mousemove --window " + windows[windows.Length - 1] + " 4 4 click 1");
+            }
+        }
+
+        private static string XDoTool(string arguments)
+        {
+            var info = new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
         }
     }
 }
