@@ -1,4 +1,4 @@
-// Stand-in for the maker's notification client of the communication server (WCS): each notification is recorded as a request in the document-server stand-in.
+// Stand-in for the maker's notification client of the communication server (WCS): each notification is recorded as a request in the document-server stand-in; the inbox and sent-items filer request runs the server's sent-items filer.
 using System;
 using daldaTia.IWInterfaces;
 using FakeServer;
@@ -11,7 +11,12 @@ namespace pelveVioEMMCommon
 
         public static void OutlookExit() => Record("OutlookExit", null);
 
-        public static void InboxAndSentItemsFilerRequest() => Record("InboxAndSentItemsFilerRequest", null);
+        // The server files the sent mail the add-in has marked or addressed to a folder.
+        public static void InboxAndSentItemsFilerRequest()
+        {
+            Record("InboxAndSentItemsFilerRequest", null);
+            SentItemsFiler.Run();
+        }
 
         /// <summary>
         /// Tells the server that a linked folder has new mail; false when the server is not reachable.

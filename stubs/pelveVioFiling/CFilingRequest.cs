@@ -1,4 +1,4 @@
-// Stand-in for the maker's e-mail-management common library (pelveVioEMMCommon): a client-side filing request for the selected items, an item or a folder's items.
+// Stand-in for the maker's e-mail-management common library (pelveVioEMMCommon): a client-side filing request for the selected items, an item or a folder's items; mail filed from a selection enters the suggestion history.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,6 +13,7 @@ namespace pelveVioEMMCommon
     {
         private readonly List<object> m_items = new List<object>();
         private int m_nFilingOptions;
+        private bool m_bSelection;
 
         public CFilingRequest()
         {
@@ -22,6 +23,7 @@ namespace pelveVioEMMCommon
         {
             if (source is Explorer explorer)
             {
+                m_bSelection = true;
                 Selection selection = explorer.Selection;
                 for (int i = 1; selection != null && i <= selection.Count; i++)
                 {
@@ -115,6 +117,12 @@ namespace pelveVioEMMCommon
                     FilingOutcome outcome = FilingEngine.FileAndRecord(item, monikers, m_nFilingOptions, oClient, 0, ProfileAttributes());
                     allFiled &= outcome.Success;
                     folders.AddRange(outcome.Folders);
+                    // A mail filed from an explorer selection enters the suggestion history here;
+                    // the add-in records mail-window filing itself.
+                    if (m_bSelection && outcome.Success)
+                    {
+                        teldeRa.Globals.SuggestionDB?.AddToFilingSuggestions(oLocations.LocationObjects, item, (m_nFilingOptions & (int)FilingOptions.eFilingOptionMarkPrivate) != 0);
+                    }
                 }
             }
             finally
