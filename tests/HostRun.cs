@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 
 namespace teldeRa.Tests
@@ -18,6 +19,8 @@ namespace teldeRa.Tests
         public string Output { get; private set; }
         public string Log => File.ReadAllText(Path.Combine(Folder, "logs", "EMM.log"));
         public string ServerStore => File.ReadAllText(Path.Combine(Folder, "server", "store.json"));
+        public string SuggestionDb => File.ReadAllText(Path.Combine(Folder, "suggestions", "SuggestionDB.json"));
+        private string SettingsFile => Path.Combine(Folder, "emm.settings");
 
         /// <summary>
         /// A run with its own copy of the sample mailbox.
@@ -31,6 +34,24 @@ namespace teldeRa.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
                 File.Copy(file, copy);
             }
+        }
+
+        /// <summary>
+        /// The host reads these settings too, as an administrator sets them.
+        /// </summary>
+        public HostRun With(params string[] settings)
+        {
+            string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
+            File.WriteAllText(SettingsFile, File.ReadAllText(Path.Combine(bin, pelveVioEMMCommon.ConfigFileReader.SettingsFileName)) + "\n" + string.Join("\n", settings) + "\n");
+            return this;
+        }
+
+        /// <summary>
+        /// A folder's EntryID, as the folders command printed it (path as "Inbox/Cases").
+        /// </summary>
+        public string EntryIdOf(string path)
+        {
+            return Output.Split('\n').First(l => l.StartsWith(path + "\t")).Split('\t')[1].Trim();
         }
 
         public static HostRun Start(params string[] commands)
@@ -49,6 +70,10 @@ namespace teldeRa.Tests
                 RedirectStandardOutput = true
             };
             info.EnvironmentVariables["TELDERA_HOST_DIR"] = run.Folder;
+            if (File.Exists(SettingsFile))
+            {
+                info.EnvironmentVariables[pelveVioEMMCommon.ConfigFileReader.SettingsFileVariable] = SettingsFile;
+            }
             foreach (string name in new[] { "TELDERA_SERVER_DIR", "TELDERA_SUGGESTIONDB_DIR", "DALDATIA_LOG_DIR" })
             {
                 info.EnvironmentVariables.Remove(name);
@@ -71,7 +96,12 @@ namespace teldeRa.Tests
                 }
                 foreach (string command in commands)
                 {
-                    if (command.StartsWith("press ") || command.StartsWith("keys "))
+                    if (command.StartsWith("wait "))
+                    {
+                        // Time for the add-in's own timers and background work (seconds).
+                        Thread.Sleep(int.Parse(command.Substring(5)) * 1000);
+                    }
+                    else if (command.StartsWith("press ") || command.StartsWith("keys "))
                     {
                         User(command);
                     }
@@ -104,10 +134,16 @@ namespace teldeRa.Tests
                 XDoTool("key " + words[1]);
                 return;
             }
-            string[] windows = XDoTool("search --onlyvisible --name \"^" + words[1] + "$\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-            if (windows.Length > 0)
+            // The window may take a moment to show: up to 20 s.
+            for (int waited = 0; waited < 20000; waited += 250)
             {
-                XDoTool("mousemove --window " + windows[windows.Length - 1] + " 4 4 click 1");
+                string[] windows = XDoTool("search --onlyvisible --name \"^" + words[1] + "$\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                if (windows.Length > 0)
+                {
+                    XDoTool("mousemove --window " + windows[windows.Length - 1] + " 4 4 click 1");
+                    return;
+                }
+                Thread.Sleep(250);
             }
         }
 

@@ -1,21 +1,15 @@
-using System;
 using System.IO;
 using System.Linq;
-using daldaTia.IWInterfaces;
-using daldaTia.iwObjects;
-using FakeServer;
-using Microsoft.Office.Interop.Outlook;
 using Microsoft.Win32;
-using pelveVioEMMCommon;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 2-4 and 6-9: the suggestion-database upgrade, the panes and linked folders at start-up,
-    /// the offline filing timer, and the cloud link service (activation, link table refresh, link
-    /// jobs and their icons). The migration, the start-up panes and the timer run in the host; the
-    /// linked-folder jobs run here, as the host can't name a folder by its entry id.
+    /// Jobs 2-9 and 15, through the host example: the suggestion-database upgrade, the panes and
+    /// linked folders at the next start, offline filing, the new-mail notification of linked
+    /// folders, and the cloud link service (activation, link table refresh, link jobs).
     /// </summary>
     public class JobsATests
     {
@@ -24,97 +18,33 @@ namespace teldeRa.Tests
             TestEnvironment.Ensure();
         }
 
-        private const string Caption = "Inbox - jsmith@example.com - Outlook";
-
-        private static readonly string s_workFolder = Path.Combine(TestEnvironment.Folder, "work");
-
-        // One host run for jobs 2, 3 and 6: the lock file is from an older version, both panes
-        // were open when Outlook last closed, the settings reopen them "same as on exit", and the
-        // offline timer ticks every second.
-        private static readonly Lazy<HostRun> s_hostRun = new Lazy<HostRun>(() =>
+        /// <summary>
+        /// The folder menu's link command on Inbox/Cases, answered as a user: Browse, the tree
+        /// opened down to Acme Corp's Correspondence (ACTIVE!2), OK, OK.
+        /// </summary>
+        internal static readonly string[] LinkCasesToCorrespondence =
         {
-            foreach (string key in new[] { @"SOFTWARE\daldaTia\Work\10.0\EMM\WorkPane\OpenStatus", @"SOFTWARE\daldaTia\Work\10.0\Tracker\Pane\OpenStatus" })
-            {
-                using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
-                {
-                    k.SetValue(Caption, 1, RegistryValueKind.DWord);
-                    k.Flush();
-                }
-            }
-            string bin = Path.GetDirectoryName(typeof(HostRun).Assembly.Location);
-            string settings = Path.Combine(TestEnvironment.Folder, "jobsA.settings");
-            Directory.CreateDirectory(s_workFolder);
-            File.WriteAllText(Path.Combine(s_workFolder, "imanEFSDB.sdf.lock"), "version=0.9");
-            File.WriteAllText(settings, File.ReadAllText(Path.Combine(bin, ConfigFileReader.SettingsFileName)) + "\nWorkFolder=" + s_workFolder +
-                "\nShowWorkPaneOnStartup=SAME_AS_ON_EXIT\nShowTrackerPaneOnStartup=SAME_AS_ON_EXIT\nShowWorkPaneDelay=1\nOfflineFilingInterval=1\n");
-            Environment.SetEnvironmentVariable(ConfigFileReader.SettingsFileVariable, settings);
-            // Two "list"s give the one-second start timer and offline timer time to tick.
-            try { return HostRun.Start("list", "list", "call EMMUIAutomation WorkPaneState"); }
-            finally { Environment.SetEnvironmentVariable(ConfigFileReader.SettingsFileVariable, null); }
-        });
+            "click idLinkTodaldaTia Inbox/Cases", "press Browse...", "keys Right", "keys Down Right", "keys Down", "press OK", "press OK"
+        };
 
-        // The linked-folder jobs share one Outlook, as the tree painter binds to one namespace.
-        private static readonly ApplicationClass s_outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-
-        // Job 4's start-up: a folder linked in an earlier session (on the server and in the link
-        // table), then the first start-up tick's two steps.
-        private static readonly Lazy<MAPIFolder> s_linkedAtStartup = new Lazy<MAPIFolder>(() =>
-        {
-            MAPIFolder folder = NewFolder();
-            ServerLink(folder, "6");
-            Globals.SuggestionDB.InsertLinkFolder(folder.EntryID, folder.StoreID, folder.Name, "6", "ACTIVE", 0);
-            OutlookTreePaint.Initialize(s_outlook.Session);
-            OutlookFolderSubscriptions.SubscribeAllAsync(s_outlook.Session);
-            return folder;
-        });
+        // Jobs 4 and 15: Inbox/Cases linked and a mail moved into it; at the next start another.
+        private static readonly System.Lazy<HostRun> s_linkedRun = new System.Lazy<HostRun>(() =>
+            HostRun.Start(LinkCasesToCorrespondence.Concat(new[] { "move 1 Inbox/Cases [Work]" }).ToArray()).Again("wait 8", "move 4 Inbox/Cases"));
 
         /// <summary>
-        /// The add-in's session with s_outlook, logged in.
+        /// The server's requests of each session (from Outlook's start to its exit), in order.
         /// </summary>
-        private static void Session()
+        private static string[][] Sessions(HostRun run)
         {
-            OutlookApplication.Initialize(s_outlook);
-            MAPISession.Initialize(s_outlook);
-            if (Globals.SuggestionDB == null)
-                Globals.SuggestionDB = new iwovEFSWrapper();
-            ConnectionMgr.Login();
+            string requests = string.Join(" ", Json(run.ServerStore)["FilingRequests"].Select(r => (string)r["Operation"] + ":" + (string)r["FolderId"] + ":" + (string)r["ProjectId"]));
+            return requests.Split(new[] { "OutlookStartup::" }, System.StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)).ToArray();
         }
 
-        private static void ServerLink(MAPIFolder folder, string serverFolderId)
-        {
-            ServerStore.Instance.InsertFilingFolder(new StoreFilingFolder { UserId = "jsmith", Database = "ACTIVE", FolderId = serverFolderId, FolderName = folder.Name, FolderEntryId = folder.EntryID, StoreEntryId = folder.StoreID, MailboxOwner = "jsmith@example.com" });
-        }
+        // Jobs 7-9: the same link with the cloud link service switched on.
+        private static readonly System.Lazy<HostRun> s_cloudRun = new System.Lazy<HostRun>(() =>
+            new HostRun().With("CheckForCloudEMEnabled=true").Again(LinkCasesToCorrespondence.Concat(new[] { "wait 8", "folders" }).ToArray()));
 
-        /// <summary>
-        /// What NotifyWindow's posted DoUpdateIcons runs on the UI thread. Mono's
-        /// WindowsFormsSynchronizationContext posts to the first UI thread of the process (gone
-        /// in a test process), so here no notify window is made and the test runs it.
-        /// </summary>
-        private static void RunPostedUpdateIcons() => OutlookTreePaint.UpdateIcons();
-
-        private static object Icon(MAPIFolder folder) => ((FolderClass)folder).GetCustomIcon();
-
-        private static MAPIFolder NewFolder()
-        {
-            return s_outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Folders.Add("Linked " + Guid.NewGuid().ToString("N").Substring(0, 8));
-        }
-
-        /// <summary>
-        /// Runs a body with the cloud link service switched on, as the settings would, and off again.
-        /// </summary>
-        private static void WithCloud(Action body)
-        {
-            string firmId = ConfigFileReader.FirmID;
-            ConfigFileReader.CheckForCloudEMEnabled = true;
-            LinkFolderConnector.Reset();
-            try { body(); }
-            finally
-            {
-                ConfigFileReader.CheckForCloudEMEnabled = false;
-                LinkFolderConnector.Reset();
-                ConfigFileReader.FirmID = firmId;
-            }
-        }
+        private static JObject Json(string text) => JObject.Parse(text);
 
         /// <summary>
         /// Job 2: a lock file from an older version makes the start-up migration update the luggage
@@ -124,129 +54,109 @@ namespace teldeRa.Tests
         [Fact]
         public void MigrationUpdatesTheTagsOfAnOlderDatabaseAndItsLockFile()
         {
-            HostRun run = s_hostRun.Value;
+            var run = new HostRun();
+            string workFolder = Directory.CreateDirectory(Path.Combine(run.Folder, "work")).FullName;
+            File.WriteAllText(Path.Combine(workFolder, "imanEFSDB.sdf.lock"), "version=0.9");
+            run.With("WorkFolder=" + workFolder).Again("list");
 
             Assert.Contains("MigrateSuggestionProgressDialog LuggageTagUpdate result: True", run.Log);
-            Assert.Equal("version=1.0", File.ReadAllText(Path.Combine(s_workFolder, "imanEFSDB.sdf.lock")));
+            Assert.Equal("version=1.0", File.ReadAllText(Path.Combine(workFolder, "imanEFSDB.sdf.lock")));
         }
 
         /// <summary>
-        /// Job 3: the work pane and the tracker pane, open at the last exit, open again at start-up
-        /// (docked work pane); closing Outlook stores them as open again.
+        /// Job 3: the work pane and the tracker pane, opened from the ribbon and left open when
+        /// Outlook closed, open again at the next start ("same as on exit").
         /// </summary>
         [Fact]
-        public void PanesOpenAtTheLastExitOpenAgainAtStartup()
+        public void PanesLeftOpenOpenAgainAtTheNextStart()
         {
-            HostRun run = s_hostRun.Value;
+            foreach (string key in new[] { @"SOFTWARE\daldaTia\Work\10.0\EMM\WorkPane\OpenStatus", @"SOFTWARE\daldaTia\Work\10.0\Tracker\Pane\OpenStatus" })
+            {
+                Registry.CurrentUser.CreateSubKey(key).DeleteValue("Inbox - jsmith@example.com - Outlook", false);
+            }
+            HostRun run = new HostRun().With("ShowWorkPaneOnStartup=SAME_AS_ON_EXIT", "ShowTrackerPaneOnStartup=SAME_AS_ON_EXIT", "ShowWorkPaneDelay=1")
+                .Again("call EMMUIAutomation WorkPaneState", "click idWorkPaneIcon", "click idTrackerPaneIcon");
+            Assert.Contains("=> 0", run.Output);
+
+            run.Again("wait 3", "call EMMUIAutomation WorkPaneState");
 
             Assert.Contains("=> 1", run.Output);
-            Assert.Contains("ENTER TrackerPane..ctor", run.Log);
-            Assert.True(Preferences.WorkPane.GetPreviousWorkPaneOpenStatus(Caption), "work pane not stored as open");
-            Assert.True(Preferences.TrackerPane.GetPreviousTrackerPaneOpenStatus(Caption), "tracker pane not stored as open");
+            Assert.Equal(2, run.Log.Split('\n').Count(l => l.Contains("ENTER TrackerPane..ctor")));
         }
 
         /// <summary>
-        /// Job 4: the first start-up tick paints the folder linked in an earlier session and
-        /// watches it: new mail in it makes the server hold a dirty-folder request.
+        /// Job 4: a folder linked in an earlier session is painted and watched at the next start:
+        /// new mail in it is reported to the server.
         /// </summary>
         [Fact]
-        public void StartupPaintsLinkedFoldersAndWatchesThemForNewMail()
+        public void LinkedFoldersArePaintedAndWatchedAtTheNextStart()
         {
-            Ui.Run(() =>
-            {
-                Session();
-                MAPIFolder folder = s_linkedAtStartup.Value;
-                Assert.NotNull(Icon(folder));
+            HostRun run = s_linkedRun.Value;
+            string cases = Json(run.SuggestionDb)["LinkFolders"].Single()["m_strFolderEntryID"].ToString();
 
-                var watched = (MarkedFoldersCollection)Ui.Field(typeof(OutlookFolderSubscriptions), "m_MarkedFoldersCollection");
-                Assert.True(Ui.WaitFor(() => watched.Contains(folder.EntryID)), "linked folder not watched");
-                var mail = (MailItemClass)folder.Items.Add(OlItemType.olMailItem);
-                mail.Subject = "New mail";
-                mail.Save();
-                Assert.True(Ui.WaitFor(() => ServerStore.Instance.FilingRequests.Any(r => r.Operation == "DirtyFolder" && r.FolderId == folder.EntryID && r.ProjectId == "6")),
-                    "no dirty-folder request");
-            });
+            Assert.Contains("OutlookTreePaint::LoadFromDatabase - linked folders: 1", run.Log);
+            Assert.Contains("DirtyFolder:" + cases + ":2", Sessions(run)[1]);
         }
 
         /// <summary>
-        /// Job 6: the offline filing timer starts the processing of the queued requests on the
-        /// filing queue. (Nothing can be queued offline in the host: its server stays reachable.)
+        /// Job 15: linking a folder, and new mail in it, each make the server hold a dirty-folder
+        /// request for that Outlook folder and its server folder.
         /// </summary>
         [Fact]
-        public void OfflineFilingTimerStartsTheQueuedRequests()
+        public void NewMailInALinkedFolderIsReportedToTheServer()
         {
-            HostRun run = s_hostRun.Value;
+            HostRun run = s_linkedRun.Value;
+            string cases = Json(run.SuggestionDb)["LinkFolders"].Single()["m_strFolderEntryID"].ToString();
 
-            Assert.Contains("StartOfflineRequests: Start processing previous Requests", run.Log);
+            Assert.Equal(2, Sessions(run)[0].Count(r => r == "DirtyFolder:" + cases + ":2"));
         }
 
         /// <summary>
-        /// Job 7: with the cloud service on, the first use of the link connector enrols and
-        /// activates the user; the connector is the cloud one, and once the activate job is done
-        /// the user counts as activated.
+        /// Job 6: a mail filed while the server is unreachable is queued, and filed at the next start.
         /// </summary>
         [Fact]
-        public void FirstUseOfTheLinkConnectorActivatesTheUserForCloudLinks()
+        public void MailFiledOfflineIsFiledAtTheNextStart()
         {
-            Ui.Run(() => WithCloud(() =>
-            {
-                Session();
-                ServerStore.Instance.SaveCloudUser("jsmith", u => u.Activated = false);
-                Preferences.CloudEM.UserActivated = false;
+            HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3", "server offline",
+                "select 2", "call EMMUIAutomation ShowBrowseAndFile", "call EMMAutomation SendFileWithDestination ACTIVE!3");
+            System.Func<bool> filed = () => Json(run.ServerStore)["Documents"].Any(d => (string)d["Name"] == "Hearing date moved to January");
+            Assert.False(filed(), "filed while offline");
 
-                Assert.IsType<LinkedFoldersForCloudEM>(LinkFolderConnector.Instance);
-                Assert.True(ServerStore.Instance.GetCloudUser("jsmith").Activated, "not activated on the server");
-                Assert.True(Ui.WaitFor(() => Preferences.CloudEM.UserActivated, 15000), "activate job not seen done");
-            }));
+            run.Again("wait 10");
+
+            Assert.True(filed(), run.Log);
         }
 
         /// <summary>
-        /// Job 8: a link made on the server comes into the local link table, and the folder gets
-        /// the linked icon.
+        /// Job 7: with the cloud service on, the first link enrols and activates the user.
         /// </summary>
         [Fact]
-        public void RefreshBringsServerLinksIntoTheLinkTableAndPaintsThem()
+        public void FirstCloudLinkActivatesTheUser()
         {
-            Ui.Run(() =>
-            {
-                Session();
-                MAPIFolder startup = s_linkedAtStartup.Value;
-                MAPIFolder folder = NewFolder();
-                ServerLink(folder, "3");
-
-                Assert.True(LinkedFoldersAsync.GetAllLinkedFoldersAsync().Wait(10000));
-
-                Assert.Contains(Globals.SuggestionDB.GetLinkFolders("ACTIVE"), l => l.m_strFolderEntryID == folder.EntryID && l.m_strFolderID == "3");
-                RunPostedUpdateIcons();
-                Assert.NotNull(Icon(folder));
-                Assert.NotNull(Icon(startup));
-            });
+            Assert.True((bool)Json(s_cloudRun.Value.ServerStore)["CloudUsers"].Single()["Activated"]);
+            Assert.Contains("UserActivated - True", s_cloudRun.Value.Log);
         }
 
         /// <summary>
-        /// Job 9: a cloud link of a folder is tracked as a job; once the job is done the folder
-        /// gets the linked icon.
+        /// Job 8: after the activation the local link table is refreshed from the cloud service,
+        /// so the folder linked there is in it.
         /// </summary>
         [Fact]
-        public void CloudLinkJobPaintsTheFolderWhenDone()
+        public void CloudLinksComeIntoTheLinkTable()
         {
-            Ui.Run(() => WithCloud(() =>
-            {
-                Session();
-                s_linkedAtStartup.Value.GetType();
-                ServerStore.Instance.SaveCloudUser("jsmith", u => u.Activated = true);
-                MAPIFolder folder = NewFolder();
-                IfiwEMMFilingFolderForm dialog = EMMFilingFolderDialog.CreateInstance();
-                string error = string.Empty;
-                ConnectionMgr.GetRestClientByObjectID("ACTIVE!2").GetFolder(new WObject(null, "ACTIVE!2"), out IWFolder target, ref error);
-                dialog.Folder = target;
+            HostRun run = s_cloudRun.Value;
+            Assert.Contains(Json(run.SuggestionDb)["LinkFolders"], l => (string)l["m_strFolderEntryID"] == run.EntryIdOf("Inbox/Cases") && (string)l["m_strFolderID"] == "2");
+        }
 
-                Assert.True(LinkFolderConnector.Instance.CreateLinkedFolder(dialog, folder));
-
-                Assert.True(Ui.WaitFor(() => LinkedFoldersList.GetTimerInterval() == -1, 10000), "link job still tracked");
-                RunPostedUpdateIcons();
-                Assert.NotNull(Icon(folder));
-            }));
+        /// <summary>
+        /// Job 9: the cloud link is tracked as a job, and the folder is painted once the job is done.
+        /// </summary>
+        [Fact]
+        public void CloudLinkJobIsTrackedUntilDone()
+        {
+            HostRun run = s_cloudRun.Value;
+            Assert.Contains(Json(run.ServerStore)["CloudJobs"], j => (string)j["Kind"] == "link" && (string)j["Target"] == "ACTIVE!2");
+            Assert.Contains("SetFolderIcons - Job done", run.Log);
         }
     }
 }
