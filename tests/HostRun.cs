@@ -118,6 +118,7 @@ namespace teldeRa.Tests
                 }
                 process.WaitForExit();
                 lock (output) { run.Output = output.ToString(); }
+                File.AppendAllText(Path.Combine(Folder, "output.txt"), run.Output);
             }
             return run;
         }
@@ -131,13 +132,15 @@ namespace teldeRa.Tests
             string[] words = action.Split(new[] { ' ' }, 2);
             if (words[0] == "keys")
             {
+                // Keys go to the window under the pointer (there is no window manager): the newest window.
+                XDoTool("mousemove --window " + Windows("--maxdepth 1 --name \"\"").Last() + " 1 1");
                 XDoTool("key " + words[1]);
                 return;
             }
             // The window may take a moment to show: up to 20 s.
             for (int waited = 0; waited < 20000; waited += 250)
             {
-                string[] windows = XDoTool("search --onlyvisible --name \"^" + words[1] + "$\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] windows = Windows("--name \"^" + words[1] + "$\"");
                 if (windows.Length > 0)
                 {
                     XDoTool("mousemove --window " + windows[windows.Length - 1] + " 4 4 click 1");
@@ -145,6 +148,11 @@ namespace teldeRa.Tests
                 }
                 Thread.Sleep(250);
             }
+        }
+
+        private static string[] Windows(string search)
+        {
+            return XDoTool("search --onlyvisible " + search).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
         }
 
         private static string XDoTool(string arguments)

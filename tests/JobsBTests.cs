@@ -1,19 +1,15 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
-using FakeServer;
-using Microsoft.Office.Interop.Outlook;
+using Newtonsoft.Json.Linq;
 using pelveVioEMMCommon;
 using Xunit;
-using Application = System.Windows.Forms.Application;
-using Timer = System.Windows.Forms.Timer;
 
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 10-16: Send and File, secure send, suggestions in the explorer and in message windows,
-    /// the offer to link a new folder, and the marks on filed items.
+    /// Jobs 10-14 and 16, through the host example: Send and File and the server's filer of sent
+    /// mail, secure send, suggestions in the explorer and in message windows, the offer to link a
+    /// new folder, and the marks on filed items.
     /// </summary>
     public class JobsBTests
     {
@@ -22,51 +18,57 @@ namespace teldeRa.Tests
             TestEnvironment.Ensure();
         }
 
-        /// <summary>
-        /// The host run with the settings an administrator sets to have Send and File asked for
-        /// on every send (ForceFileOnSend=1).
-        /// </summary>
-        private static HostRun StartWithFileOnSend(params string[] commands)
+        private static bool HasDocument(HostRun run, string folderId, string name)
         {
-            string settings = Path.Combine(Directory.CreateDirectory(TestEnvironment.Folder).FullName, "fileonsend.settings");
-            File.WriteAllText(settings, File.ReadAllText(ConfigFileReader.SettingsFilePath) + Environment.NewLine + "ForceFileOnSend=1" + Environment.NewLine);
-            Environment.SetEnvironmentVariable(ConfigFileReader.SettingsFileVariable, settings);
-            try
-            {
-                return HostRun.Start(commands);
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable(ConfigFileReader.SettingsFileVariable, null);
-            }
+            return JObject.Parse(run.ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
         }
 
         /// <summary>
-        /// Job 10: a sent mail goes through ItemSend to the Send-and-File dialog; the location
-        /// chosen there tags the subject, adds the folder address and is remembered.
-        /// (Where the sent copy is kept depends on the remembered "delete" option, so it is not read.)
+        /// Job 10 (and the filer half of 32): with Send and File asked for on every send, the dialog
+        /// tags the mail for the chosen folder; the second mail to the same person gets that folder
+        /// as its suggestion; the server's filer files both sent mails when the add-in asks for it.
         /// </summary>
         [Fact]
-        public void SendAndFileTagsTheSentMailAndRemembersTheLocation()
+        public void SentAndFiledMailsAreFiledByTheServer()
         {
-            HostRun run = StartWithFileOnSend("send client@acme.example|Contract terms|Hello", "call EMMAutomation SendFileWithDestination ACTIVE!2");
+            HostRun run = new HostRun().With("ForceFileOnSend=1").Again("send anna.berg@client.example|Harbour invoice|Hello",
+                "call EMMAutomation SendFileWithDestination ACTIVE!3",
+                "send anna.berg@client.example|Harbour invoice 2|Hello again", "call EMMAutomation SendFile",
+                "call EMMUIAutomation RunInboxAndSentItemsFiler");
 
-            // The suggestion history keeps the mail as it went out: tagged subject, folder address.
-            string history = File.ReadAllText(Path.Combine(run.Folder, "suggestions", "SuggestionDB.json"));
-            Assert.Contains("\"Subject\": \"[work:active!2] contract terms\"", history);
-            Assert.Contains("\"active-2@work.example\"", history);
+            Assert.True(HasDocument(run, "ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice"), run.ServerStore);
+            Assert.True(HasDocument(run, "ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice 2"), run.ServerStore);
         }
 
         /// <summary>
-        /// Job 12: selecting a mail from someone the user filed to before suggests that location.
+        /// Job 11: with secure send on in a message window, the send is held back until the
+        /// message carries share links; a server document inserted then comes as a share link,
+        /// and the message goes out.
         /// </summary>
         [Fact]
-        public void SelectingAMailSuggestsWhereMailOfItsSenderWasFiled()
+        public void SecureSendHoldsTheMailUntilItCarriesShareLinks()
         {
-            HostRun run = StartWithFileOnSend("send anna.berg@client.example|Harbour invoice|Hello",
-                "call EMMAutomation SendFileWithDestination ACTIVE!3", "select 1", "call EMMAutomation GetSuggestedLocations");
+            HostRun run = new HostRun().With("EnableSendSecureMessage=1").Again("select 1",
+                "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3",
+                "compose client@acme.example|Secret terms|See the terms", "press Secure Send", "send",
+                "click idInsert", "keys Down", "press OK", "send", "folder Sent Items", "list");
+
+            Assert.Contains("CreateSecureMessage: secure send without share links", run.Log);
+            Assert.Contains("1\tIPM.Note\tSecret terms", run.Output);
+        }
+
+        /// <summary>
+        /// Job 12: a mail filed from the explorer enters the suggestion history once, and the next
+        /// mail of its sender is suggested the same folder.
+        /// </summary>
+        [Fact]
+        public void MailFiledFromTheExplorerFeedsTheSuggestions()
+        {
+            HostRun run = HostRun.Start("select 1", "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3",
+                "select 3", "call EMMAutomation GetSuggestedLocations");
 
             Assert.Contains("=> <locations><location><moniker>ACTIVE!3</moniker>", run.Output);
+            Assert.Single(JObject.Parse(run.SuggestionDb)["History"]);
         }
 
         /// <summary>
@@ -75,10 +77,23 @@ namespace teldeRa.Tests
         [Fact]
         public void AMessageWindowSuggestsALocation()
         {
-            HostRun run = StartWithFileOnSend("send anna.berg@client.example|Harbour invoice|Hello",
+            HostRun run = new HostRun().With("ForceFileOnSend=1").Again("send anna.berg@client.example|Harbour invoice|Hello",
                 "call EMMAutomation SendFileWithDestination ACTIVE!3", "open 3", "call EMMAutomation GetSuggestedLocationsForCurrentMessageWindow");
 
             Assert.Contains("=> <locations><location><moniker>ACTIVE!3</moniker>", run.Output);
+        }
+
+        /// <summary>
+        /// Job 14: a new folder is offered for linking; Yes, a server folder chosen in the browse
+        /// dialog and OK in the link dialog link it.
+        /// </summary>
+        [Fact]
+        public void ANewFolderIsOfferedForLinking()
+        {
+            HostRun run = HostRun.Start("mkfolder Inbox/Matters", "press Yes", "keys Right", "keys Down Right", "keys Down", "press OK", "press OK", "folders");
+
+            Assert.Contains(JObject.Parse(run.ServerStore)["FilingFolders"], f => (string)f["FolderEntryId"] == run.EntryIdOf("Inbox/Matters [Work]") && (string)f["FolderId"] == "2");
+            Assert.True(Directory.Exists(Path.Combine(run.Mailbox, "Matters")));
         }
 
         /// <summary>
@@ -102,103 +117,6 @@ namespace teldeRa.Tests
                 // The dialog remembers the option in the user's registry; put it back.
                 Preferences.FilingOptions.DeleteOptionChecked = deleteBefore;
             }
-        }
-
-        /// <summary>
-        /// Job 11 (the part that runs here; the Share upload is in the maker's library): with
-        /// secure send switched on in a message window, the send is held back until the message
-        /// carries its share links.
-        /// </summary>
-        [Fact]
-        public void SecureSendHoldsTheMailUntilItCarriesShareLinks()
-        {
-            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            var mail = (MailItem)outlook.CreateItem(OlItemType.olMailItem);
-            mail.Display();
-            CustomTaskPanes.Initialize(new Microsoft.Office.Tools.CustomTaskPaneCollectionClass(() => outlook.ActiveWindow()));
-            ConfigFileReader.EnableSendSecureMessage = 1;
-            var wrapper = new MailItemWrapper(mail.GetInspector);
-            try
-            {
-                wrapper.Initialize();
-                wrapper.UserControl.M_idSecureSend_Click(null, null);
-
-                bool cancel = false;
-                wrapper.CreateSecureMessage(ref cancel);
-                Assert.True(cancel);
-
-                wrapper.AttachShareFiles(mail, new[] { "http://share.dms.local/s/1" }, false);
-                cancel = false;
-                wrapper.CreateSecureMessage(ref cancel);
-                Assert.False(cancel);
-                Assert.Contains("http://share.dms.local/s/1", mail.Body);
-            }
-            finally
-            {
-                ConfigFileReader.EnableSendSecureMessage = 0;
-                wrapper.Dispose();
-            }
-        }
-
-        /// <summary>
-        /// Job 14: a folder added right after the explorer was activated (as when the New Folder
-        /// dialog closes) is offered for linking; answering Yes and choosing a server folder in
-        /// the browse and link dialogs links it.
-        /// </summary>
-        [Fact]
-        public void ANewFolderIsOfferedForLinking()
-        {
-            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            OutlookApplication.Initialize(outlook);
-            MAPISession.Initialize(outlook);
-            if (Globals.SuggestionDB == null)
-                Globals.SuggestionDB = new iwovEFSWrapper();
-            ConnectionMgr.CurrentServer.AutoLogin(out int code, out string message);
-            bool prompted = false;
-            int ticks = 0;
-            MAPIFolder added = null;
-            Ui.Run(() =>
-            {
-                // Answers the dialogs as the user would: Yes to the prompt, Correspondence in the
-                // browse dialog, OK in the link dialog; anything left after 10 s is cancelled.
-                var answer = new Timer { Interval = 200 };
-                answer.Tick += (s, e) =>
-                {
-                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                    var tree = form?.Controls.Find("treeLocations", true).FirstOrDefault() as TreeView;
-                    if (form == null)
-                        return;
-                    if (++ticks > 50)
-                        form.DialogResult = DialogResult.Cancel;
-                    else if (!prompted)
-                    {
-                        prompted = true;
-                        form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Yes").PerformClick();
-                    }
-                    else if (tree != null)
-                    {
-                        TreeNode node = tree.Nodes[0];
-                        foreach (string step in new[] { "Acme Corp - Contract Review", "Correspondence" })
-                        {
-                            node.Expand();
-                            node = node.Nodes.Cast<TreeNode>().First(n => n.Text == step);
-                        }
-                        tree.SelectedNode = node;
-                        form.DialogResult = DialogResult.OK;
-                    }
-                    else
-                        (form.AcceptButton as Button)?.PerformClick();
-                };
-                answer.Start();
-                // The explorer's FolderAdd handler, right after an Activate (ExplorerWrapper_Activate).
-                added = outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Folders.Add("Cases " + Guid.NewGuid().ToString("N"));
-                GlobalFunctions.s_lastExplorerActivateTick = DateTime.Now.Ticks;
-                GlobalFunctions.DoAfolderAddEvent(added);
-                answer.Stop();
-            });
-
-            Assert.True(prompted);
-            Assert.Contains(ServerStore.Instance.GetFilingFolders("jsmith", "ACTIVE"), f => f.FolderEntryId == added.EntryID && f.FolderId == "2");
         }
     }
 }

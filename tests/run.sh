@@ -10,7 +10,7 @@ export HOME="$(mktemp -d)"
 results=tests/bin/results.xml
 rm -f "$results"
 # The runner gets a process group of its own, so that ending it ends only this run's processes.
-setsid xvfb-run -a mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml "$results" &
+setsid xvfb-run -a -s "-screen 0 1600x1200x24" mono "$runner" tests/bin/Release/net48/teldeRa.Tests.dll -noappdomain -xml "$results" &
 pid=$!
 # The add-in's mail-window threads outlive the tests, as they would in Outlook until it exits:
 # once the results are written, the runner is ended (after 30 minutes in any case).
