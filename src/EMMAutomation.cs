@@ -679,8 +679,7 @@ namespace teldeRa
             {
                 // The dialog passed in becomes the target of every later dialog call on this
                 // object, even when its caption matches neither known title and no event is
-                // raised. It stays set after the dialog closes, so calls made after close still
-                // reach that dialog object.
+                // raised, until the dialog closes.
                 m_currentDlgObj = (IFilingLocationsDialogAutomation)sender;
                 // Dialogs are told apart only by comparing their caption with the localized
                 // resource titles, so the match depends on the same culture being used for both. A
@@ -720,6 +719,7 @@ namespace teldeRa
                 {
                     OnCloseSelectFilingLocationDialog?.Invoke(this);
                 }
+                m_currentDlgObj = null;
             }
             catch { }
         }

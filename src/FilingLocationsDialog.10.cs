@@ -882,9 +882,8 @@ namespace teldeRa
                 daldaTia.Utilities.Log.TraceEnter();
                 if (PreSelectedFilingLocations != null)
                 {
-                    // Pre-selected rows show FolderPath and a client/matter subitem rather than
-                    // the configured profile columns. They are added regardless of
-                    // MultiSelectionEnabled.
+                    // Pre-selected rows show FolderPath and the configured profile columns. They
+                    // are added regardless of MultiSelectionEnabled.
                     foreach (LocationInfo oLocationInfo in PreSelectedFilingLocations.LocationObjects)
                     {
                         bool bDuplicate = false;
@@ -892,7 +891,6 @@ namespace teldeRa
                         if (!bDuplicate)
                         {
                             string subItem = oLocationInfo.FolderPath;
-                            string subSubItem = ClientMatterString.GetClientMatterString(oLocationInfo);
                             ListViewItem parentItem = new ListViewItem(subItem)
                             {
                                 Name = subItem,
@@ -900,7 +898,7 @@ namespace teldeRa
                                 Tag = oLocationInfo,
                                 StateImageIndex = (int)ListViewCheckBoxIndex.UN_CHECKED
                             };
-                            parentItem.SubItems.Add(subSubItem);
+                            PopulateProfileColumns(parentItem, oLocationInfo.Profile);
                             lvSelectedItems.Items.Add(parentItem);
                             // Multi-select is turned on again for each new pre-selected row.
                             if (bShowLowerPane)

@@ -898,6 +898,10 @@ namespace teldeRa
                     {
                         this.CollapseClientMatterLookup();
                     }
+                    else
+                    {
+                        this.ExpandClientMatterLookup();
+                    }
                 }
                 else
                 {

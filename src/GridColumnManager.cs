@@ -161,13 +161,13 @@ namespace teldeRa
                 }
                 else
                 {
-                    // Moving right looks up each display index in [originalIndex, newIndex] and
-                    // writes it back unchanged.
-                    for (int index = originalIndex;
+                    // Moving right shifts each column in [originalIndex + 1, newIndex] one place
+                    // left.
+                    for (int index = originalIndex + 1;
                             index <= newIndex;
                             ++index)
                     {
-                        TopPane.ColumnAtDisplayIndex(index).DisplayIndex = index;
+                        TopPane.ColumnAtDisplayIndex(index).DisplayIndex = index - 1;
                     }
                 }
 

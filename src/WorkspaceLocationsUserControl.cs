@@ -499,12 +499,12 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// Display indexes are renumbered by the tree whenever one changes, so only the header has
-        /// to be drawn again.
+        /// Setting a column's display index leaves the others as they are; the tree renumbers them
+        /// all in display order here and draws the header again.
         /// </summary>
         public void InvalidateDisplayIndexes()
         {
-            m_oTree.Invalidate();
+            m_oTree.Columns.InvalidateDisplayIndexes();
         }
 
         #endregion

@@ -334,7 +334,8 @@ namespace pelveVioEMMCommon
             lvSelectedItems.FullRowSelect = true;
             lvSelectedItems.HideSelection = false;
             lvSelectedItems.AllowDrop = true;
-            lvSelectedItems.Columns.AddRange(new[] { hdrColumn1, hdrColumn2 });
+            // Only the first column: the profile columns follow it in the tree's order.
+            lvSelectedItems.Columns.Add(hdrColumn1);
             lvSelectedItems.ContextMenuStrip = contextMenuSelectedItems;
             contextMenuSelectedItems.Name = "contextMenuSelectedItems";
 

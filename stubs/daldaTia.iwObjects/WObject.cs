@@ -79,7 +79,6 @@ namespace daldaTia.iwObjects
             switch ((f.FolderType ?? string.Empty).ToLowerInvariant())
             {
                 case "search": return SearchFolder;
-                case "tab": return TabFolder;
                 case "shortcut": return Shortcut;
                 default: return Folder;
             }
@@ -136,7 +135,8 @@ namespace daldaTia.iwObjects
         public DateTime Created { get; set; }
         public DateTime Modified { get; set; }
 
-        public WSTypes WSType => ObjectType;
+        // To the object model a tab is a folder (ObjectType); only its WSType tells it apart.
+        public WSTypes WSType => Folder_Type == "tab" ? ObjectKinds.TabFolder : ObjectType;
 
         public string FullPath => string.IsNullOrEmpty(ID) ? Name : ServerStore.Instance.GetFolderPath(ID);
         public string DisplayPath => FullPath;

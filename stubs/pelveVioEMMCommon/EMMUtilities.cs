@@ -256,7 +256,7 @@ namespace pelveVioEMMCommon
             {
                 return (int)IconsBitmapIndex.Document;
             }
-            switch (item?.ObjectType)
+            switch ((item as IWFolder)?.WSType ?? item?.ObjectType)
             {
                 case WSTypes.wsTypeWorkspace:
                     return (int)IconsBitmapIndex.Workspace;

@@ -181,20 +181,4 @@ namespace pelveVioEMMCommon
             return ObjID + " " + FullFolderPath;
         }
     }
-
-    public static class ClientMatterString
-    {
-        public static string GetClientMatterString(LocationInfo oLocationInfo)
-        {
-            if (oLocationInfo == null)
-            {
-                return string.Empty;
-            }
-            if (string.IsNullOrEmpty(oLocationInfo.Client))
-            {
-                return oLocationInfo.Matter ?? string.Empty;
-            }
-            return string.IsNullOrEmpty(oLocationInfo.Matter) ? oLocationInfo.Client : oLocationInfo.Client + "/" + oLocationInfo.Matter;
-        }
-    }
 }
