@@ -56,28 +56,6 @@ namespace teldeRa.Tests
             return JObject.Parse(run.ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
         }
 
-        private sealed class Control : IRibbonControl
-        {
-            public string Id => null;
-            public object Context { get; set; }
-            public string Tag { get; set; }
-        }
-
-        private static MailItemClass NewMail(ApplicationClass outlook, params string[] attachmentNames)
-        {
-            var mail = (MailItemClass)outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Items.Add(OlItemType.olMailItem);
-            mail.Subject = "Minutes " + Guid.NewGuid().ToString("N");
-            string folder = Directory.CreateDirectory(Path.Combine(TestEnvironment.Folder, Guid.NewGuid().ToString("N"))).FullName;
-            foreach (string name in attachmentNames)
-            {
-                File.WriteAllText(Path.Combine(folder, name), name + " text");
-                mail.Attachments.Add(Path.Combine(folder, name));
-            }
-            mail.Sent = true;
-            mail.Save();
-            return mail;
-        }
-
         /// <summary>Job 17: the Connect automation call logs the user in.</summary>
         [Fact]
         public void ConnectHostLogsIn()
@@ -148,67 +126,53 @@ namespace teldeRa.Tests
             Assert.Empty(db["History"]);
         }
 
-        /// <summary>Job 25: an attachment saved from the ribbon as a new document, then as its new version.</summary>
+        /// <summary>
+        /// Job 25: a mail's attachment saved as a new document in the folder the user browses to,
+        /// then as a new version of it.
+        /// </summary>
         [Fact]
         public void AttachmentSavedAsDocumentThenAsVersion()
         {
-            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            MailItemClass mail = NewMail(outlook, "minutes.txt");
-            Explorer explorer = outlook.ActiveExplorer();
-            explorer.AddToSelection(mail);
-            var ribbon = RibbonExplorer.Instance ?? new RibbonExplorer();
-            WFileSaveCmd.DestinationPicker = _ => WObjectFactory.FromStoreId("ACTIVE!3") as WFolder;
-            try
-            {
-                ribbon.OnActionSaveAsDocument(new Control { Context = explorer, Tag = "minutes.txt" });
-                StoreDocument doc = ServerStore.Instance.GetDocuments("ACTIVE!3").Single(d => d.Name == "minutes");
-                WSaveAttAsVersionCmd.DocumentPicker = _ => doc.Id;
-                ribbon.OnActionSaveAsNewVersion(new Control { Context = explorer, Tag = "minutes.txt" });
-                Assert.Equal(2, ServerStore.Instance.GetDocument(doc.Id).Version);
-            }
-            finally
-            {
-                WFileSaveCmd.DestinationPicker = null;
-                WSaveAttAsVersionCmd.DocumentPicker = null;
-                ConnectionMgr.Logout();
-            }
+            string[] browseToDrafts = { "keys Right", "keys Down Right", "keys Down Down", "press OK" };
+            HostRun run = Start(new[] { "select 1", "call EMMUIAutomation SaveAttachmentNewDocument budget.csv" }
+                .Concat(browseToDrafts).Concat(new[] { "call EMMUIAutomation SaveAttachmentNewVersion budget.csv" }).Concat(browseToDrafts).ToArray());
+
+            JToken document = JObject.Parse(run.ServerStore)["Documents"].Single(d => (string)d["Name"] == "budget");
+            Assert.Equal("ACTIVE!3", (string)document["FolderId"]);
+            Assert.Equal(2, (int)document["Version"]);
         }
 
-        /// <summary>Job 26: Insert attaches the chosen server document to the open message.</summary>
+        /// <summary>
+        /// Job 26: a server document the user chooses is attached to the message being written.
+        /// </summary>
         [Fact]
-        public void InsertAttachesServerDocument() => Ui.Run(() =>
+        public void InsertAttachesServerDocument()
         {
-            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            MailItemClass mail = NewMail(outlook);
-            string file = Path.Combine(TestEnvironment.Folder, "agenda.txt");
-            File.WriteAllText(file, "agenda");
-            StoreDocument doc = ServerStore.Instance.AddDocument("ACTIVE!2", file, "agenda", null, null, "agenda");
-            mail.Display();
-            JobsDTests.Drive(JobsDTests.Step("Insert document", f =>
-            {
-                ((System.Windows.Forms.ListView)f.Controls.Find("listDocuments", true)[0]).Items[doc.Id].Selected = true;
-                JobsDTests.Press("buttonOK")(f);
-            }));
-            try
-            {
-                (RibbonExplorer.Instance ?? new RibbonExplorer()).OnInsertButton(new Control { Context = outlook.ActiveInspector() });
-                Assert.Equal("agenda.txt", ((Attachment)Assert.Single(mail.Attachments.Cast<object>())).FileName);
-            }
-            finally
-            {
-                ConnectionMgr.Logout();
-            }
-        });
+            HostRun run = Start("select 1", "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3",
+                "compose client@acme.example|Agenda|See the attached", "click idInsert", "keys Down", "press OK", "call EMMUIAutomation GetAttachments");
+
+            Assert.Contains("=> [\"budget.csv\"]", run.Output);
+        }
 
         /// <summary>
-        /// Job 27: the Attachment Manager's window is WPF, which Mono can't show; its view model and
-        /// reorder service run: the second attachment moved to the top is first after Apply.
+        /// Job 27: the Attachment Manager button of a mail window reaches the window's presenter
+        /// (which stops there under Mono: it can't load WPF); its view model moves the second
+        /// attachment to the top, and Apply reorders the mail's attachments.
         /// </summary>
         [Fact]
         public void AttachmentManagerMovesAnAttachmentToTheTop()
         {
+            HostRun run = Start("open 1", "click idManageAttachments");
+            Assert.Contains("teldeRa.AttachmentManager.AttachmentManagerWindowPresenter", run.Output);
+
             var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            MailItemClass mail = NewMail(outlook, "a.txt", "b.txt");
+            var mail = (MailItemClass)outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Items.Add(OlItemType.olMailItem);
+            string folder = Directory.CreateDirectory(Path.Combine(TestEnvironment.Folder, Guid.NewGuid().ToString("N"))).FullName;
+            foreach (string name in new[] { "a.txt", "b.txt" })
+            {
+                File.WriteAllText(Path.Combine(folder, name), name);
+                mail.Attachments.Add(Path.Combine(folder, name));
+            }
             var wrapper = new OutlookItemWrapper(mail);
             var model = new AttachmentManagerWindowViewModel();
             model.PopulateAttachments(wrapper, OutlookAttachment.FromItem(wrapper));

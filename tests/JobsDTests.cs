@@ -1,259 +1,182 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Forms;
-using daldaTia.Work.Tools;
-using FakeServer;
-using Microsoft.Office.Interop.Outlook;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 using pelveVioEMMCommon;
 using Xunit;
 
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 28-42: folder jobs run here (dialogs pressed by Drive), the rest in the host.
+    /// Jobs 28-42 through the host example: the folder menu (link, edit, remove, copy and move,
+    /// retry), filing errors, details and locations, the panes, plug-in actions, the ribbon's
+    /// housekeeping and the automation of the filing dialog.
     /// </summary>
     public class JobsDTests
     {
-        private const string Mapi = "http://schemas.microsoft.com/mapi/string/{00020329-0000-0000-C000-000000000046}/";
-
         public JobsDTests()
         {
             TestEnvironment.Ensure();
         }
 
-        private static ApplicationClass NewOutlook()
+        // The browse dialog's tree opened down to Acme Corp's Drafts (ACTIVE!3), and OK.
+        private static readonly string[] s_browseToDrafts = { "keys Right", "keys Down Right", "keys Down Down", "press OK" };
+
+        // Jobs 28, 29 and 33: Inbox/Cases linked to Correspondence, then edited to Drafts, then a
+        // mail moved into it; its first mail marked as failed and reprocessed.
+        private static readonly Lazy<HostRun> s_linkRun = new Lazy<HostRun>(() => HostRun.Start(JobsATests.LinkCasesToCorrespondence
+            .Concat(new[] { "folders", "click idEditLinkSettings Inbox/Cases [Work]", "press Browse..." }).Concat(s_browseToDrafts)
+            .Concat(new[] { "press OK", "move 4 Inbox/Cases [Work]", "folder Inbox/Cases [Work]", "select 1",
+                            "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error", "click idReprocess", "list" }).ToArray()));
+
+        // Jobs 33 and 42: a mail marked as failed, then the search folder of failed mails.
+        private static readonly Lazy<HostRun> s_errorRun = new Lazy<HostRun>(() => HostRun.Start("select 2",
+            "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error", "list", "call EMMUIAutomation ShowFilingErrors", "list"));
+
+        private static JObject Json(string text) => JObject.Parse(text);
+
+        private static string[] Lines(HostRun run) => run.Output.Split('\n').Select(l => l.Trim()).ToArray();
+
+        /// <summary>
+        /// Job 28: the folder menu's link command, answered in the link and browse dialogs, links
+        /// the folder on the server and in the link table, and marks its name.
+        /// </summary>
+        [Fact]
+        public void LinkFolderLinksIt()
         {
-            var outlook = new ApplicationClass("Jane Smith", "jsmith@example.com", "Jane Smith");
-            OutlookApplication.Initialize(outlook);
-            MAPISession.Initialize(outlook);
-            if (RibbonExplorer.Instance == null) new RibbonExplorer();
-            if (Globals.SuggestionDB == null) Globals.SuggestionDB = new iwovEFSWrapper();
-            ConnectionMgr.Login();
-            return outlook;
+            HostRun run = s_linkRun.Value;
+            string cases = run.EntryIdOf("Inbox/Cases [Work]");
+
+            Assert.Contains(Json(run.ServerStore)["FilingFolders"], f => (string)f["FolderEntryId"] == cases);
+            Assert.Contains("DirtyFolder", run.ServerStore);
         }
 
-        private static Folder NewFolder(ApplicationClass outlook, int mails = 0)
+        /// <summary>
+        /// Job 29: after the link is edited to point at another server folder, the link table holds
+        /// one row for the folder, naming the new server folder, and new mail in it is reported for
+        /// the new server folder only.
+        /// </summary>
+        [Fact]
+        public void EditedLinkNamesTheNewServerFolder()
         {
-            var folder = (Folder)outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Folders.Add("Cases " + Guid.NewGuid().ToString("N").Substring(0, 8));
-            for (int i = 0; i < mails; i++)
-                ((MailItemClass)folder.Items.Add(OlItemType.olMailItem)).Save();
-            return folder;
+            HostRun run = s_linkRun.Value;
+            string cases = run.EntryIdOf("Inbox/Cases [Work]");
+
+            Assert.Equal("3", (string)Json(run.SuggestionDb)["LinkFolders"].Single()["m_strFolderID"]);
+            var requests = Json(run.ServerStore)["FilingRequests"].Where(r => (string)r["Operation"] == "DirtyFolder" && (string)r["FolderId"] == cases)
+                .Select(r => (string)r["ProjectId"]).ToArray();
+            Assert.Equal(new[] { "2", "3", "3", "3" }, requests);
         }
 
-        // Acts on this thread's modal dialogs as they come up, one step each (form name or caption); an
-        // unexpected dialog is closed after 3 s; stops when done and no dialog is open.
-        internal static void Drive(params Tuple<string, Action<Form>>[] steps)
+        /// <summary>
+        /// Job 30: Yes in the remove dialog deletes the link and restores the folder's name.
+        /// </summary>
+        [Fact]
+        public void RemoveLinkRemovesIt()
         {
-            var queue = new Queue<Tuple<string, Action<Form>>>(steps);
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            int misses = 0;
-            timer.Tick += (s, e) =>
-            {
-                Form top = System.Windows.Forms.Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible && f.Modal);
-                if (top == null && queue.Count == 0)
-                    timer.Stop();
-                else if (top != null && queue.Count > 0 && (top.Name == queue.Peek().Item1 || top.Text == queue.Peek().Item1))
-                    top.BeginInvoke(queue.Dequeue().Item2, top);
-                else if (top != null && ++misses > 30)
-                    top.Close();
-            };
-            timer.Start();
+            HostRun run = HostRun.Start(JobsATests.LinkCasesToCorrespondence.Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work]", "press Yes", "folders" }).ToArray());
+
+            Assert.Contains(Lines(run), l => l.StartsWith("Inbox/Cases\t"));
+            Assert.Empty(Json(run.ServerStore)["FilingFolders"]);
+            Assert.Empty(Json(run.SuggestionDb)["LinkFolders"]);
         }
 
-        internal static Tuple<string, Action<Form>> Step(string form, Action<Form> act) => Tuple.Create(form, act);
-
-        internal static Action<Form> Press(string button) => f => ((Button)f.Controls.Find(button, true)[0]).PerformClick();
-
-        // Picks a server folder in the browse dialog, opening the tree along the ids.
-        private static Action<Form> Pick(params string[] path) => f =>
+        /// <summary>
+        /// Job 31: copying a folder into a server folder files its mails and keeps it; moving it
+        /// files them and removes the emptied folder.
+        /// </summary>
+        [Fact]
+        public void CopyKeepsAndMoveRemovesTheFolder()
         {
-            var tree = (TreeView)f.Controls.Find("treeLocations", true)[0];
-            TreeNode node = null;
-            foreach (string id in path)
-            {
-                node = (node?.Nodes ?? tree.Nodes).Find(id, false)[0];
-                node.Expand();
-            }
-            tree.SelectedNode = node;
-            Press("buttonOK")(f);
-        };
+            HostRun run = HostRun.Start(new[] { "click idCopyTodaldaTia Inbox/Cases" }.Concat(s_browseToDrafts)
+                .Concat(new[] { "wait 3", "folders", "click idMoveTodaldaTia Inbox/Cases" }).Concat(s_browseToDrafts).Concat(new[] { "wait 3", "folders" }).ToArray());
 
-        private static StoreFilingFolder LinkOf(Folder f) => ServerStore.Instance.GetFilingFolders("jsmith", null).SingleOrDefault(l => l.FolderEntryId == f.EntryID);
-
-        private static void Link(Folder folder, string workspace, string target)
-        {
-            Drive(Step("EMMFilingFolderDialog", Press("btnBrowse")), Step("Browse for location", Pick("ACTIVE", workspace, target)),
-                  Step("EMMFilingFolderDialog", Press("btnOK")));
-            new EMMUIAutomation().CreateLinkFolder(folder.EntryID);
+            Assert.Equal(2, Json(run.ServerStore)["Documents"].Count(d => (string)d["Name"] == "Minutes of the Harbour project meeting"));
+            string[] listings = run.Output.Split(new[] { "ok folders" }, StringSplitOptions.None);
+            Assert.Contains("Inbox/Cases\t", listings[0]);
+            Assert.DoesNotContain("Inbox/Cases\t", listings[1]);
         }
 
-        // Job 28: link dialog, Browse, OK: server, suggestion db and folder name show the link.
+        /// <summary>
+        /// Job 32: Retry Filing on Sent Items flags a sent mail whose filing failed and asks for the
+        /// server's sent-items filer, which files it.
+        /// </summary>
         [Fact]
-        public void CreateLinkFolderLinksIt() => Ui.Run(() =>
+        public void RetryFilingFilesTheFailedSentMail()
         {
-            Folder folder = NewFolder(NewOutlook());
-            Link(folder, "ACTIVE!1", "ACTIVE!2");
-            Assert.Equal("2", LinkOf(folder)?.FolderId);
-            Assert.EndsWith(ConfigFileReader.FolderSuffix, folder.Name);
-            Assert.Contains(Globals.SuggestionDB.GetLinkFolders("ACTIVE"), l => l.m_strFolderEntryID == folder.EntryID);
-        });
+            HostRun run = new HostRun().With("ForceFileOnSend=1").Again("send anna.berg@client.example|Harbour invoice|Hello",
+                "call EMMAutomation SendFileWithDestination ACTIVE!3", "folder Sent Items", "select 1",
+                "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error", "click idRetryFiling Sent Items", "wait 3", "list");
 
-        // Job 29: editing a link with "file as private" on rewrites it so.
-        [Fact]
-        public void EditLinkedFolderRewritesIt() => Ui.Run(() =>
-        {
-            Folder folder = NewFolder(NewOutlook());
-            Link(folder, "ACTIVE!4", "ACTIVE!5");
-            Drive(Step("EMMFilingFolderDialog", f => { ((CheckBox)f.Controls.Find("chkPrivate", true)[0]).Checked = true; Press("btnOK")(f); }));
-            new EMMUIAutomation().OnEditLinkedFolder(folder.EntryID);
-            Assert.Equal("5", LinkOf(folder)?.FolderId);
-            Assert.Contains("profile-shareaccess=private", LinkOf(folder).OtherProperties);
-        });
-
-        // Job 30: Yes in the remove dialog deletes the link and restores the name.
-        [Fact]
-        public void RemoveLinkFolderRemovesIt() => Ui.Run(() =>
-        {
-            Folder folder = NewFolder(NewOutlook());
-            string name = folder.Name;
-            Link(folder, "ACTIVE!1", "ACTIVE!3");
-            Drive(Step("DeleteFolderLinkDialog", Press("btnYes")));
-            new EMMUIAutomation().RemoveLinkFolder(folder.EntryID);
-            Assert.Null(LinkOf(folder));
-            Assert.Equal(name, folder.Name);
-        });
-
-        // Job 31: the offline filer files a copied folder's mails and keeps them; a moved folder's mails are filed and the folder goes.
-        [Fact]
-        public void CopyKeepsAndMoveRemovesTheFolder() => Ui.Run(() =>
-        {
-            ApplicationClass outlook = NewOutlook();
-            Folder copied = NewFolder(outlook, 2), moved = NewFolder(outlook, 2);
-            int before = ServerStore.Instance.GetDocuments("ACTIVE!3").Count;
-            Func<bool> done = () => ((daldaTia.IWInterfaces.IWThread)Ui.Field(typeof(OfflineFilingHandler), "s_bgOfflineThread")).ThreadState.HasFlag(System.Threading.ThreadState.Stopped);
-            Drive(Step("Browse for location", Pick("ACTIVE", "ACTIVE!1", "ACTIVE!3")));
-            new EMMUIAutomation().OnCopyFolder(copied.EntryID);
-            Assert.True(Ui.WaitFor(done), "copy not run");
-            Drive(Step("Browse for location", Pick("ACTIVE", "ACTIVE!1", "ACTIVE!3")));
-            new EMMUIAutomation().OnMoveFolder(moved.EntryID);
-            Assert.True(Ui.WaitFor(done), "move not run");
-            Assert.Equal(before + 4, ServerStore.Instance.GetDocuments("ACTIVE!3").Count);
-            Assert.Equal(2, copied.Items.Count);
-            var inbox = outlook.Session.GetDefaultFolder(OlDefaultFolders.olFolderInbox).Folders.Cast<Folder>().Select(f => f.EntryID).ToList();
-            Assert.Contains(copied.EntryID, inbox);
-            Assert.DoesNotContain(moved.EntryID, inbox);
-        });
-
-        // Job 32: a retry flags a failed sent-items mail and asks for the inbox/sent filer.
-        [Fact]
-        public void RetryFilingRequeuesFailedMails() => Ui.Run(() =>
-        {
-            Folder folder = NewFolder(NewOutlook(), 1);
-            var mail = (MailItem)folder.Items[1];
-            mail.MessageClass = "IPM.Note.WorkSite.Ems.Error";
-            mail.PropertyAccessor.SetProperty(Mapi + "ProcessSentFiler", "TRUE");
-            mail.Save();
-            Func<int> requests = () => ServerStore.Instance.FilingRequests.Count(r => r.Operation.StartsWith("InboxAndSent"));
-            int before = requests();
-            new EMMUIAutomation().OnFolderRetryFiling(folder.EntryID);
-            Assert.True(Ui.WaitFor(() => !RibbonExplorer.m_bRetryFilingIsRunning), "retry still running");
-            Assert.Equal("TRUE", mail.PropertyAccessor.GetProperty(Mapi + "RetryFiling"));
-            Assert.Equal(before + 1, requests());
-        });
-
-        // Job 35: the filing-locations menu lists where the selected mail was filed.
-        [Fact]
-        public void FilingLocationsMenuListsTheFolder() => Ui.Run(() =>
-        {
-            ApplicationClass outlook = NewOutlook();
-            Folder folder = NewFolder(outlook, 1);
-            var locations = new FilingLocations();
-            locations.Add(new daldaTia.iwObjects.WFolder { ID = "ACTIVE!2", Database = "ACTIVE" });
-            Assert.True(new CFilingRequest(folder, null, false).AddItemsToFilingRequest(ConnectionMgr.CurrentServer.RestService, locations));
-            Explorer explorer = outlook.ActiveExplorer();
-            explorer.CurrentFolder = folder;
-            explorer.AddToSelection(folder.Items[1]);
-            string menu = new EMMUIAutomation().GetFilingLocationsXml(explorer.Selection);
-            Assert.Contains("tag =\"ACTIVE!2\"", menu);
-            Assert.Contains("Acme Corp - Contract Review\\Correspondence", menu);
-        });
-
-        // A plug-in with one right-click action, counting its runs.
-        public class RecordingPlugIn : IOutlookPlugIn, IOutlookUIButton
-        {
-            public static int Executed;
-            public List<IOutlookUIButton> Buttons => new List<IOutlookUIButton> { this };
-            public void OnStartup(object o) { } public void OnShutdown() { }
-            public void OnAction(OutlookPlugInHost.SupportedActions a, daldaTia.iwObjects.WFormEventArgs e) { }
-            public string Name => "Send to records"; public string Tooltip => Name; public System.Drawing.Icon Icon => null;
-            public OutlookUIButtonType ButtonType => OutlookUIButtonType.Button; public string InsertBeforeOnMessageContextMenu => null;
-            public OutlookUIButtonContext ButtonContext => OutlookUIButtonContext.MessageContextMenu;
-            public bool GetEnabled(IOutlookUIContext c) => true;
-            public IOutlookActionResponse Execute(IOutlookUIContext c) { Executed++; return null; }
+            Assert.Contains(Json(run.ServerStore)["Documents"], d => (string)d["Name"] == "[Work:ACTIVE!3] Harbour invoice" && (string)d["FolderId"] == "ACTIVE!3");
+            Assert.Contains("1\tIPM.Note.WorkSite.Ems.Filed\t[Work:ACTIVE!3] Harbour invoice", run.Output);
         }
 
-        // Job 39: a plug-in's action is on the right-click menu and runs when clicked.
+        /// <summary>
+        /// Job 33: Show Filing Errors opens the search folder of failed mails; in a linked folder,
+        /// a failed mail's Clear Error and Reprocess clears its mark and has the folder filed again.
+        /// </summary>
         [Fact]
-        public void PlugInActionOnRightClickMenuRuns()
+        public void FilingErrorsAreShownAndReprocessed()
         {
-            OutlookPlugInHost.PlugInTypeNames = () => new[] { typeof(RecordingPlugIn).AssemblyQualifiedName };
-            PluginLoader.LoadPlugIns();
-            string xml = CustomRightClickActionHandler.GetMessageContextMenuXML();
-            Assert.Contains("id=\"idCustomAction1\"", xml);
-            Assert.Equal("Send to records", CustomRightClickActionHandler.GetCustomActionDisplayName("idCustomAction1"));
-            CustomRightClickActionHandler.OnClickCustomAction("idCustomAction1");
-            Assert.Equal(1, RecordingPlugIn.Executed);
-        }
-
-        // Job 42, and job 33's repair: set the error class, then clear the error icon.
-        [Fact]
-        public void SetMessageClassAndClearErrorIcons() => Ui.Run(() =>
-        {
-            ApplicationClass outlook = NewOutlook();
-            Folder folder = NewFolder(outlook, 2);
-            Explorer explorer = outlook.ActiveExplorer();
-            explorer.CurrentFolder = folder;
-            explorer.AddToSelection(folder.Items[2]);
-            new EMMUIAutomation().SetMessageClass("IPM.Note.WorkSite.Ems.Error");
-            Assert.Equal("IPM.Note.WorkSite.Ems.Error", ((MailItem)folder.Items[2]).MessageClass);
-            Assert.True(ExplorerWrapper.ClearErrorIconsOnSelection(explorer.Selection));
-            Assert.Equal("IPM.Note", ((MailItem)folder.Items[2]).MessageClass);
-        });
-
-        // Job 33: Show Filing Errors opens the search folder of failed mails.
-        [Fact]
-        public void ShowFilingErrorsOpensTheSearchFolder()
-        {
-            HostRun run = HostRun.Start("select 2", "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error",
-                                        "call EMMUIAutomation ShowFilingErrors", "list");
-            string listing = run.Output.Substring(run.Output.LastIndexOf("ok call"));
+            string listing = s_errorRun.Value.Output.Substring(s_errorRun.Value.Output.LastIndexOf("ok call"));
             Assert.Contains("1\tIPM.Note.WorkSite.Ems.Error\tHearing date moved to January", listing);
             Assert.DoesNotContain("Lunch", listing);
+
+            HostRun run = s_linkRun.Value;
+            Assert.Contains("1\tIPM.Note\tMinutes of the Harbour project meeting", run.Output.Substring(run.Output.LastIndexOf("ok click")));
         }
 
-        // Job 34: Show Filing Details of a filed (and kept) mail returns its server properties.
+        /// <summary>
+        /// Job 34: Show Filing Details of a filed (and kept) mail returns its server properties.
+        /// </summary>
         [Fact]
         public void ShowFilingDetailsReturnsProperties()
         {
+            bool deleteBefore = Preferences.FilingOptions.DeleteOptionChecked;
             Preferences.FilingOptions.DeleteOptionChecked = false;
-            HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3",
-                                        "call EMMUIAutomation ShowFilingDetails");
-            Assert.Contains("\"filing_location\": \"Acme Corp - Contract Review\\\\Drafts\"", run.Output);
-            Assert.Contains("\"sender\": \"anna.berg@client.example\"", run.Output);
+            try
+            {
+                HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3",
+                                            "call EMMUIAutomation ShowFilingDetails");
+                Assert.Contains("\"filing_location\": \"Acme Corp - Contract Review\\\\Drafts\"", run.Output);
+                Assert.Contains("\"sender\": \"anna.berg@client.example\"", run.Output);
+            }
+            finally
+            {
+                Preferences.FilingOptions.DeleteOptionChecked = deleteBefore;
+            }
         }
 
-        // Job 36: the work pane opens docked at the file picker, then floats.
+        /// <summary>
+        /// Job 35: the filing-locations menu of a filed mail lists where it was filed; a location of
+        /// it opens the work pane there.
+        /// </summary>
+        [Fact]
+        public void FilingLocationsMenuListsTheFolderAndGoesThere()
+        {
+            HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3", "select 1",
+                                        "click idWhereFiled", "click gotoLocation0", "call EMMUIAutomation GetWorkPaneURL");
+
+            Assert.Contains("menu\tgotoLocation0\t&1 Acme Corp - Contract Review\\Drafts", run.Output);
+            Assert.Contains("&start=ACTIVE!3", run.Output);
+        }
+
+        /// <summary>
+        /// Job 36: the work pane opens docked at the file picker, then floats.
+        /// </summary>
         [Fact]
         public void WorkPaneOpensDockedThenFloats()
         {
-            HostRun run = HostRun.Start("call EMMUIAutomation ShowDaldaTiaWork", "call EMMUIAutomation GetWorkPaneURL",
+            HostRun run = HostRun.Start("click idWorkPaneIcon", "call EMMUIAutomation GetWorkPaneURL",
                                         "call EMMUIAutomation UnDockDaldaTiaWork", "call EMMUIAutomation WorkPaneState");
             Assert.Contains("=> http://dms.local/work/web/dialogs/file-picker/?mode=emm", run.Output);
             Assert.StartsWith("=> 2", run.Output.Substring(run.Output.LastIndexOf("=> ")));
         }
 
-        // Job 37: filing refreshes the open work pane's view of that folder.
+        /// <summary>
+        /// Job 37: filing refreshes the open work pane's view of that folder.
+        /// </summary>
         [Fact]
         public void FilingRefreshesTheWorkPane()
         {
@@ -262,24 +185,96 @@ namespace teldeRa.Tests
             Assert.Contains("RefreshFolderContent: ACTIVE!3", run.Log);
         }
 
-        // Job 40: Change View opens the work pane docked, then floats it.
+        /// <summary>
+        /// Job 38: the ribbon's tracker button opens the tracker pane.
+        /// </summary>
         [Fact]
-        public void ChangeViewOpensThenFloats()
+        public void TrackerButtonOpensTheTrackerPane()
         {
-            HostRun run = HostRun.Start("call EMMUIAutomation ChangeDaldaTiaView", "call EMMUIAutomation WorkPaneState",
-                                        "call EMMUIAutomation ChangeDaldaTiaView", "call EMMUIAutomation WorkPaneState");
-            Assert.Equal(new[] { "=> 1", "=> 2" }, run.Output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("=> ") && l.Length == 4));
+            HostRun run = HostRun.Start("click idTrackerPaneIcon");
+            Assert.Contains("ENTER TrackerPane..ctor", run.Log);
         }
 
-        // Job 41: a caller searches in the open filing dialog (reading results after) and files.
+        /// <summary>
+        /// A plug-in with one right-click action, which says when it runs.
+        /// </summary>
+        public class RecordingPlugIn : daldaTia.Work.Tools.IOutlookPlugIn, daldaTia.Work.Tools.IOutlookUIButton
+        {
+            public System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> Buttons => new System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> { this };
+            public void OnStartup(object o) { }
+            public void OnShutdown() { }
+            public void OnAction(daldaTia.Work.Tools.OutlookPlugInHost.SupportedActions a, daldaTia.iwObjects.WFormEventArgs e) { }
+            public string Name => "Send to records";
+            public string Tooltip => Name;
+            public System.Drawing.Icon Icon => null;
+            public daldaTia.Work.Tools.OutlookUIButtonType ButtonType => daldaTia.Work.Tools.OutlookUIButtonType.Button;
+            public string InsertBeforeOnMessageContextMenu => null;
+            public daldaTia.Work.Tools.OutlookUIButtonContext ButtonContext => daldaTia.Work.Tools.OutlookUIButtonContext.MessageContextMenu;
+            public bool GetEnabled(daldaTia.Work.Tools.IOutlookUIContext c) => true;
+            public daldaTia.Work.Tools.IOutlookActionResponse Execute(daldaTia.Work.Tools.IOutlookUIContext c)
+            {
+                Console.WriteLine("plug-in action ran");
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// Job 39: a plug-in's action is on the mail context menu and runs when clicked.
+        /// </summary>
+        [Fact]
+        public void PlugInActionOnRightClickMenuRuns()
+        {
+            const string key = @"SOFTWARE\daldaTia\Work\10.0\EMM\PlugIns";
+            using (RegistryKey plugIns = Registry.CurrentUser.CreateSubKey(key))
+            {
+                plugIns.SetValue("Outlook", typeof(RecordingPlugIn).AssemblyQualifiedName);
+                plugIns.Flush();
+            }
+            try
+            {
+                HostRun run = HostRun.Start("ribbon", "select 1", "click idCustomAction1");
+                Assert.Contains("ContextMenuMailItem\tidCustomAction1\tSend to records", run.Output);
+                Assert.Contains("plug-in action ran", run.Output);
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKey(key, false);
+            }
+        }
+
+        /// <summary>
+        /// Job 40: Change View opens the work pane docked, then floats it; Help gives its address.
+        /// </summary>
+        [Fact]
+        public void ChangeViewOpensThenFloatsAndHelpGivesItsAddress()
+        {
+            HostRun run = HostRun.Start("click idChangeView", "call EMMUIAutomation WorkPaneState",
+                                        "click idChangeView", "call EMMUIAutomation WorkPaneState", "click idHelp");
+            Assert.Equal(new[] { "=> 1", "=> 2" }, Lines(run).Where(l => l.StartsWith("=> ") && l.Length == 4));
+            Assert.Contains("help: http://dms.local/help/", run.Output);
+        }
+
+        /// <summary>
+        /// Job 41: a caller searches in the open filing dialog (reading results after) and files.
+        /// </summary>
         [Fact]
         public void AutomationDrivesTheFilingDialog()
         {
             HostRun run = HostRun.Start("select 1", "call EMMUIAutomation ShowBrowseAndFile",
                                         "call EMMAutomation RunFolderSearch Correspondence ACTIVE", "call EMMAutomation GetResultList",
                                         "call EMMAutomation SendFileWithDestination ACTIVE!2");
+            Assert.Contains("event OnOpen", run.Output);
             Assert.Contains("Acme Corp - Contract Review\\Correspondence", run.Output);
             Assert.Contains("\"FolderId\": \"ACTIVE!2\"", run.ServerStore);
+        }
+
+        /// <summary>
+        /// Job 42: SetMessageClass gives the selected mail the class asked for.
+        /// </summary>
+        [Fact]
+        public void SetMessageClassMarksTheSelection()
+        {
+            Assert.Contains("2\tIPM.Note.WorkSite.Ems.Error\tHearing date moved to January", s_errorRun.Value.Output);
         }
     }
 }
