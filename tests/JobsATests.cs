@@ -27,9 +27,14 @@ namespace teldeRa.Tests
             "click idLinkTodaldaTia Inbox/Cases", "press Browse...", "keys Right", "keys Down Right", "keys Down", "press OK", "press OK"
         };
 
-        // Jobs 4 and 15: Inbox/Cases linked and a mail moved into it; at the next start another.
+        // Jobs 4 and 15: Inbox/Cases linked and a mail moved into it; at the next start, two
+        // resyncs of it by automation, then another mail.
         private static readonly System.Lazy<HostRun> s_linkedRun = new System.Lazy<HostRun>(() =>
-            HostRun.Start(LinkCasesToCorrespondence.Concat(new[] { "move 1 Inbox/Cases [Work]" }).ToArray()).Again("wait 8", "move 4 Inbox/Cases"));
+        {
+            HostRun run = HostRun.Start(LinkCasesToCorrespondence.Concat(new[] { "move 1 Inbox/Cases [Work]", "folders" }).ToArray());
+            string resync = "call EMMUIAutomation RunMappedFolderProcess " + run.EntryIdOf("Inbox/Cases [Work]");
+            return run.Again("wait 8", resync, resync, "move 4 Inbox/Cases");
+        });
 
         /// <summary>
         /// The server's requests of each session (from Outlook's start to its exit), in order.
@@ -86,7 +91,8 @@ namespace teldeRa.Tests
 
         /// <summary>
         /// Job 4: a folder linked in an earlier session is painted and watched at the next start:
-        /// new mail in it is reported to the server.
+        /// after two resyncs (one request each, and no second watcher left behind) new mail in it
+        /// is reported once.
         /// </summary>
         [Fact]
         public void LinkedFoldersArePaintedAndWatchedAtTheNextStart()
@@ -95,7 +101,7 @@ namespace teldeRa.Tests
             string cases = Json(run.SuggestionDb)["LinkFolders"].Single()["m_strFolderEntryID"].ToString();
 
             Assert.Contains("OutlookTreePaint::LoadFromDatabase - linked folders: 1", run.Log);
-            Assert.Contains("DirtyFolder:" + cases + ":2", Sessions(run)[1]);
+            Assert.Equal(3, Sessions(run)[1].Count(r => r == "DirtyFolder:" + cases + ":2"));
         }
 
         /// <summary>

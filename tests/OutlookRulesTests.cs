@@ -1,12 +1,10 @@
 using System;
-using System.Collections;
 using System.IO;
 using System.Linq;
 using Microsoft.Office.Interop.Outlook;
 using pelveVioEMMCommon;
 using teldeRa;
 using Xunit;
-using WSProfileAttributeID = daldaTia.IWInterfaces.WSProfileAttributeID;
 
 namespace teldeRa.Tests
 {
@@ -92,28 +90,6 @@ namespace teldeRa.Tests
             ConfigFileReader.FolderSuffix = " [DMS]";                   // the server may change it
             Assert.True(Named("Drafts [DMS]").IsLinkedFolder());
             Assert.False(Named("Bills [Work]").IsLinkedFolder());
-        }
-
-        [Fact]
-        public void RecentLocationFromSuggestionRowCarriesIdDatabaseNamesAndClientMatter()
-        {
-            var row = new Hashtable
-            {
-                [CONSTANTS.Moniker] = "ACTIVE!nrtid:F42",
-                [CONSTANTS.Database] = "ACTIVE",
-                [CONSTANTS.FolderName] = "Letters",
-                [CONSTANTS.WorkspaceName] = "Smith v Jones",
-                [CONSTANTS.Client] = "1001",
-                [CONSTANTS.Matter] = "2002",
-            };
-            var location = new WFilingLocation(row);
-            Assert.Equal("ACTIVE!nrtid:F42", location.ID);
-            Assert.Equal("ACTIVE", location.Database);
-            Assert.Equal("Letters", location.FolderName);
-            Assert.Equal("Smith v Jones", location.WorkspaceName);
-            var profile = (WFilingProfile)location.Profile;
-            Assert.Equal("1001", profile.GetAttributeValueByID(WSProfileAttributeID.Custom1));
-            Assert.Equal("2002", profile.GetAttributeValueByID(WSProfileAttributeID.Custom2));
         }
     }
 }

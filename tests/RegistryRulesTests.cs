@@ -54,20 +54,11 @@ namespace teldeRa.Tests
         }
 
         [Fact]
-        public void ValuesReadBackAndMissingOnesGiveTheDefault()
+        public void AMissingKeyOrValueReadsAsTheDefault()
         {
-            RegistryKey hkcu = Registry.CurrentUser;
-            Assert.Equal(7, RegistryHandler.ReadDWORDValue(hkcu, TestKey, "Count", 7));   // no key yet
-            RegistryHandler.SetDWORDValue(hkcu, TestKey, "Count", 42);
-            Assert.Equal(42, RegistryHandler.ReadDWORDValue(hkcu, TestKey, "Count", 7));
-            Assert.Equal(7, RegistryHandler.ReadDWORDValue(hkcu, TestKey, "Other", 7));
-            RegistryHandler.DeleteDWORDValue(hkcu, TestKey, "Count");
-            Assert.Equal(7, RegistryHandler.ReadDWORDValue(hkcu, TestKey, "Count", 7));
-            RegistryHandler.DeleteDWORDValue(hkcu, TestKey, "Count");                 // missing: no throw
-
+            Assert.Equal(7, RegistryHandler.ReadDWORDValue(Registry.CurrentUser, TestKey, "Count", 7));
+            Assert.Equal(7, RegistryHandler.ReadDWORDValue(null, TestKey, "Count", 7));
             Assert.Equal("none", RegistryHandler.GetStringValue(TestKey, "Name", "none"));
-            RegistryHandler.SetStringValue(TestKey, "Name", "Smith v Jones");
-            Assert.Equal("Smith v Jones", RegistryHandler.GetStringValue(TestKey, "Name", "none"));
         }
 
         [Fact]

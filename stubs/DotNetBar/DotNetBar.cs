@@ -45,17 +45,7 @@ namespace DevComponents.DotNetBar
         }
     }
 
-    public class PopupItem : BaseItem
-    {
-        public void Popup(Point screenLocation)
-        {
-            ContextMenuStrip menu = SubItemsMenu.Create(SubItems);
-            menu.Closed += (sender, e) => menu.BeginInvoke(new Action(menu.Dispose));
-            menu.Show(screenLocation);
-        }
-    }
-
-    public class ButtonItem : PopupItem
+    public class ButtonItem : BaseItem
     {
         public bool Checked { get; set; }
 

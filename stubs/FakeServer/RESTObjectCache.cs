@@ -10,23 +10,12 @@ namespace pelveVioEMMCommon
     {
         private readonly object m_lock = new object();
         private readonly Dictionary<string, IWFolder> m_folders = new Dictionary<string, IWFolder>(StringComparer.OrdinalIgnoreCase);
-        private readonly Dictionary<string, IWProfile> m_clientMatters = new Dictionary<string, IWProfile>(StringComparer.OrdinalIgnoreCase);
 
         public bool TryGetCached(string id, out IWFolder folder)
         {
             folder = null;
             if (string.IsNullOrEmpty(id)) return false;
             lock (m_lock) return m_folders.TryGetValue(id, out folder);
-        }
-
-        public IWProfile GetClientMatter(string id)
-        {
-            IWProfile profile = null;
-            if (!string.IsNullOrEmpty(id))
-            {
-                lock (m_lock) m_clientMatters.TryGetValue(id, out profile);
-            }
-            return profile;
         }
 
         public void GetFolder(IiClientV2 client, string id, out IWFolder folder)
@@ -89,10 +78,9 @@ namespace pelveVioEMMCommon
             }
         }
 
+        // Nothing reads client/matters back from the cache.
         public void AddClientMatter(string id, IWProfile profile)
         {
-            if (string.IsNullOrEmpty(id) || profile == null) return;
-            lock (m_lock) m_clientMatters[id] = profile;
         }
 
         public void AddClientMatter(IWWorkspace workspace)

@@ -20,7 +20,6 @@ namespace FakeServer
         private readonly object m_lock = new object();
         private StoreData m_data;
 
-        public static string SeedFile { get; set; }
 
         public static ServerStore Instance
         {
@@ -74,14 +73,10 @@ namespace FakeServer
 
         private static StoreData ReadSeed()
         {
-            string seed = SeedFile;
-            if (string.IsNullOrEmpty(seed))
+            string seed = Path.Combine(Path.GetDirectoryName(typeof(ServerStore).Assembly.Location) ?? AppDomain.CurrentDomain.BaseDirectory, SeedFileName);
+            if (!File.Exists(seed))
             {
-                seed = Path.Combine(Path.GetDirectoryName(typeof(ServerStore).Assembly.Location) ?? AppDomain.CurrentDomain.BaseDirectory, SeedFileName);
-                if (!File.Exists(seed))
-                {
-                    seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SeedFileName);
-                }
+                seed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, SeedFileName);
             }
             var data = File.Exists(seed) ? JsonConvert.DeserializeObject<StoreData>(File.ReadAllText(seed)) : null;
             data = data ?? new StoreData();
@@ -137,8 +132,6 @@ namespace FakeServer
 
         public string GetSetting(string name) => Read(d => d.Settings.TryGetValue(name, out var v) ? v : null);
 
-        public void SetSetting(string name, string value) => Write(d => d.Settings[name] = value);
-
         public string NewId(string database)
         {
             return Write(d => database + "!" + (d.NextId++).ToString());
@@ -149,12 +142,6 @@ namespace FakeServer
             if (string.IsNullOrEmpty(id)) return null;
             int i = id.IndexOf('!');
             return i > 0 ? id.Substring(0, i) : null;
-        }
-
-        public string ResolveDatabase(string name)
-        {
-            if (string.IsNullOrEmpty(name)) return null;
-            return Read(d => d.Databases.FirstOrDefault(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))?.Name);
         }
 
         // ---- users ----
@@ -292,12 +279,6 @@ namespace FakeServer
             if (folder.Created == default(DateTime)) folder.Created = DateTime.Now;
             folder.Modified = DateTime.Now;
             return Write(d => { d.Folders.Add(folder); return folder; });
-        }
-
-        public void UpdateFolder(StoreFolder folder)
-        {
-            folder.Modified = DateTime.Now;
-            Write(d => folder);
         }
 
         // ---- documents ----

@@ -22,13 +22,6 @@ namespace iwForms
 
         protected abstract void RemoveCutomTaskPane();
 
-        public void ShowInfo()
-        {
-            CustomTaskPane taskPane = GetCustomTaskPane() ?? AddCustomTaskPane() as CustomTaskPane;
-            if (taskPane != null)
-                taskPane.Visible = true;
-        }
-
         public void Dispose()
         {
             if (m_disposed)

@@ -1,6 +1,5 @@
 // Stand-in for the maker's forms library (iwForms): work pane browser control; shows the address it was given instead of rendering it.
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using daldaTia.IWInterfaces;
@@ -11,7 +10,6 @@ namespace iwForms
     {
         private readonly Label m_address;
         private readonly TextBox m_content;
-        private readonly List<string> m_scriptCalls = new List<string>();
         private string m_url;
         private string m_token;
 
@@ -58,11 +56,6 @@ namespace iwForms
 
         public bool DocumentLoaded { get; private set; }
 
-        public IReadOnlyList<string> ScriptCalls
-        {
-            get { return m_scriptCalls; }
-        }
-
         public string Token
         {
             get { return m_token; }
@@ -99,9 +92,7 @@ namespace iwForms
 
         public void CallJavascriptFunction(string objectName, string functionName, string arguments)
         {
-            string call = objectName + "." + functionName + "(" + arguments + ")";
-            m_scriptCalls.Add(call);
-            m_content.AppendText(call + Environment.NewLine);
+            m_content.AppendText(objectName + "." + functionName + "(" + arguments + ")" + Environment.NewLine);
         }
 
         public void SetFocus(bool bFocussed)
@@ -130,7 +121,6 @@ namespace iwForms
         public void DisposeAndClearBrowserCache()
         {
             UnInitialize();
-            m_scriptCalls.Clear();
             Dispose();
         }
     }

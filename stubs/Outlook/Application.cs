@@ -254,11 +254,6 @@ namespace Microsoft.Office.Interop.Outlook
             return entryID != null && m_byEntryID.TryGetValue(entryID, out o) ? o : null;
         }
 
-        internal StoreClass StoreOf(string storeID)
-        {
-            return m_stores.List.FirstOrDefault(s => string.Equals(s.StoreID, storeID, StringComparison.OrdinalIgnoreCase));
-        }
-
         internal IEnumerable<StoreClass> StoreList => m_stores.List;
     }
 

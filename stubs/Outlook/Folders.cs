@@ -46,7 +46,6 @@ namespace Microsoft.Office.Interop.Outlook
         public Folders Folders => m_folders;
         internal FoldersClass FolderList => m_folders;
         public Items Items => m_items;
-        internal ItemsClass ItemsObject => m_items;
         public OlItemType DefaultItemType { get; private set; }
         public string DefaultMessageClass => ItemClassBase.MessageClassOf(DefaultItemType);
         public PropertyAccessor PropertyAccessor => new PropertyAccessorClass(this);

@@ -76,7 +76,6 @@ namespace daldaTia.Work.Tools
 
         private const string PlugInsKey = "SOFTWARE\\daldaTia\\Work\\10.0\\EMM\\PlugIns";
 
-        public static Func<IEnumerable<string>> PlugInTypeNames { get; set; } = ReadPlugInTypeNames;
 
         public OutlookPlugInHost(object application, bool loadPlugIns)
         {
@@ -94,7 +93,7 @@ namespace daldaTia.Work.Tools
 
         private void LoadPlugIns()
         {
-            foreach (string typeName in PlugInTypeNames() ?? Enumerable.Empty<string>())
+            foreach (string typeName in ReadPlugInTypeNames())
             {
                 try
                 {

@@ -48,17 +48,13 @@ namespace daldaTia.iwCommands
 
     public class WFileSaveCmd : WImportCmd
     {
-        // Stands in for the save dialog the real command shows; returns the chosen folder.
-        public static Func<IWContextItems, IWFolder> DestinationPicker { get; set; }
-
         public override string MenuText => "Save to server";
 
         public override void Execute()
         {
             if (m_context == null)
                 return;
-            IWFolder folder = DestinationPicker != null ? DestinationPicker(m_context)
-                : new CBrowseFolder(m_context.ObjectByName("ActiveWindowHWnd") is IntPtr h ? h : IntPtr.Zero).BrowseLocations("getfolder", false, true);
+            IWFolder folder = new CBrowseFolder(m_context.ObjectByName("ActiveWindowHWnd") is IntPtr h ? h : IntPtr.Zero).BrowseLocations("getfolder", false, true);
             if (folder == null)
                 return;
             m_context.Add("DestinationObject", folder);
@@ -85,15 +81,12 @@ namespace daldaTia.iwCommands
     }
 
     /// <summary>
-    /// Saves FileFullName as a new version of a server document: the one the picker (the real
-    /// command's browse dialog) returns, or else, in the folder the user browses to, the latest
-    /// document named like the attachment.
+    /// Saves FileFullName as a new version of a server document: in the folder the user browses
+    /// to, the latest document named like the attachment.
     /// </summary>
     public class WSaveAttAsVersionCmd : IWCommand, IWSaveAttAsVersionCmd
     {
         private IWContextItems m_context;
-
-        public static Func<IWContextItems, string> DocumentPicker { get; set; }
 
         public string FileFullName { get; set; }
         public string MenuText => "Save as new version";
@@ -108,14 +101,10 @@ namespace daldaTia.iwCommands
         {
             if (string.IsNullOrEmpty(FileFullName) || !File.Exists(FileFullName))
                 return;
-            string id = DocumentPicker?.Invoke(m_context);
-            if (id == null)
-            {
-                WFolder folder = new CBrowseFolder(IntPtr.Zero).BrowseLocations("getfolder", false, true);
-                string name = Path.GetFileNameWithoutExtension(m_context?.ObjectByName("daldaTia.Email.AttachmentName") as string ?? string.Empty);
-                id = folder == null ? null : ServerStore.Instance.GetDocuments(folder.ID).Where(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
-                    .OrderByDescending(d => d.Modified).FirstOrDefault()?.Id;
-            }
+            WFolder folder = new CBrowseFolder(IntPtr.Zero).BrowseLocations("getfolder", false, true);
+            string name = Path.GetFileNameWithoutExtension(m_context?.ObjectByName("daldaTia.Email.AttachmentName") as string ?? string.Empty);
+            string id = folder == null ? null : ServerStore.Instance.GetDocuments(folder.ID).Where(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(d => d.Modified).FirstOrDefault()?.Id;
             if (id != null && ConnectionMgr.SnapConnect(id, true))
                 ServerStore.Instance.AddVersion(id, FileFullName);
         }

@@ -396,35 +396,6 @@ namespace daldaTia.iwObjects
             response = JsonConvert.SerializeObject(new { queued });
         }
 
-        public StoreDocument UploadDocument(string folderId, string sourceFile, string name, string docClass, string description, IDictionary<string, string> attributes)
-        {
-            string error = null;
-            if (!Ready(ref error)) throw new InvalidOperationException(error);
-            var folder = Store.GetFolder(folderId);
-            if (folder == null)
-            {
-                NotFound(folderId, ref error);
-                throw new InvalidOperationException(error);
-            }
-            var doc = Store.AddDocument(folder.Id, sourceFile, name, docClass, UserID, description, attributes);
-            LastHttpStatusCode = 200;
-            return doc;
-        }
-
-        public StoreDocument UploadVersion(string documentId, string sourceFile)
-        {
-            string error = null;
-            if (!Ready(ref error)) throw new InvalidOperationException(error);
-            var doc = Store.AddVersion(documentId, sourceFile);
-            if (doc == null)
-            {
-                NotFound(documentId, ref error);
-                throw new InvalidOperationException(error);
-            }
-            LastHttpStatusCode = 200;
-            return doc;
-        }
-
         public IWDocument GetDocument(string documentId)
         {
             string error = null;

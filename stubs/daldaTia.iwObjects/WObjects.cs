@@ -116,23 +116,6 @@ namespace daldaTia.iwObjects
 
         public WSTypes ObjectType => WSTypes.wsTypeFolder;
 
-        internal StoreFilingFolder ToStore(string userId)
-        {
-            var r = new StoreFilingFolder
-            {
-                UserId = userId,
-                Database = Database,
-                FolderId = folder_id,
-                FolderName = folder_name,
-                FolderEntryId = folder_entryid,
-                StoreEntryId = store_entryid,
-                FilingOption = (int)filing_option,
-                MailboxOwner = mailbox_owner,
-                Enabled = enabled
-            };
-            r.OtherProperties.AddRange(other_properties);
-            return r;
-        }
     }
 
     public class WOtherProperties : List<string>, IWPropertyList
