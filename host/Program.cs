@@ -29,7 +29,7 @@ namespace teldeRa.Host
         private static ApplicationClass s_outlook;
         private static ThisAddIn s_addIn;
         private static SynchronizationContext s_ui;
-        private static RibbonExplorer s_ribbon;
+        private static IRibbonExtensibility s_ribbon;
         // The explorer's and the mail windows' ribbon XML, as the add-in gave it at start-up.
         private static readonly List<XElement> s_customUIs = new List<XElement>();
         // The dynamic menus opened so far, each with the context it was opened in.
@@ -56,7 +56,7 @@ namespace teldeRa.Host
             // As VSTO does: the ribbon and the automation object are asked for, then Startup runs.
             var panes = new CustomTaskPaneCollectionClass(() => s_outlook.ActiveWindow());
             s_addIn = new ThisAddIn(s_outlook, panes);
-            s_ribbon = (RibbonExplorer)s_addIn.CreateRibbonExtensibilityObject();
+            s_ribbon = (IRibbonExtensibility)s_addIn.CreateRibbonExtensibilityObject();
             var automation = (MyThisAddIn)s_addIn.RequestComAddInAutomationService();
             // As a calling program that subscribes to the automation object's events sees them.
             foreach (EventInfo e in automation.EMMAutomationObject.GetType().GetEvents())
