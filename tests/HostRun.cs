@@ -125,34 +125,47 @@ namespace teldeRa.Tests
 
         /// <summary>
         /// What the user does in a window the host shows, such as a dialog: "press TEXT" clicks the
-        /// newest control of that text, "keys KEY..." types keys (xdotool, on the tests' display).
+        /// newest control of that text, "keys WINDOW: KEY..." types keys into that window (xdotool, on
+        /// the tests' display).
         /// </summary>
         private static void User(string action)
         {
             string[] words = action.Split(new[] { ' ' }, 2);
             if (words[0] == "keys")
             {
-                // Keys go to the window under the pointer (there is no window manager): the newest window.
-                XDoTool("mousemove --window " + Windows("--maxdepth 1 --name \"\"").Last() + " 1 1");
-                XDoTool("key " + words[1]);
+                // Keys go to the window under the pointer (there is no window manager).
+                string[] windowAndKeys = words[1].Split(new[] { ": " }, 2, StringSplitOptions.None);
+                string window = Window(windowAndKeys[0]);
+                if (window != null)
+                {
+                    XDoTool("mousemove --window " + window + " 1 1");
+                    XDoTool("key " + windowAndKeys[1]);
+                }
                 return;
             }
-            // The window may take a moment to show: up to 20 s.
-            for (int waited = 0; waited < 20000; waited += 250)
+            string control = Window(words[1]);
+            if (control != null)
             {
-                string[] windows = Windows("--name \"^" + words[1] + "$\"");
-                if (windows.Length > 0)
-                {
-                    XDoTool("mousemove --window " + windows[windows.Length - 1] + " 4 4 click 1");
-                    return;
-                }
-                Thread.Sleep(250);
+                XDoTool("mousemove --window " + control + " 4 4 click 1");
             }
         }
 
-        private static string[] Windows(string search)
+        /// <summary>
+        /// The newest window (or control) of that text; it may take a moment to show: up to 20 s
+        /// (null when it does not).
+        /// </summary>
+        private static string Window(string text)
         {
-            return XDoTool("search --onlyvisible " + search).Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            for (int waited = 0; waited < 20000; waited += 250)
+            {
+                string[] windows = XDoTool("search --onlyvisible --name \"^" + text + "$\"").Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                if (windows.Length > 0)
+                {
+                    return windows[windows.Length - 1];
+                }
+                Thread.Sleep(250);
+            }
+            return null;
         }
 
         private static string XDoTool(string arguments)

@@ -24,7 +24,7 @@ namespace teldeRa.Tests
         /// </summary>
         internal static readonly string[] LinkCasesToCorrespondence =
         {
-            "click idLinkTodaldaTia Inbox/Cases", "press Browse...", "keys Right", "keys Down Right", "keys Down", "press OK", "press OK"
+            "click idLinkTodaldaTia Inbox/Cases", "press Browse...", "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down", "press OK", "press OK"
         };
 
         // Jobs 4 and 15: Inbox/Cases linked and a mail moved into it; at the next start, two

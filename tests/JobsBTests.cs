@@ -51,7 +51,7 @@ namespace teldeRa.Tests
             HostRun run = new HostRun().With("EnableSendSecureMessage=1").Again("select 1",
                 "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3",
                 "compose client@acme.example|Secret terms|See the terms", "press Secure Send", "send",
-                "click idInsert", "keys Down", "press OK", "send", "folder Sent Items", "list");
+                "click idInsert", "keys Insert document: Down", "press OK", "send", "folder Sent Items", "list");
 
             Assert.Contains("CreateSecureMessage: secure send without share links", run.Log);
             Assert.Contains("1\tIPM.Note\tSecret terms", run.Output);
@@ -90,7 +90,7 @@ namespace teldeRa.Tests
         [Fact]
         public void ANewFolderIsOfferedForLinking()
         {
-            HostRun run = HostRun.Start("mkfolder Inbox/Matters", "press Yes", "keys Right", "keys Down Right", "keys Down", "press OK", "press OK", "folders");
+            HostRun run = HostRun.Start("mkfolder Inbox/Matters", "press Yes", "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down", "press OK", "press OK", "folders");
 
             Assert.Contains(JObject.Parse(run.ServerStore)["FilingFolders"], f => (string)f["FolderEntryId"] == run.EntryIdOf("Inbox/Matters [Work]") && (string)f["FolderId"] == "2");
             Assert.True(Directory.Exists(Path.Combine(run.Mailbox, "Matters")));

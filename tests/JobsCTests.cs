@@ -133,7 +133,7 @@ namespace teldeRa.Tests
         [Fact]
         public void AttachmentSavedAsDocumentThenAsVersion()
         {
-            string[] browseToDrafts = { "keys Right", "keys Down Right", "keys Down Down", "press OK" };
+            string[] browseToDrafts = { "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down Down", "press OK" };
             HostRun run = Start(new[] { "select 1", "call EMMUIAutomation SaveAttachmentNewDocument budget.csv" }
                 .Concat(browseToDrafts).Concat(new[] { "call EMMUIAutomation SaveAttachmentNewVersion budget.csv" }).Concat(browseToDrafts).ToArray());
 
@@ -149,7 +149,7 @@ namespace teldeRa.Tests
         public void InsertAttachesServerDocument()
         {
             HostRun run = Start("select 1", "call EMMUIAutomation RightClick_FileSelectedEmails ACTIVE!3",
-                "compose client@acme.example|Agenda|See the attached", "click idInsert", "keys Down", "press OK", "call EMMUIAutomation GetAttachments");
+                "compose client@acme.example|Agenda|See the attached", "click idInsert", "keys Insert document: Down", "press OK", "call EMMUIAutomation GetAttachments");
 
             Assert.Contains("=> [\"budget.csv\"]", run.Output);
         }

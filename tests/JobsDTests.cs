@@ -20,7 +20,7 @@ namespace teldeRa.Tests
         }
 
         // The browse dialog's tree opened down to Acme Corp's Drafts (ACTIVE!3), and OK.
-        private static readonly string[] s_browseToDrafts = { "keys Right", "keys Down Right", "keys Down Down", "press OK" };
+        private static readonly string[] s_browseToDrafts = { "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down Down", "press OK" };
 
         // Jobs 28, 29 and 33: Inbox/Cases linked to Correspondence, then edited to Drafts, then a
         // mail moved into it; its first mail marked as failed and reprocessed.
