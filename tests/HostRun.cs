@@ -47,6 +47,14 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
+        /// True when the server holds a document of that name in that folder.
+        /// </summary>
+        public bool HasDocument(string folderId, string name)
+        {
+            return Newtonsoft.Json.Linq.JObject.Parse(ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
+        }
+
+        /// <summary>
         /// A folder's EntryID, as the folders command printed it (path as "Inbox/Cases").
         /// </summary>
         public string EntryIdOf(string path)

@@ -18,11 +18,6 @@ namespace teldeRa.Tests
             TestEnvironment.Ensure();
         }
 
-        private static bool HasDocument(HostRun run, string folderId, string name)
-        {
-            return JObject.Parse(run.ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
-        }
-
         /// <summary>
         /// Job 10 (and the filer half of 32): with Send and File asked for on every send, the dialog
         /// tags the mail for the chosen folder; the second mail to the same person gets that folder
@@ -36,8 +31,8 @@ namespace teldeRa.Tests
                 "send anna.berg@client.example|Harbour invoice 2|Hello again", "call EMMAutomation SendFile",
                 "call EMMUIAutomation RunInboxAndSentItemsFiler");
 
-            Assert.True(HasDocument(run, "ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice"), run.ServerStore);
-            Assert.True(HasDocument(run, "ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice 2"), run.ServerStore);
+            Assert.True(run.HasDocument("ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice"), run.ServerStore);
+            Assert.True(run.HasDocument("ACTIVE!3", "[Work:ACTIVE!3] Harbour invoice 2"), run.ServerStore);
         }
 
         /// <summary>

@@ -51,11 +51,6 @@ namespace teldeRa.Tests
             TestEnvironment.Ensure();
         }
 
-        private static bool Filed(HostRun run, string folderId, string name)
-        {
-            return JObject.Parse(run.ServerStore)["Documents"].Any(d => (string)d["FolderId"] == folderId && (string)d["Name"] == name);
-        }
-
         /// <summary>Job 17: the Connect automation call logs the user in.</summary>
         [Fact]
         public void ConnectHostLogsIn()
@@ -74,7 +69,7 @@ namespace teldeRa.Tests
         [Fact]
         public void BrowseAndFileFilesTheSelection()
         {
-            Assert.True(Filed(s_explorerRun.Value, "ACTIVE!2", "Hearing date moved to January"), s_explorerRun.Value.Output);
+            Assert.True(s_explorerRun.Value.HasDocument("ACTIVE!2", "Hearing date moved to January"), s_explorerRun.Value.Output);
         }
 
         /// <summary>Job 19: Quick File in a mail window files the mail to its suggestion.</summary>
@@ -82,15 +77,15 @@ namespace teldeRa.Tests
         public void QuickFileFilesToTheSuggestion()
         {
             HostRun run = s_inspectorRun.Value;
-            Assert.True(Filed(run, "ACTIVE!5", "RE: " + Budget), run.Output);
-            Assert.True(Filed(run, "ACTIVE!5", Budget), run.Output);
+            Assert.True(run.HasDocument("ACTIVE!5", "RE: " + Budget), run.Output);
+            Assert.True(run.HasDocument("ACTIVE!5", Budget), run.Output);
         }
 
         /// <summary>Job 20: the right-click action files the selection to the named folder.</summary>
         [Fact]
         public void RightClickFilesToTheNamedFolder()
         {
-            Assert.True(Filed(s_explorerRun.Value, "ACTIVE!3", "RE: " + Budget), s_explorerRun.Value.Output);
+            Assert.True(s_explorerRun.Value.HasDocument("ACTIVE!3", "RE: " + Budget), s_explorerRun.Value.Output);
         }
 
         /// <summary>Job 21: a workspace search in the open filing dialog lists the workspace.</summary>
@@ -106,7 +101,7 @@ namespace teldeRa.Tests
         {
             HostRun run = s_explorerRun.Value;
             Assert.Contains("=> True", run.Output);
-            Assert.True(Filed(run, "ACTIVE!6", "Lunch on Friday?"), run.Output);
+            Assert.True(run.HasDocument("ACTIVE!6", "Lunch on Friday?"), run.Output);
         }
 
         /// <summary>Job 23: a mail window's suggestions come from what was filed before.</summary>
