@@ -325,12 +325,14 @@ namespace teldeRa
 
         /// <summary>
         /// Makes a node that is not yet in the tree. A node with sub folders shows its expand
-        /// button before it has children, so expanding it lets BeforeExpand fill it.
+        /// button before it has children, so expanding it lets BeforeExpand fill it. Its name is
+        /// its text, which an off-site location added from its tag shows as its path.
         /// </summary>
         public IWorkspaceLocationsNode CreateNode(string text, object tag = null, int hasSubFolders = 0, bool selectable = true, int imageIndex = -1)
         {
             Node node = new Node(text)
             {
+                Name = text,
                 Tag = tag,
                 Selectable = selectable,
                 ImageIndex = imageIndex,

@@ -118,13 +118,14 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 6: a mail filed while the server is unreachable is queued, and filed at the next start.
+        /// Job 6: a mail filed while the server is unreachable, to the recent location added in
+        /// Browse and File, is queued, and filed at the next start.
         /// </summary>
         [Fact]
         public void MailFiledOfflineIsFiledAtTheNextStart()
         {
             HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3", "server offline",
-                "select 2", "call EMMUIAutomation ShowBrowseAndFile", "call EMMAutomation SendFileWithDestination ACTIVE!3");
+                "select 2", "call EMMUIAutomation ShowBrowseAndFile", "press labelAddToFilingLocations", "press FileButtonText");
             System.Func<bool> filed = () => Json(run.ServerStore)["Documents"].Any(d => (string)d["Name"] == "Hearing date moved to January");
             Assert.False(filed(), "filed while offline");
 

@@ -126,11 +126,12 @@ namespace pelveVioEMMCommon
         public TagData GetTagData(bool bOffSite, RESTObjectCache cache)
         {
             IWObject workObject = m_workObject;
-            if (workObject == null && string.IsNullOrEmpty(ObjID))
+            // Off-site, a location that isn't resolved yet has no data: the caller adds it from its tag.
+            if (workObject == null && (string.IsNullOrEmpty(ObjID) || bOffSite))
             {
                 return null;
             }
-            if (workObject == null && !bOffSite && cache != null)
+            if (workObject == null && cache != null)
             {
                 IiClientV2 client = ConnectionMgr.GetRestClientByObjectID(ObjID);
                 if (client == null)
