@@ -62,9 +62,12 @@ namespace daldaTia.Work.iwRestCloudEM
         {
             var server = Authorize(token);
             string root = Store.GetSetting("cloudem.url") ?? server.RestHostUrl + "/emm";
+            // A mailbox the service doesn't know yet gets no service address, only where to enrol it.
+            var user = Store.GetCloudUser(UserOf(server));
+            bool enrolled = user != null && user.Enrolled && string.Equals(user.MailboxId, mailboxId, StringComparison.OrdinalIgnoreCase);
             return new DiscoveryApiData
             {
-                Versions = new[] { new DiscoveryApiVersion { URL = root.TrimEnd('/') + "/v1", SelfEnrollmentEndPoint = "/v1/enroll" } }
+                Versions = new[] { new DiscoveryApiVersion { URL = enrolled ? root.TrimEnd('/') + "/v1" : string.Empty, SelfEnrollmentEndPoint = "/v1/enroll" } }
             };
         }
 
@@ -109,7 +112,15 @@ namespace daldaTia.Work.iwRestCloudEM
         {
             Authorize(token);
             string jobId = (jobQuery ?? string.Empty).Split('/').Last();
-            return Store.GetCloudJob(jobId)?.Status ?? 404;
+            var job = Store.GetCloudJob(jobId);
+            // An unlink job completes when it is next asked about: the link is dropped then.
+            if (job != null && job.Kind == "unlink" && job.Status != JobCompleted)
+            {
+                Store.DeleteCloudLink(job.MailboxId, job.Target);
+                job.Status = JobCompleted;
+                Store.Save();
+            }
+            return job?.Status ?? 404;
         }
 
         private JobPostResponseData SaveLink(MappedFolderInfo info, string kind)
@@ -142,7 +153,9 @@ namespace daldaTia.Work.iwRestCloudEM
         public JobPostResponseData UnLinkALinkedFolder(string token, string mailboxId, string graphId)
         {
             Authorize(token);
-            return Store.DeleteCloudLink(mailboxId, graphId) ? Job("unlink", mailboxId, graphId) : null;
+            if (Store.GetCloudLink(mailboxId, graphId) == null) return null;
+            var job = Store.AddCloudJob("unlink", mailboxId, graphId);
+            return new JobPostResponseData { JobId = job.JobId, JobQuery = "jobs/" + job.JobId };
         }
 
         public LinkedFolderGetData GetLinkedFolder(string token, string mailboxId, string graphId)
