@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using daldaTia.IWInterfaces;
 using daldaTia.iwObjects;
 using daldaTia.Utilities;
 using pelveVioEMMCommon;
@@ -125,8 +126,9 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// Paints the folders of the queued jobs: a link job sets the icon, an unlink job clears it,
-        /// and any other job gives the folder the icon its entry in the link set calls for.
+        /// Paints the folders of the queued jobs: a link job sets the icon and adds its link, an
+        /// unlink job clears it, and any other job gives the folder the icon its entry in the link
+        /// set calls for.
         /// </summary>
         public static void ProcessPaintQueue()
         {
@@ -159,6 +161,7 @@ namespace teldeRa
                     {
                         case LINKED_FOLDER_JOBTYPE.LINK_FOLDER:
                             bLinked = true;
+                            painter.AddLink(job.FilingFolder);
                             break;
                         case LINKED_FOLDER_JOBTYPE.UNLINK_FOLDER:
                             bLinked = false;
@@ -212,6 +215,29 @@ namespace teldeRa
                     && string.Equals(f.m_strFolderID, folder.m_strFolderID, StringComparison.OrdinalIgnoreCase));
                 m_folders.Add(folder);
             }
+        }
+
+        /// <summary>
+        /// A finished cloud link job carries its link: the folder's entry in the set and its row in
+        /// the link table name it, as a direct link's do.
+        /// </summary>
+        private void AddLink(IWFilingFolder link)
+        {
+            if (link == null)
+            {
+                return;
+            }
+            RemoveAllMatching(link.folder_entryid);
+            Add(new CLinkFolder
+            {
+                m_strFolderID = link.folder_id,
+                m_iServerSid = link.sid,
+                m_strDatabase = link.Database,
+                m_strStoreEntryID = link.store_entryid,
+                m_strFolderEntryID = link.folder_entryid,
+                m_strFolderName = link.folder_name
+            });
+            Globals.SuggestionDB?.UpdateLinkFolder(link.folder_entryid, link.store_entryid, link.folder_name, link.folder_id, link.Database, link.sid);
         }
 
         public void RemoveAllMatching(string sEntryID)
