@@ -38,7 +38,6 @@ namespace teldeRa
                 {
                     ((System.Windows.Forms.ListView)lvSelectedItems).CheckBoxes = false;
                 }
-                this.Text = DialogTitle;
                 RestorePreviousDimensions();
                 ResizeColumns(true);
                 // The button panel is kept 10 pixels taller than the add button so the button is
@@ -47,6 +46,7 @@ namespace teldeRa
                 SetInitialColumns();
 
                 InitializeResourceStrings();
+                this.Text = DialogTitle;
 
                 HighlightLinkSiteWorkspace();
                 RestorePreviousSettings();
