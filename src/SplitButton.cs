@@ -33,6 +33,13 @@ namespace teldeRa
 
         public ContextMenuStrip SplitMenuStrip { get; set; }
 
+        public SplitButton()
+        {
+            // Sized to its text and the arrow, and no wider: an auto-sized button that keeps its
+            // earlier width would add the arrow's width again at each layout.
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+        }
+
         private ContextMenuStrip DropDownMenu
         {
             get { return SplitMenuStrip ?? ContextMenuStrip; }
@@ -73,6 +80,12 @@ namespace teldeRa
                 return;
             }
             base.OnMouseUp(mevent);
+        }
+
+        // The Down key comes to OnKeyDown instead of moving the focus to the next control.
+        protected override bool IsInputKey(Keys keyData)
+        {
+            return (m_bShowSplit && keyData == Keys.Down) || base.IsInputKey(keyData);
         }
 
         protected override void OnKeyDown(KeyEventArgs kevent)

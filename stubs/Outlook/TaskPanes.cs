@@ -88,6 +88,9 @@ namespace Microsoft.Office.Tools
                         Control.Dock = DockStyle.Fill;
                         m_form.Controls.Add(Control);
                         m_form.FormClosing += Form_FormClosing;
+                        // The form keeps its default place below the panes opened before it, but at
+                        // the left edge of the screen, so that the whole toolbar shows.
+                        m_form.Load += (sender, e) => m_form.Left = 0;
                         Fit();
                     }
                     m_form.Show();
