@@ -32,8 +32,9 @@ namespace teldeRa.Host
         private static IRibbonExtensibility s_ribbon;
         // The explorer's and the mail windows' ribbon XML, as the add-in gave it at start-up.
         private static readonly List<XElement> s_customUIs = new List<XElement>();
-        // The dynamic menus opened so far, each with the context it was opened in.
-        private static readonly Dictionary<XElement, object> s_menus = new Dictionary<XElement, object>();
+        // Each dynamic menu's content as last opened (by the menu's id), with the context it was
+        // opened in: Outlook replaces a menu's content each time it opens.
+        private static readonly Dictionary<string, KeyValuePair<XElement, object>> s_menus = new Dictionary<string, KeyValuePair<XElement, object>>();
 
         [STAThread]
         public static int Main(string[] args)
@@ -266,7 +267,8 @@ namespace teldeRa.Host
         {
             foreach (MAPIFolder folder in parent.Folders)
             {
-                Console.WriteLine(path + folder.Name + "\t" + folder.EntryID);
+                // As Outlook's folder pane shows it: a folder with a custom icon (a linked folder's) is marked.
+                Console.WriteLine(path + folder.Name + "\t" + folder.EntryID + (((FolderClass)folder).GetCustomIcon() != null ? "\ticon" : string.Empty));
                 PrintFolders(path + folder.Name + "/", folder);
             }
         }
@@ -345,10 +347,11 @@ namespace teldeRa.Host
         /// </summary>
         private static void Click(string id, string path)
         {
-            XElement control = s_customUIs.Concat(s_menus.Keys).SelectMany(r => r.Descendants()).First(e => (string)e.Attribute("id") == id);
+            XElement control = s_customUIs.Concat(s_menus.Values.Select(m => m.Key)).SelectMany(r => r.Descendants()).First(e => (string)e.Attribute("id") == id);
             XElement root = control.AncestorsAndSelf().Last();
             XElement menu = control.Ancestors().FirstOrDefault(a => a.Name.LocalName == "contextMenu");
-            object context = s_menus.ContainsKey(root) ? s_menus[root]
+            KeyValuePair<XElement, object> opened = s_menus.Values.FirstOrDefault(m => m.Key == root);
+            object context = opened.Key != null ? opened.Value
                 : menu == null ? (root == s_customUIs[0] ? s_outlook.ActiveExplorer() : (object)(Inspector)s_outlook.ActiveWindow())
                 : (string)menu.Attribute("idMso") == "ContextMenuFolder" ? FindFolder(path) : (object)s_outlook.ActiveExplorer().Selection;
             var ribbonControl = new RibbonControl(control, context);
@@ -359,7 +362,7 @@ namespace teldeRa.Host
             if (control.Name.LocalName == "dynamicMenu")
             {
                 XElement content = XElement.Parse((string)Callback(control, "getContent", ribbonControl));
-                s_menus[content] = context;
+                s_menus[id] = new KeyValuePair<XElement, object>(content, context);
                 PrintControls(content);
             }
             else
