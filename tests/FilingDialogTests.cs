@@ -191,8 +191,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 41: a calling program adds, removes and moves columns of the open dialog; the
-        /// columns end in the order asked, and once the dialog is closed it no longer answers.
+        /// Job 41: a calling program gets the Browse-and-File dialog's events, adds, removes and
+        /// moves columns of the open dialog; the columns end in the order asked, and once the
+        /// dialog is closed it no longer answers.
         /// </summary>
         [Fact]
         public void ACallerArrangesTheColumnsAndTheClosedDialogNoLongerAnswers()
@@ -217,6 +218,8 @@ namespace teldeRa.Tests
             Assert.Equal(new[] { "Custom2", "Custom1", "Author" },
                 table.Element("Columns").Elements("Column").OrderBy(c => (int)c.Attribute("DisplayIndex")).Skip(1).Select(c => (string)c.Attribute("Text")));
             Assert.Equal("=>", run.Output.Split('\n').Select(l => l.Trim()).Last(l => l.StartsWith("=>")));
+            Assert.Contains("event OnOpenBrowseAndFileDialog", run.Output);
+            Assert.Contains("event OnCloseBrowseAndFileDialog", run.Output);
         }
 
         // The columns a closed dialog stores are kept in the registry, which outlives the run.

@@ -109,7 +109,7 @@ namespace teldeRa.Tests
                         // Time for the add-in's own timers and background work (seconds).
                         Thread.Sleep(int.Parse(command.Substring(5)) * 1000);
                     }
-                    else if (command.StartsWith("press ") || command.StartsWith("keys "))
+                    else if (command.StartsWith("press ") || command.StartsWith("arrow ") || command.StartsWith("keys "))
                     {
                         User(command);
                     }
@@ -133,8 +133,9 @@ namespace teldeRa.Tests
 
         /// <summary>
         /// What the user does in a window the host shows, such as a dialog: "press TEXT" clicks the
-        /// newest control of that text, "keys WINDOW: KEY..." types keys into that window (xdotool, on
-        /// the tests' display).
+        /// newest control of that text, "arrow TEXT" its right end (a split button's drop-down
+        /// arrow), "keys WINDOW: KEY..." types keys into that window (xdotool, on the tests'
+        /// display).
         /// </summary>
         private static void User(string action)
         {
@@ -154,7 +155,9 @@ namespace teldeRa.Tests
             string control = Window(words[1]);
             if (control != null)
             {
-                XDoTool("mousemove --window " + control + " 4 4 click 1");
+                // getwindowgeometry prints "Geometry: WIDTHxHEIGHT".
+                int x = words[0] == "arrow" ? int.Parse(XDoTool("getwindowgeometry " + control).Split(new[] { "Geometry: " }, StringSplitOptions.None)[1].Split('x')[0]) - 4 : 4;
+                XDoTool("mousemove --window " + control + " " + x + " 4 click 1");
             }
         }
 

@@ -45,9 +45,30 @@ namespace teldeRa.Tests
             return requests.Split(new[] { "OutlookStartup::" }, System.StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)).ToArray();
         }
 
-        // Jobs 7-9: the same link with the cloud link service switched on.
-        private static readonly System.Lazy<HostRun> s_cloudRun = new System.Lazy<HostRun>(() =>
-            new HostRun().With("CheckForCloudEMEnabled=true").Again(LinkCasesToCorrespondence.Concat(new[] { "wait 8", "folders" }).ToArray()));
+        // Jobs 7-9: with the cloud link service switched on and the Inbox linked there from
+        // elsewhere, the first link of Inbox/Cases enrols the mailbox, and once it is activated
+        // Inbox/Cases is linked, then Inbox/Matters, which is unlinked again. The session's output
+        // is kept; the run's is that of the next start.
+        private static readonly System.Lazy<System.Tuple<HostRun, string>> s_cloudRun = new System.Lazy<System.Tuple<HostRun, string>>(() =>
+        {
+            HostRun run = new HostRun().With("CheckForCloudEMEnabled=true").Again("folders");
+            new FakeServer.ServerStore(Path.Combine(run.Folder, "server")).SaveCloudLink(new FakeServer.StoreCloudLink
+            {
+                MailboxId = "jsmith@example.com", MailFolderEntryId = run.EntryIdOf("Inbox"), GraphId = "inbox", TargetFolderId = "ACTIVE!5"
+            });
+            run.Again(LinkCasesToCorrespondence.Concat(new[] { "wait 20" }).Concat(LinkCasesToCorrespondence)
+                .Concat(new[] { "mkfolder Inbox/Matters", "press Yes", "keys Browse for location: Right", "keys Browse for location: Down Right",
+                                "keys Browse for location: Down Down", "press OK", "press OK",
+                                "wait 8", "click idUnLinkFromdaldaTia Inbox/Matters", "wait 8", "folders" }).ToArray());
+            string session = run.Output;
+            return System.Tuple.Create(run.Again("wait 8", "folders"), session);
+        });
+
+        // True when the folders command shows the folder's custom icon.
+        private static bool HasIcon(string output, string path)
+        {
+            return output.Split('\n').Any(l => l.StartsWith(path + "\t") && l.TrimEnd().EndsWith("\ticon"));
+        }
 
         private static JObject Json(string text) => JObject.Parse(text);
 
@@ -135,35 +156,47 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 7: with the cloud service on, the first link enrols and activates the user.
+        /// Job 7: with the cloud service on, the first link enrols the mailbox the service didn't
+        /// know, then activates the user.
         /// </summary>
         [Fact]
-        public void FirstCloudLinkActivatesTheUser()
+        public void FirstCloudLinkEnrolsTheMailboxAndActivatesTheUser()
         {
-            Assert.True((bool)Json(s_cloudRun.Value.ServerStore)["CloudUsers"].Single()["Activated"]);
-            Assert.Contains("UserActivated - True", s_cloudRun.Value.Log);
+            JObject store = Json(s_cloudRun.Value.Item1.ServerStore);
+            JToken user = store["CloudUsers"].Single();
+            Assert.True((bool)user["Enrolled"] && (bool)user["Activated"], user.ToString());
+            Assert.Equal("jsmith@example.com", (string)user["MailboxId"]);
+            Assert.Equal(new[] { "enroll", "activate" }, store["CloudJobs"].Select(j => (string)j["Kind"]).Take(2));
         }
 
         /// <summary>
         /// Job 8: after the activation the local link table is refreshed from the cloud service,
-        /// so the folder linked there is in it.
+        /// so the folder linked there from elsewhere is in it.
         /// </summary>
         [Fact]
         public void CloudLinksComeIntoTheLinkTable()
         {
-            HostRun run = s_cloudRun.Value;
-            Assert.Contains(Json(run.SuggestionDb)["LinkFolders"], l => (string)l["m_strFolderEntryID"] == run.EntryIdOf("Inbox/Cases") && (string)l["m_strFolderID"] == "2");
+            HostRun run = s_cloudRun.Value.Item1;
+            Assert.Contains(Json(run.SuggestionDb)["LinkFolders"], l => (string)l["m_strFolderEntryID"] == run.EntryIdOf("Inbox") && (string)l["m_strFolderID"] == "5");
         }
 
         /// <summary>
-        /// Job 9: the cloud link is tracked as a job, and the folder is painted once the job is done.
+        /// Job 9: the cloud link is tracked as a job, and its folder is painted once the job is
+        /// done; it keeps its icon when another folder's unlink job finishes, and at the next
+        /// start. Remove Link removes both the link on the service and the folder's row.
         /// </summary>
         [Fact]
-        public void CloudLinkJobIsTrackedUntilDone()
+        public void CloudLinkJobIsTrackedUntilDoneAndUnlinkRemovesTheLink()
         {
-            HostRun run = s_cloudRun.Value;
-            Assert.Contains(Json(run.ServerStore)["CloudJobs"], j => (string)j["Kind"] == "link" && (string)j["Target"] == "ACTIVE!2");
-            Assert.Contains("SetFolderIcons - Job done", run.Log);
+            HostRun run = s_cloudRun.Value.Item1;
+            string session = s_cloudRun.Value.Item2;
+            JObject store = Json(run.ServerStore);
+            Assert.Contains(store["CloudJobs"], j => (string)j["Kind"] == "link" && (string)j["Target"] == "ACTIVE!2");
+            Assert.True(HasIcon(session, "Inbox/Cases") && !HasIcon(session, "Inbox/Matters"), session);
+            Assert.True(HasIcon(run.Output, "Inbox/Cases"), run.Output);
+            string matters = run.EntryIdOf("Inbox/Matters");
+            Assert.DoesNotContain(store["CloudLinks"], l => (string)l["MailFolderEntryId"] == matters);
+            Assert.DoesNotContain(Json(run.SuggestionDb)["LinkFolders"], l => (string)l["m_strFolderEntryID"] == matters);
         }
     }
 }

@@ -150,16 +150,18 @@ namespace teldeRa.Tests
 
         /// <summary>
         /// Job 35: the filing-locations menu of a filed mail lists where it was filed; a location of
-        /// it opens the work pane there.
+        /// it, in the menu as last opened, opens the work pane there.
         /// </summary>
         [Fact]
         public void FilingLocationsMenuListsTheFolderAndGoesThere()
         {
-            HostRun run = HostRun.Start("select 1", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3", "select 1",
-                                        "click idWhereFiled", "click gotoLocation0", "call EMMUIAutomation GetWorkPaneURL");
+            HostRun run = HostRun.Start("select 2", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!3", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!5",
+                                        "select 3", "call EMMUIAutomation FileSelectedEmailToFolder ACTIVE!6", "select 2", "click idWhereFiled",
+                                        "select 3", "click idWhereFiled", "click gotoLocation0", "call EMMUIAutomation GetWorkPaneURL");
 
-            Assert.Contains("menu\tgotoLocation0\t&1 Acme Corp - Contract Review\\Drafts", run.Output);
-            Assert.Contains("&start=ACTIVE!3", run.Output);
+            Assert.Contains("menu\tgotoLocation1\t&2 Globex - Litigation\\Emails", run.Output);
+            Assert.Contains("menu\tgotoLocation0\t&1 Globex - Litigation\\Pleadings", run.Output);
+            Assert.Contains("&start=ACTIVE!6", run.Output);
         }
 
         /// <summary>
@@ -196,30 +198,48 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// A plug-in with one right-click action, which says when it runs.
+        /// A plug-in with an action on the right-click menu and two on the explorer's toolbar,
+        /// which say when they run.
         /// </summary>
-        public class RecordingPlugIn : daldaTia.Work.Tools.IOutlookPlugIn, daldaTia.Work.Tools.IOutlookUIButton
+        public class RecordingPlugIn : daldaTia.Work.Tools.IOutlookPlugIn
         {
-            public System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> Buttons => new System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> { this };
+            public System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> Buttons => new System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton>
+            {
+                new RecordingAction("Send to records", daldaTia.Work.Tools.OutlookUIButtonType.Button, daldaTia.Work.Tools.OutlookUIButtonContext.MessageContextMenu),
+                new RecordingAction("File to records", daldaTia.Work.Tools.OutlookUIButtonType.MenuItem, daldaTia.Work.Tools.OutlookUIButtonContext.Explorer),
+                new RecordingAction("Archive thread", daldaTia.Work.Tools.OutlookUIButtonType.MenuItem, daldaTia.Work.Tools.OutlookUIButtonContext.Explorer)
+            };
             public void OnStartup(object o) { }
             public void OnShutdown() { }
             public void OnAction(daldaTia.Work.Tools.OutlookPlugInHost.SupportedActions a, daldaTia.iwObjects.WFormEventArgs e) { }
-            public string Name => "Send to records";
+        }
+
+        public class RecordingAction : daldaTia.Work.Tools.IOutlookUIButton
+        {
+            public RecordingAction(string name, daldaTia.Work.Tools.OutlookUIButtonType type, daldaTia.Work.Tools.OutlookUIButtonContext context)
+            {
+                Name = name;
+                ButtonType = type;
+                ButtonContext = context;
+            }
+            public System.Collections.Generic.List<daldaTia.Work.Tools.IOutlookUIButton> Buttons => null;
+            public string Name { get; }
             public string Tooltip => Name;
             public System.Drawing.Icon Icon => null;
-            public daldaTia.Work.Tools.OutlookUIButtonType ButtonType => daldaTia.Work.Tools.OutlookUIButtonType.Button;
+            public daldaTia.Work.Tools.OutlookUIButtonType ButtonType { get; }
             public string InsertBeforeOnMessageContextMenu => null;
-            public daldaTia.Work.Tools.OutlookUIButtonContext ButtonContext => daldaTia.Work.Tools.OutlookUIButtonContext.MessageContextMenu;
+            public daldaTia.Work.Tools.OutlookUIButtonContext ButtonContext { get; }
             public bool GetEnabled(daldaTia.Work.Tools.IOutlookUIContext c) => true;
             public daldaTia.Work.Tools.IOutlookActionResponse Execute(daldaTia.Work.Tools.IOutlookUIContext c)
             {
-                Console.WriteLine("plug-in action ran");
+                Console.WriteLine("plug-in action ran: " + Name);
                 return null;
             }
         }
 
         /// <summary>
-        /// Job 39: a plug-in's action is on the mail context menu and runs when clicked.
+        /// Job 39: a plug-in's action is on the mail context menu and runs when clicked; on the
+        /// toolbar, its first action runs from the button, the second from the drop-down arrow.
         /// </summary>
         [Fact]
         public void PlugInActionOnRightClickMenuRuns()
@@ -232,9 +252,12 @@ namespace teldeRa.Tests
             }
             try
             {
-                HostRun run = HostRun.Start("ribbon", "select 1", "click idCustomAction1");
+                HostRun run = HostRun.Start("ribbon", "select 1", "click idCustomAction1", "press File to records", "arrow File to records", "keys File to records: Down Down Return");
                 Assert.Contains("ContextMenuMailItem\tidCustomAction1\tSend to records", run.Output);
-                Assert.Contains("plug-in action ran", run.Output);
+                foreach (string action in new[] { "Send to records", "File to records", "Archive thread" })
+                {
+                    Assert.Contains("plug-in action ran: " + action, run.Output);
+                }
             }
             finally
             {
