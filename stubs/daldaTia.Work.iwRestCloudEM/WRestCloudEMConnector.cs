@@ -40,11 +40,15 @@ namespace daldaTia.Work.iwRestCloudEM
             return server.LoginUser?.user_id;
         }
 
-        private static JobPostResponseData Job(string kind, string mailboxId, string target)
+        // A job is done at once, unless it completes later (an unlink job: see GetJobStatus).
+        private static JobPostResponseData Job(string kind, string mailboxId, string target, bool completed = true)
         {
             var job = Store.AddCloudJob(kind, mailboxId, target);
-            job.Status = JobCompleted;
-            Store.Save();
+            if (completed)
+            {
+                job.Status = JobCompleted;
+                Store.Save();
+            }
             return new JobPostResponseData { JobId = job.JobId, JobQuery = "jobs/" + job.JobId };
         }
 
@@ -153,9 +157,7 @@ namespace daldaTia.Work.iwRestCloudEM
         public JobPostResponseData UnLinkALinkedFolder(string token, string mailboxId, string graphId)
         {
             Authorize(token);
-            if (Store.GetCloudLink(mailboxId, graphId) == null) return null;
-            var job = Store.AddCloudJob("unlink", mailboxId, graphId);
-            return new JobPostResponseData { JobId = job.JobId, JobQuery = "jobs/" + job.JobId };
+            return Store.GetCloudLink(mailboxId, graphId) == null ? null : Job("unlink", mailboxId, graphId, false);
         }
 
         public LinkedFolderGetData GetLinkedFolder(string token, string mailboxId, string graphId)
