@@ -95,9 +95,10 @@ public static class EventToCommandHelper
 
         if (uiElement is FrameworkElement fe)
         {
-            // Unloaded removes the handler, and a reload doesn't re-attach it until Command or
-            // EventName is set again.
+            // Unloaded removes the handler, and Loaded attaches it again.
             fe.Unloaded += OnElementUnloaded;
+            fe.Loaded -= OnElementLoaded;
+            fe.Loaded += OnElementLoaded;
         }
     }
 
@@ -129,6 +130,14 @@ public static class EventToCommandHelper
         if (uiElement is FrameworkElement fe)
         {
             fe.Unloaded -= OnElementUnloaded;
+        }
+    }
+
+    private static void OnElementLoaded(object sender, RoutedEventArgs e)
+    {
+        if (sender is UIElement uiElement && uiElement.GetValue(EventHandlerProperty) == null)
+        {
+            AttachEvent(uiElement);
         }
     }
 
