@@ -248,7 +248,9 @@ public static class ListBoxDragDropBehavior
             return;
         }
 
-        object? sourceData = e.Data.GetData(dataType ?? typeof(object));
+        object? sourceData = dataType != null
+            ? e.Data.GetData(dataType)
+            : e.Data.GetFormats() is { Length: > 0 } formats ? e.Data.GetData(formats[0]) : null;
 
         Point position = e.GetPosition(listBox);
 
@@ -318,7 +320,7 @@ public static class ListBoxDragDropBehavior
             return;
         }
 
-        // No adorner layer means no insertion line, and DragOver then dereferences a null adorner.
+        // No adorner layer means no insertion line, and DragOver then skips the adorner.
         _layer = AdornerLayer.GetAdornerLayer(listBox);
         if (_layer == null)
         {
@@ -339,8 +341,11 @@ public static class ListBoxDragDropBehavior
         }
 
         e.Effects = GetDragEffect(listBox, e.Data);
-        // Requires DragEnter to have created the adorner first.
-        _insertionAdorner!.InsertionIndex = GetInsertionIndex(listBox, e.GetPosition);
+        // The line is updated only if DragEnter created the adorner.
+        if (_insertionAdorner != null)
+        {
+            _insertionAdorner.InsertionIndex = GetInsertionIndex(listBox, e.GetPosition);
+        }
         e.Handled = true;
     }
 
