@@ -136,9 +136,13 @@ namespace teldeRa.AttachmentManager.Views.Helpers
             }
 
             // The handler is shared by every subscribed list, so it acts only on a ListBox that
-            // currently holds keyboard focus.
+            // currently holds keyboard focus, itself or in one of its items.
             var focusedItem = Keyboard.FocusedElement;
-            if (!(focusedItem is ListBox listBox))
+            var listBox = focusedItem as ListBox
+                ?? (focusedItem is ListBoxItem focusedContainer
+                    ? ItemsControl.ItemsControlFromItemContainer(focusedContainer) as ListBox
+                    : null);
+            if (listBox == null)
             {
                 return;
             }
