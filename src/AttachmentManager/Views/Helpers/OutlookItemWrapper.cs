@@ -77,7 +77,7 @@ namespace teldeRa.AttachmentManager.Views.Helpers
                 return;
             }
 
-            // Appointments are not saved here; only mail and meeting items are.
+            // Mail, meeting and appointment items are saved here.
             if (IsMailItem)
             {
                 _mailItem?.Save();
@@ -85,6 +85,10 @@ namespace teldeRa.AttachmentManager.Views.Helpers
             else if(IsMeetingItem)
             {
                 _meetingItem?.Save();
+            }
+            else if (IsAppoinmentItem)
+            {
+                _appointmentItem?.Save();
             }
         }
     }
