@@ -124,9 +124,9 @@ namespace teldeRa
             {
                 if (oHash != null)
                 {
-                    // A table lacking the "Moniker" key makes ToString throw here; that exception
-                    // reaches the outer catch in GetDisplayPath.
-                    string sMonikerValue = oHash[MONIKER_KEY].ToString().ToLower();
+                    // A table lacking the "Moniker" key yields an empty value here and is
+                    // skipped.
+                    string sMonikerValue = Convert.ToString(oHash[MONIKER_KEY]).ToLower();
                     if (!string.IsNullOrEmpty(sMonikerValue))
                     {
                         if (sMonikerLower == sMonikerValue)
