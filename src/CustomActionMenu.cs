@@ -68,8 +68,9 @@ namespace teldeRa
                 }
                 AccessibleName = Text;
 
-                // Each call adds another Click subscription, so calling this method twice runs the
-                // first action twice per click.
+                // Any earlier Click subscription is removed first, so calling this method again
+                // still runs the first action once per click.
+                Click -= new EventHandler(OnClick);
                 Click += new EventHandler(OnClick);
 
                 // A single plain menu item has nothing to drop down, so the split arrow is hidden
