@@ -241,9 +241,11 @@ namespace teldeRa
         void btnBrowse_Click(object sender, EventArgs e)
         {
             var cBrowser = new CBrowseFolder(IntPtr.Zero);
-            // Cancelling the browse sets Folder to null, replacing any earlier choice, while the
-            // old path text stays on screen.
-            Folder = cBrowser.BrowseLocations("getfolder", false, false);
+            // Cancelling the browse keeps the earlier choice and its path text.
+            var browsedFolder = cBrowser.BrowseLocations("getfolder", false, false);
+            if (browsedFolder == null)
+                return;
+            Folder = browsedFolder;
             string folderPath = "";
             string sMsg = "";
             IiClientV2 restClient = null;
