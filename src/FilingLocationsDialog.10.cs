@@ -47,6 +47,7 @@ namespace teldeRa
         {
             try
             {
+                textBoxClient.Tag = null;
                 if (!String.IsNullOrEmpty(textBoxClient.Text))
                 {
                     string currentValue = textBoxClient.Text;
@@ -76,7 +77,7 @@ namespace teldeRa
                         int numMatchingNodes = -1;
                         string errMsg = string.Empty;
                         // With no current server, the search is skipped, customAttributes stays
-                        // null, and the Tag keeps whatever it held before.
+                        // null, and the Tag stays empty.
                         IiClientV2 restService = ConnectionMgr.CurrentServer?.RestService;
                         restService?.SearchCustomTableEntries(ConfigFileReader.BrowseAndFileSearchField1, maxSearchSetSize, 0, currentValue, true, GetSingleSelectedDatabase(),
                                                                         out customAttributes, out numMatchingNodes, ref errMsg);
