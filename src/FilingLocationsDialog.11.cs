@@ -292,13 +292,13 @@ namespace teldeRa
                 {
                     if (item != null)
                     {
-                        sbLocations.Append(string.Format("<location><moniker>{0}</moniker>", item["Moniker"]?.ToString()));
-                        sbLocations.Append(string.Format("<foldername>{0}</foldername>", item["FolderName"]?.ToString()));
-                        sbLocations.Append(string.Format("<folderpath>{0}</folderpath>", item["FolderPath"]?.ToString()));
-                        sbLocations.Append(string.Format("<workspacename>{0}</workspacename>", item["WorkspaceName"]?.ToString()));
-                        sbLocations.Append(string.Format("<client>{0}</client>", item["Client"]?.ToString()));
-                        sbLocations.Append(string.Format("<matter>{0}</matter>", item["Matter"]?.ToString()));
-                        sbLocations.Append(string.Format("<database>{0}</database></location>", item["Database"]?.ToString()));
+                        sbLocations.Append(string.Format("<location><moniker>{0}</moniker>", item["Moniker"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<foldername>{0}</foldername>", item["FolderName"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<folderpath>{0}</folderpath>", item["FolderPath"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<workspacename>{0}</workspacename>", item["WorkspaceName"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<client>{0}</client>", item["Client"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<matter>{0}</matter>", item["Matter"]?.ToString().XmlEscaped()));
+                        sbLocations.Append(string.Format("<database>{0}</database></location>", item["Database"]?.ToString().XmlEscaped()));
                     }
                 }
                 locationsXML = sbLocations.ToString();
