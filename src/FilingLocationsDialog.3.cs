@@ -671,9 +671,9 @@ namespace teldeRa
             Log.TraceEnter();
             System.Threading.Tasks.Task oTask = null;
 
-            // More than four selected nodes are resolved on a thread-pool task under a wait
-            // cursor. Four or fewer run synchronously on the calling thread, and then the returned
-            // task is null, so callers must check for null before awaiting.
+            // More than four selected nodes are handed from a thread-pool task to the UI thread,
+            // under a wait cursor. Four or fewer run synchronously on the calling thread, and then
+            // the returned task is null, so callers must check for null before awaiting.
             if (CurrentSelectedNodes != null && CurrentSelectedNodes.Count > 4)
             {
                 this.Cursor = Cursors.WaitCursor;
@@ -682,7 +682,7 @@ namespace teldeRa
                 {
                     // The background path always passes false, so the caller's
                     // suppressErrorMessage is not honoured when more than four nodes are selected.
-                    AddSelectedNodes(false);
+                    this.Invoke(new Action(() => AddSelectedNodes(false)));
                     // The task runs off the UI thread, so the cursor is restored through
                     // BeginInvoke. Setting it directly here would be a cross-thread control
                     // access.
@@ -810,17 +810,18 @@ namespace teldeRa
                                 break;
                             }
 
-                            ((IWFolder)validFolder).CopyMetaDataFrom((IWFolder)wFolder);
+                            // A folder that failed validation stays null and is skipped below.
+                            ((IWFolder)validFolder)?.CopyMetaDataFrom((IWFolder)wFolder);
 
                             // Workspace metadata comes from the workspace object. Plain folders
                             // instead inherit metadata from their parent through the REST cache.
                             if (wFolderNewWS != null)
                             {
-                                ((IWFolder)validFolder).CopyMetaDataFrom((IWFolder)wFolderNewWS);
+                                ((IWFolder)validFolder)?.CopyMetaDataFrom((IWFolder)wFolderNewWS);
                             }
                             else
                             {
-                                validFolder.CopyMetaDataFromParent(this.mRESTObjectCache);
+                                validFolder?.CopyMetaDataFromParent(this.mRESTObjectCache);
                             }
                         }
 
