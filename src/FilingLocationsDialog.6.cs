@@ -240,12 +240,10 @@ namespace teldeRa
                     if (restClient == null)
                     {
                         Log.Debug("SendFileWithDestination:: Reset Server is NULL ");
-                        // With no REST client for the destination ID, OnLoad returns here.
-                        // Multi-selection setup, the gear control and default tree selection below
-                        // are then skipped.
-                        return;
+                        // With no REST client for the destination ID, the destination is ignored
+                        // and loading continues with the current locations.
                     }
-                    if (!string.IsNullOrEmpty(selectedFilingLocation))
+                    else if (!string.IsNullOrEmpty(selectedFilingLocation))
                     {
                         Log.Debug("SendFileWithDestination for " + selectedFilingLocation);
                         mRESTObjectCache.GetFolder(restClient, selectedFilingLocation, out folder);
