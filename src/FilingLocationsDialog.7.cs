@@ -461,6 +461,15 @@ namespace teldeRa
                             mRESTObjectCache.AddFolders(oWorkspaces);
                             FireOnSearchCompletedEvent();
                         }
+                        catch (OperationCanceledException)
+                        {
+                            throw;
+                        }
+                        catch (Exception e)
+                        {
+                            ShowHideLoadingIndicator(false);
+                            WProdCloudLog.PublishException(ExceptionType.errNormal, e, "FilingLocationsDialog.SearchWorkspaces");
+                        }
                         finally
                         {
                             SearchInProgress = false;
@@ -544,6 +553,15 @@ namespace teldeRa
                             }
                             mRESTObjectCache.AddFolders(oWorkspaces);
                             FireOnSearchCompletedEvent();
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            throw;
+                        }
+                        catch (Exception e)
+                        {
+                            ShowHideLoadingIndicator(false);
+                            WProdCloudLog.PublishException(ExceptionType.errNormal, e, "FilingLocationsDialog.SearchWorkspaces");
                         }
                         finally
                         {
@@ -647,6 +665,15 @@ namespace teldeRa
 
                             mRESTObjectCache.AddFolders(oFolders);
                             FireOnSearchCompletedEvent();
+                        }
+                        catch (OperationCanceledException)
+                        {
+                            throw;
+                        }
+                        catch (Exception e)
+                        {
+                            ShowHideLoadingIndicator(false);
+                            WProdCloudLog.PublishException(ExceptionType.errNormal, e, "FilingLocationsDialog.SearchFolders");
                         }
                         finally
                         {
