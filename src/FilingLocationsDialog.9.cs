@@ -37,6 +37,10 @@ namespace teldeRa
                     {
                         oSubFolders = EMMUtilities.GetChildren.Invoke(folderToExpand);
                     }
+                    else
+                    {
+                        highlightedNode = nodeToExpand;
+                    }
                 }
 
                 if (oSubFolders != null && oSubFolders.Count > 0)
