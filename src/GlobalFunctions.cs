@@ -598,10 +598,10 @@ namespace teldeRa
                         // The link is removed in three passes. First "db!id," becomes a space,
                         // then a bare "db!id" (the last or only entry) becomes a space, then all
                         // spaces are stripped. For example, removing "A!1" from "A!1,B!2" gives "
-                        // B!2" and then "B!2". findContent is used as a regex pattern and matched
-                        // ignoring case.
-                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, findContent + ",", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, findContent, " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        // B!2" and then "B!2". findContent is escaped, matched only as a whole
+                        // entry, and matched ignoring case.
+                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, "(?<![^, ])" + System.Text.RegularExpressions.Regex.Escape(findContent) + ",", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, "(?<![^, ])" + System.Text.RegularExpressions.Regex.Escape(findContent) + "(?![^, ])", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, " ", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         assocMessage.FilingLocations = strfilLocation;
                         assocMessage.SaveChanges();
@@ -612,10 +612,8 @@ namespace teldeRa
                     //- If it's linked to multiple folders, then remove the existing one and keep the convention.
                     if (string.IsNullOrWhiteSpace(strfilLocation))
                     {
-                        if (pOutlookFolder.Name.Contains(resultSuffixLength))//remove folder naming convention 
+                        if (pOutlookFolder.Name.EndsWith(resultSuffixLength))//remove folder naming convention 
                         {
-                            // Assumes the suffix sits at the end of the name. Contains is tested,
-                            // but exactly suffix-length characters are cut from the end.
                             pOutlookFolder.Name = pOutlookFolder.Name.Substring(0,
                             (pOutlookFolder.Name.Length) - resultSuffixLength.Length);
 
@@ -654,8 +652,9 @@ namespace teldeRa
                     if (IsPrimaryMailbox(wffld.store_entryid) || IsArchiveMailbox(wffld.store_entryid) || !string.IsNullOrEmpty(WorkUser.GetWorkSiteUser(oFolder.StoreID, null)))
                     {
                         
-                        oFolder.Name = oFolder.Name.Substring(0,
-                            (oFolder.Name.Length) - suffixString.Length);
+                        if (oFolder.Name.EndsWith(suffixString))
+                            oFolder.Name = oFolder.Name.Substring(0,
+                                (oFolder.Name.Length) - suffixString.Length);
                        
                         oFolder.SetCustomIcon(null);
                         
