@@ -65,27 +65,33 @@ namespace teldeRa
         }
         /// <summary>
         /// The explorer takes priority; the inspector is tried only when the active window is not
-        /// an explorer. If the action throws, the guard stays set and later shortcuts are ignored.
+        /// an explorer. The guard is cleared even if the action throws.
         /// </summary>
         private static void DoAction(KeyboardActions action)
         {
             if (!s_bAccelerateorKeydown)
             {
                 s_bAccelerateorKeydown = true;
-                Explorer explorer = ActiveWindow.GetActiveWindow() as Explorer;
-                if (explorer != null)
+                try
                 {
-                    DoExplorerAction(action, explorer);
-                }
-                else
-                {
-                    Inspector inspector = ActiveWindow.GetActiveInspector() as Inspector;
-                    if (inspector != null)
+                    Explorer explorer = ActiveWindow.GetActiveWindow() as Explorer;
+                    if (explorer != null)
                     {
-                        DoInspectorAction(action, inspector);
+                        DoExplorerAction(action, explorer);
+                    }
+                    else
+                    {
+                        Inspector inspector = ActiveWindow.GetActiveInspector() as Inspector;
+                        if (inspector != null)
+                        {
+                            DoInspectorAction(action, inspector);
+                        }
                     }
                 }
-                s_bAccelerateorKeydown = false;
+                finally
+                {
+                    s_bAccelerateorKeydown = false;
+                }
             }
         }
 
