@@ -555,22 +555,19 @@ namespace teldeRa
                      {
                          // The removed link appears as "database!folder_id". Its entries with a
                          // trailing comma are removed first, then any remaining bare entry, and
-                         // finally the spaces left behind. The id is used as a regex pattern, so
-                         // characters such as '.' match any character, and matching ignores case.
-                         string id = wffld.Database + "!" + wffld.folder_id;
+                         // finally the spaces left behind. The id is matched literally and only as
+                         // a whole entry, and matching ignores case.
+                         string id = "(?<![^, ])" + Regex.Escape(wffld.Database + "!" + wffld.folder_id);
                          finalFilingLocation = System.Text.RegularExpressions.Regex.Replace(finalFilingLocation, id + ",", " ", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
-                         finalFilingLocation = System.Text.RegularExpressions.Regex.Replace(finalFilingLocation, id, " ", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
+                         finalFilingLocation = System.Text.RegularExpressions.Regex.Replace(finalFilingLocation, id + "(?![^, ])", " ", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
                          finalFilingLocation = System.Text.RegularExpressions.Regex.Replace(finalFilingLocation, " ", "", RegexOptions.IgnoreCase, TimeSpan.FromSeconds(1));
                          foundAssociatedMessage.FilingLocations = finalFilingLocation;
                          foundAssociatedMessage.SaveChanges();
                      }
 
                      // Folder deleted is a linked filing folder, we need to delete the linkedfolder suffix
-                     if (string.IsNullOrWhiteSpace(finalFilingLocation) && outlookFolder.Name.Contains(strSuffix))
+                     if (string.IsNullOrWhiteSpace(finalFilingLocation) && outlookFolder.Name.EndsWith(strSuffix))
                      {
-                         // The suffix is cut from the end because of a Contains check, not an
-                         // EndsWith check, so a name that holds the suffix elsewhere loses its
-                         // last characters.
                          outlookFolder.Name = outlookFolder.Name.Substring(0, outlookFolder.Name.Length - strSuffix.Length);
                          outlookFolder.SetCustomIcon(null);
                      }
@@ -607,10 +604,10 @@ namespace teldeRa
 
                     try
                     {
-                        // The name is trimmed by the suffix length without checking that the
-                        // suffix is there; any failure is only logged so the rest of the cleanup
-                        // still runs.
-                        outlookFolder.Name = outlookFolder.Name.Substring(0, outlookFolder.Name.Length - strSuffix.Length);
+                        // Only a name that ends with the suffix is trimmed; any failure is only
+                        // logged so the rest of the cleanup still runs.
+                        if (outlookFolder.Name.EndsWith(strSuffix))
+                            outlookFolder.Name = outlookFolder.Name.Substring(0, outlookFolder.Name.Length - strSuffix.Length);
 
                         // clear out the icon we had drawn.
                         outlookFolder.SetCustomIcon(null);
