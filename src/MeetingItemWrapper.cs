@@ -9,10 +9,19 @@ namespace teldeRa
 	public class MeetingItemWrapper
     {
         protected Microsoft.Office.Interop.Outlook.Inspector m_inspector;
+        private Microsoft.Office.Interop.Outlook.ItemEvents_10_Event m_item;
 
         public MeetingItemWrapper(object Inspector)
         {
             m_inspector = Inspector as Microsoft.Office.Interop.Outlook.Inspector;
+
+            // A meeting or, for AppoinmentItemWrapper, an appointment: both raise the item events.
+            m_item = m_inspector?.CurrentItem as Microsoft.Office.Interop.Outlook.ItemEvents_10_Event;
+            if (m_item != null)
+            {
+                m_item.AttachmentAdd += OnAttachmentAdd;
+                m_item.AttachmentRemove += OnAttachmentRemove;
+            }
 
             EnableDisableManageAttachmentButton();
         }
