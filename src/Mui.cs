@@ -293,6 +293,8 @@ namespace teldeRa
 
                 if (m_hLanguageNode == null)
                 {
+                    m_bPrimaryLanguage = true;
+                    m_nLanguageId = (int)PrimaryLanguageIDs.LANG_ENGLISH;
                     m_hLanguageNode = m_oOfficeMui.SelectSingleNode("//Languages/Language[@Name='"
                                                             + PrimaryLanguageIDs.LANG_ENGLISH + "']");
                 }
