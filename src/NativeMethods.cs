@@ -71,20 +71,6 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// Turns a point in the window's client area into screen coordinates.
-        /// </summary>
-        public static bool ClientToScreen(IntPtr hWnd, ref POINT pt)
-        {
-            Control control = hWnd == IntPtr.Zero ? null : Control.FromHandle(hWnd);
-            if (control == null)
-                return false;
-            Point screen = control.PointToScreen(new Point(pt.X, pt.Y));
-            pt.X = screen.X;
-            pt.Y = screen.Y;
-            return true;
-        }
-
-        /// <summary>
         /// True when a network connection is up.
         /// </summary>
         public static bool InternetGetConnectedState(out int flags, int reserved)

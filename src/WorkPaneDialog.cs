@@ -63,7 +63,7 @@ namespace teldeRa
 
         ~WorkPaneDialog()
         {
-            Dispose();
+            Dispose(false);
         }
 
         public void UnInitialize()
@@ -236,7 +236,6 @@ namespace teldeRa
                 Y = rectOfExpPane.Top
             };
 
-            NativeMethods.ClientToScreen(m_hwndExplorer, ref point);
             Log.Info("ExplorerWrapper X = " + point.X + "  Y = " + point.Y);
 
             RectExplorer = rectOfExpPane;
