@@ -108,7 +108,7 @@ namespace teldeRa
             // Exceptions are swallowed so the finalizer thread never throws.
             try
             {
-                Dispose();
+                Dispose(false);
             }
             catch
             {
