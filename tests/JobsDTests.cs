@@ -66,17 +66,29 @@ namespace teldeRa.Tests
             var requests = Json(run.ServerStore)["FilingRequests"].Where(r => (string)r["Operation"] == "DirtyFolder" && (string)r["FolderId"] == cases)
                 .Select(r => (string)r["ProjectId"]).ToArray();
             Assert.Equal(new[] { "2", "3", "3", "3" }, requests);
+
+            // A browse cancelled while editing keeps the linked folder, so an option changed
+            // afterwards is saved with it.
+            HostRun cancelled = HostRun.Start(JobsATests.LinkCasesToCorrespondence
+                .Concat(new[] { "click idEditLinkSettings Inbox/Cases [Work]", "press Browse...", "press Cancel", "press File messages as private", "press OK" }).ToArray());
+            JToken link = Json(cancelled.ServerStore)["FilingFolders"].Single();
+            Assert.Equal("2", (string)link["FolderId"]);
+            Assert.Contains("profile-shareaccess=private", link["OtherProperties"].Select(p => (string)p));
         }
 
         /// <summary>
-        /// Job 30: Yes in the remove dialog deletes the link and restores the folder's name.
+        /// Job 30: Yes in the remove dialog deletes the link and restores the folder's name; a
+        /// name that holds the suffix elsewhere than at its end is left as it is.
         /// </summary>
         [Fact]
         public void RemoveLinkRemovesIt()
         {
-            HostRun run = HostRun.Start(JobsATests.LinkCasesToCorrespondence.Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work]", "press Yes", "folders" }).ToArray());
+            string[] linkOldCases = JobsATests.LinkCasesToCorrespondence.Select(c => c.Replace("Inbox/Cases", "Inbox/Cases [Work] old")).ToArray();
+            HostRun run = HostRun.Start(JobsATests.LinkCasesToCorrespondence.Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work]", "press Yes", "mkfolder Inbox/Cases [Work] old" })
+                .Concat(linkOldCases).Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work] old", "press Yes", "folders" }).ToArray());
 
             Assert.Contains(Lines(run), l => l.StartsWith("Inbox/Cases\t"));
+            Assert.Contains(Lines(run), l => l.StartsWith("Inbox/Cases [Work] old\t"));
             Assert.Empty(Json(run.ServerStore)["FilingFolders"]);
             Assert.Empty(Json(run.SuggestionDb)["LinkFolders"]);
         }
