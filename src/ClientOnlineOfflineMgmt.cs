@@ -65,7 +65,7 @@ namespace teldeRa
                 Log.Info("ExchangeConnectionMode is: " + mode.ToString());
                 
                 // Don't execute the code if exchange mode is not online.
-                if (Preferences.CallGetFolderFromIdInDisconnectMode || //Bug 10504:call the dropZone even in disconnect mode, regardless of the exchange mode.
+                if (Preferences.CallGetFolderFromIdInDisconnectMode || //call the dropZone even in disconnect mode, regardless of the exchange mode.
                                                                             //This is based on this Admin know-how [S1171219]
                     mode == OL.OlExchangeConnectionMode.olCachedConnectedFull ||
                     mode == OL.OlExchangeConnectionMode.olOnline ||

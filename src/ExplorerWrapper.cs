@@ -1708,7 +1708,7 @@ namespace teldeRa
                 {
                     foreach (ItemFiledInfo item in s_arrMailItemFiledList)
                     {
-                        //Issue#807 in S/mime emails we have message class ipm.note.xxx
+                        //In S/mime emails we have message class ipm.note.xxx
                         if (item.m_messageclass == "IPM.Note.SMIME.MultipartSigned" || !SetMessageClass(item, nameSpace))
                             SetMessageClassUsingMAPI(item);
                     }
@@ -1971,7 +1971,6 @@ namespace teldeRa
             }
         }
 
-        //Issue#374
         //When we change attachment display to html in outlook mailitem are not dspalying the related mailitem....
         //To handle this if first attempt fails try with brute force method to find the mapi entryid....
         
@@ -2111,7 +2110,7 @@ namespace teldeRa
         private static bool EnablePreviewPlaceWorkaround()
         {
 
-            //Issue#$22621 Issue is Explorer Audit error. We have to move away from using reserved character in Outlook Registry.
+            //Explorer Audit error: we have to move away from using reserved character in Outlook Registry.
             //Since this is Dword value and user can change it, we need to first take our value and than take from Microsoft. 
             //Checking this deep first check, if we don't find our value like before Microsoft value find and use that....
             int nPreviewPlaceValue = RegistryHandler.ReadDWORDValue(Microsoft.Win32.Registry.CurrentUser, "SOFTWARE\\daldaTia\\Work\\10.0\\EMM\\Preferences", "PreviewPlace", -1);

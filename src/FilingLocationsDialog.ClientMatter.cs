@@ -434,7 +434,6 @@ namespace teldeRa
                 try
                 {
                     //Check if drop down is visible, if visible then if searchtext is saved earlier.
-                    //Searchtext is saved so that existing defect 218751 works else it does not.
                     this.iAutoCompleteDropDownCustom2.GetDropDownStatus(out responseFlags, out DropDownText);
                 }
                 catch (Exception) //dradaBexCommon.com.AutoComplete :: GetDropDownStatus: 0x80004005 (E_FAIL)
@@ -495,7 +494,6 @@ namespace teldeRa
                 try
                 {
                     //Check if drop down is visible, if visible then if searchtext is saved earlier.
-                    //Searchtext is saved so that existing defect 218751 works else it does not.
                     this.iAutoCompleteDropDownCustom1.GetDropDownStatus(out responseFlags, out DropDownText);
                 }
                 catch (Exception) //dradaBexCommon.com.AutoComplete :: GetDropDownStatus: 0x80004005

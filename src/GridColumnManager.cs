@@ -270,7 +270,6 @@ namespace teldeRa
 
         #endregion
 
-        //EMM-748 and EMM-749
         public void StoreColumnPreferences()
         {
             var currCols = GetGridColumnsFromCurrentColumns();

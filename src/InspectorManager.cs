@@ -66,7 +66,7 @@ namespace teldeRa
             }
         }
 
-        //EMM-168 : To run inline response this wrapper instance is used
+        //To run inline response this wrapper instance is used
         public static MailItemWrapper GetActiveInspectorWrapper()
         {
             MailItemWrapper tempWrapper = null;
@@ -99,7 +99,7 @@ namespace teldeRa
 
                     if (item != null)
                     {
-                        // EMM-166 : Exclude MeetingItem (as it derives from MailItem).
+                        // Exclude MeetingItem (as it derives from MailItem).
 
                         if (item is Microsoft.Office.Interop.Outlook.AppointmentItem ||
                             item is Microsoft.Office.Interop.Outlook.MeetingItem)
