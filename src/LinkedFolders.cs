@@ -148,7 +148,7 @@ namespace teldeRa
                         clientToLink.InsertFilingFolder(newFolder.Database, ref newFolder, ref errMsg);
 
                     // Local state is only updated when the server answered with HTTP 200.
-                    if (clientToLink != null && clientToLink.LastHttpStatusCode == 200)
+                    if (clientToLink != null && clientToLink.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK)
                     {
                         folder = new CLinkFolder()
                         {
@@ -251,13 +251,13 @@ namespace teldeRa
                 previous_linked_foldId = wsFolder.Database + "!" + previous_linked_foldId;
             }
             client.InsertFilingFolder(wsFolder.Database, ref newFolder, ref errMsg);
-            if (client.LastHttpStatusCode == 200)
+            if (client.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK)
             {
                 UpdateCreatedLinkedFolder(mapiFolder, newFolder, previous_linked_foldId);
             }
             // A bitwise & on two bools, so both sides are evaluated and the result is the same as
             // &&.
-            if (client.LastHttpStatusCode == 200 & bRecursive)
+            if (client.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK & bRecursive)
             {
                 // If the dialog-time count went over the maximum, the parent stays linked, the
                 // warning is shown, and no children are visited.

@@ -238,7 +238,7 @@ namespace teldeRa
                     client.InsertFilingFolder(newfilingFolder.Database, ref newfilingFolder, ref strError);
                 // The local suggestion database, subscription, name suffix and hidden history
                 // message are updated only after the server accepted the insert with HTTP 200.
-                if (client != null && client.LastHttpStatusCode == 200)
+                if (client != null && client.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK)
                 {
                     newLinkedFolder = new CLinkFolder
                     {
@@ -595,7 +595,7 @@ namespace teldeRa
                 // All local cleanup is done only after the server confirms the delete with HTTP
                 // 200. When it fails, the folder and its children stay linked locally.
                 clt.DeleteFilingFolder(wffld.Database, wffld.sid, ref strError);
-                if (clt.LastHttpStatusCode == 200)
+                if (clt.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK)
                 {
                     Log.Debug("DeleteFolderLinkRecursively: Deleting the mapped folder.");
                     Globals.SuggestionDB.DeleteLinkFolders(wffld.Database, // database 
@@ -1136,7 +1136,7 @@ namespace teldeRa
 
             clt.InsertFilingFolder(wsFolder.Database, ref newfilingFolder, ref strError);
 
-            if (clt.LastHttpStatusCode == 200)
+            if (clt.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK)
             {
                 // update linked folder information in database
                 LinkedFolders.UpdateCreatedLinkedFolder( outlookFolder, newfilingFolder, previous_linked_foldId);
@@ -1145,7 +1145,7 @@ namespace teldeRa
             // The non-short-circuit & evaluates both operands, but both are plain values, so the
             // result is the same as with &&: children are mapped only after the parent link was
             // inserted and only when recursion was requested.
-            if (clt.LastHttpStatusCode == 200 & bRecursive)
+            if (clt.LastHttpStatusCode == (int)System.Net.HttpStatusCode.OK & bRecursive)
             {
                 // When the subfolder limit was exceeded, the parent stays linked, the user is
                 // warned, and no child is touched.
