@@ -16,8 +16,7 @@ using Timer = System.Windows.Forms.Timer;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// The Browse-and-File dialog as the user sees it (jobs 18, 21) and as a calling program
-    /// drives it (job 41).
+    /// The Browse-and-File dialog as the user sees it and as a calling program drives it.
     /// </summary>
     public class FilingDialogTests
     {
@@ -30,9 +29,9 @@ namespace teldeRa.Tests
 
         /// <summary>
         /// Opens Browse and File on a selected mail once per step, as the explorer's toolbar does
-        /// (job 18: the dialog shown through FilingHelper), with the automation object a calling
-        /// program gets; each step acts on the open dialog, which is then cancelled unless the
-        /// step closed it. The dialog settings the steps change are put back afterwards.
+        /// (the dialog shown through FilingHelper), with the automation object a calling program
+        /// gets; each step acts on the open dialog, which is then cancelled unless the step closed
+        /// it. The dialog settings the steps change are put back afterwards.
         /// </summary>
         private static void InBrowseAndFile(params Action<FilingLocationsDialog, IEMMAutomation>[] steps)
         {
@@ -105,9 +104,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 18: a location found by a search and added to the lower list (multi-selection on,
-        /// Enter on the node), and one handed in by a calling program (pre-selected), show each
-        /// profile value under its own column.
+        /// A location found by a search and added to the lower list (multi-selection on, Enter on the
+        /// node), and one handed in by a calling program (pre-selected), show each profile value
+        /// under its own column.
         /// </summary>
         [Fact]
         public void ChosenLocationsShowEachValueUnderItsColumn()
@@ -153,8 +152,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 21: a workspace opened in the locations tree names each of its folders, the tab
-        /// folder too.
+        /// A workspace opened in the locations tree names each of its folders, the tab folder too.
         /// </summary>
         [Fact]
         public void TabFoldersAreNamedInTheTree()
@@ -172,8 +170,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 21: the client/matter panel left open stays open in the next dialog, with the
-        /// locations tree filling its pane; closed again, the next dialog opens without it.
+        /// The client/matter panel left open stays open in the next dialog, with the locations tree
+        /// filling its pane; closed again, the next dialog opens without it.
         /// </summary>
         [Fact]
         public void TheClientMatterPanelOpensAsItWasLeft()
@@ -191,9 +189,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 41: a calling program gets the Browse-and-File dialog's events, adds, removes and
-        /// moves columns of the open dialog; the columns end in the order asked, and once the
-        /// dialog is closed it no longer answers.
+        /// A calling program gets the Browse-and-File dialog's events, adds, removes and moves
+        /// columns of the open dialog; the columns end in the order asked, and once the dialog is
+        /// closed it no longer answers.
         /// </summary>
         [Fact]
         public void ACallerArrangesTheColumnsAndTheClosedDialogNoLongerAnswers()

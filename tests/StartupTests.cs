@@ -68,8 +68,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Jobs 1 and 5 (and job 20, which needs the started add-in): Outlook starts the add-in as
-        /// the host does, a selected mail is filed through the automation object, then Outlook quits.
+        /// Outlook starts the add-in as the host does, a selected mail is filed through the
+        /// automation object, then Outlook quits.
         /// </summary>
         [Fact]
         public void StartsAsOutlookStartsItFilesThroughAutomationAndShutsDownCleanly()
@@ -92,7 +92,7 @@ namespace teldeRa.Tests
                 addIn.Startup();
                 try
                 {
-                    // Job 1: the explorer is wrapped and has its filing toolbar pane.
+                    // The explorer is wrapped and has its filing toolbar pane.
                     Explorer explorer = outlook.ActiveExplorer();
                     ExplorerWrapper wrapper = ActiveExplorers.GetExplorerWrapper(explorer);
                     Assert.NotNull(wrapper);
@@ -115,7 +115,7 @@ namespace teldeRa.Tests
                     Assert.True(Ui.WaitFor(ConnectionMgr.IsCurrentServerConnected), "not logged in after start-up");
                     Assert.True(SuggestionThread()?.IsAlive, "suggestion thread not running");
 
-                    // Job 20: the selected mail filed to a server folder through EMMUIAutomation.
+                    // The selected mail filed to a server folder through EMMUIAutomation.
                     explorer.AddToSelection(mail);
                     ((IEMMUIAutomation)automation.EMMUIAutomationObject).FileSelectedEmailToFolder("ACTIVE!3");
                     Assert.True(Ui.WaitFor(() => ServerStore.Instance.GetDocuments("ACTIVE!3").Any(d => d.Name == mail.Subject)),
@@ -128,7 +128,7 @@ namespace teldeRa.Tests
                     throw;
                 }
 
-                // Job 5: Outlook quits, then VSTO calls Shutdown.
+                // Outlook quits, then VSTO calls Shutdown.
                 DateTime quitAt = DateTime.Now.AddSeconds(-1);
                 outlook.Quit();
                 addIn.Shutdown();

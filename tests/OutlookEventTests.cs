@@ -7,21 +7,21 @@ using Xunit;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 10-14 and 16, through the host example: Send and File and the server's filer of sent
-    /// mail, secure send, suggestions in the explorer and in message windows, the offer to link a
-    /// new folder, and the marks on filed items.
+    /// Through the host example: Send and File and the server's filer of sent mail, secure send,
+    /// suggestions in the explorer and in message windows, the offer to link a new folder, and the
+    /// marks on filed items.
     /// </summary>
-    public class JobsBTests
+    public class OutlookEventTests
     {
-        public JobsBTests()
+        public OutlookEventTests()
         {
             TestEnvironment.Ensure();
         }
 
         /// <summary>
-        /// Job 10 (and the filer half of 32): with Send and File asked for on every send, the dialog
-        /// tags the mail for the chosen folder; the second mail to the same person gets that folder
-        /// as its suggestion; the server's filer files both sent mails when the add-in asks for it.
+        /// With Send and File asked for on every send, the dialog tags the mail for the chosen
+        /// folder; the second mail to the same person gets that folder as its suggestion; the
+        /// server's filer files both sent mails when the add-in asks for it.
         /// </summary>
         [Fact]
         public void SentAndFiledMailsAreFiledByTheServer()
@@ -36,9 +36,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 11: with secure send on in a message window, the send is held back until the
-        /// message carries share links; a server document inserted then comes as a share link,
-        /// and the message goes out.
+        /// With secure send on in a message window, the send is held back until the message carries
+        /// share links; a server document inserted then comes as a share link, and the message goes
+        /// out.
         /// </summary>
         [Fact]
         public void SecureSendHoldsTheMailUntilItCarriesShareLinks()
@@ -53,8 +53,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 12: a mail filed from the explorer enters the suggestion history once, and the next
-        /// mail of its sender is suggested the same folder.
+        /// A mail filed from the explorer enters the suggestion history once, and the next mail of
+        /// its sender is suggested the same folder.
         /// </summary>
         [Fact]
         public void MailFiledFromTheExplorerFeedsTheSuggestions()
@@ -67,7 +67,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 13: a mail opened in its own window gets the toolbar, which suggests a location.
+        /// A mail opened in its own window gets the toolbar, which suggests a location.
         /// </summary>
         [Fact]
         public void AMessageWindowSuggestsALocation()
@@ -79,8 +79,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 14: a new folder is offered for linking; Yes, a server folder chosen in the browse
-        /// dialog and OK in the link dialog link it.
+        /// A new folder is offered for linking; Yes, a server folder chosen in the browse dialog and
+        /// OK in the link dialog link it.
         /// </summary>
         [Fact]
         public void ANewFolderIsOfferedForLinking()
@@ -92,8 +92,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 16: a mail filed with "delete after filing" gets the filed class and is moved to
-        /// Deleted Items.
+        /// A mail filed with "delete after filing" gets the filed class and is moved to Deleted
+        /// Items.
         /// </summary>
         [Fact]
         public void AFiledMailIsMarkedFiledAndDeletedWhenAsked()

@@ -7,28 +7,28 @@ using Xunit;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 2-9 and 15, through the host example: the suggestion-database upgrade, the panes and
-    /// linked folders at the next start, offline filing, the new-mail notification of linked
-    /// folders, and the cloud link service (activation, link table refresh, link jobs).
+    /// Through the host example: the suggestion-database upgrade, the panes and linked folders at the
+    /// next start, offline filing, the new-mail notification of linked folders, and the cloud link
+    /// service (activation, link table refresh, link jobs).
     /// </summary>
-    public class JobsATests
+    public class BackgroundWorkTests
     {
-        public JobsATests()
+        public BackgroundWorkTests()
         {
             TestEnvironment.Ensure();
         }
 
         /// <summary>
-        /// The folder menu's link command on Inbox/Cases, answered as a user: Browse, the tree
-        /// opened down to Acme Corp's Correspondence (ACTIVE!2), OK, OK.
+        /// The folder menu's link command on Inbox/Cases, answered as a user: Browse, the tree opened
+        /// down to Acme Corp's Correspondence (ACTIVE!2), OK, OK.
         /// </summary>
         internal static readonly string[] LinkCasesToCorrespondence =
         {
             "click idLinkTodaldaTia Inbox/Cases", "press Browse...", "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down", "press OK", "press OK"
         };
 
-        // Jobs 4 and 15: Inbox/Cases linked and a mail moved into it; at the next start, two
-        // resyncs of it by automation, then another mail.
+        // Inbox/Cases linked and a mail moved into it; at the next start, two resyncs of it by
+        // automation, then another mail.
         private static readonly System.Lazy<HostRun> s_linkedRun = new System.Lazy<HostRun>(() =>
         {
             HostRun run = HostRun.Start(LinkCasesToCorrespondence.Concat(new[] { "move 1 Inbox/Cases [Work]", "folders" }).ToArray());
@@ -45,10 +45,10 @@ namespace teldeRa.Tests
             return requests.Split(new[] { "OutlookStartup::" }, System.StringSplitOptions.RemoveEmptyEntries).Select(t => t.Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries)).ToArray();
         }
 
-        // Jobs 7-9: with the cloud link service switched on and the Inbox linked there from
-        // elsewhere, the first link of Inbox/Cases enrols the mailbox, and once it is activated
-        // Inbox/Cases is linked, then Inbox/Matters, which is unlinked again. The session's output
-        // is kept; the run's is that of the next start.
+        // With the cloud link service switched on and the Inbox linked there from elsewhere, the
+        // first link of Inbox/Cases enrols the mailbox, and once it is activated Inbox/Cases is
+        // linked, then Inbox/Matters, which is unlinked again. The session's output is kept; the
+        // run's is that of the next start.
         private static readonly System.Lazy<System.Tuple<HostRun, string>> s_cloudRun = new System.Lazy<System.Tuple<HostRun, string>>(() =>
         {
             HostRun run = new HostRun().With("CheckForCloudEMEnabled=true").Again("folders");
@@ -73,9 +73,9 @@ namespace teldeRa.Tests
         private static JObject Json(string text) => JObject.Parse(text);
 
         /// <summary>
-        /// Job 2: a lock file from an older version makes the start-up migration update the luggage
-        /// tags (its progress dialog runs and closes) and rewrite the lock file at version 1.0.
-        /// The SQL Server Compact migration of a legacy file can't run here (Windows only).
+        /// A lock file from an older version makes the start-up migration update the luggage tags
+        /// (its progress dialog runs and closes) and rewrite the lock file at version 1.0. The SQL
+        /// Server Compact migration of a legacy file can't run here (Windows only).
         /// </summary>
         [Fact]
         public void MigrationUpdatesTheTagsOfAnOlderDatabaseAndItsLockFile()
@@ -90,8 +90,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 3: the work pane and the tracker pane, opened from the ribbon and left open when
-        /// Outlook closed, open again at the next start ("same as on exit").
+        /// The work pane and the tracker pane, opened from the ribbon and left open when Outlook
+        /// closed, open again at the next start ("same as on exit").
         /// </summary>
         [Fact]
         public void PanesLeftOpenOpenAgainAtTheNextStart()
@@ -111,9 +111,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 4: a folder linked in an earlier session is painted and watched at the next start:
-        /// after two resyncs (one request each, and no second watcher left behind) new mail in it
-        /// is reported once.
+        /// A folder linked in an earlier session is painted and watched at the next start: after two
+        /// resyncs (one request each, and no second watcher left behind) new mail in it is reported
+        /// once.
         /// </summary>
         [Fact]
         public void LinkedFoldersArePaintedAndWatchedAtTheNextStart()
@@ -126,8 +126,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 15: linking a folder, and new mail in it, each make the server hold a dirty-folder
-        /// request for that Outlook folder and its server folder.
+        /// Linking a folder, and new mail in it, each make the server hold a dirty-folder request for
+        /// that Outlook folder and its server folder.
         /// </summary>
         [Fact]
         public void NewMailInALinkedFolderIsReportedToTheServer()
@@ -139,8 +139,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 6: a mail filed while the server is unreachable, to the recent location added in
-        /// Browse and File, is queued, and filed at the next start.
+        /// A mail filed while the server is unreachable, to the recent location added in Browse and
+        /// File, is queued, and filed at the next start.
         /// </summary>
         [Fact]
         public void MailFiledOfflineIsFiledAtTheNextStart()
@@ -156,8 +156,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 7: with the cloud service on, the first link enrols the mailbox the service didn't
-        /// know, then activates the user.
+        /// With the cloud service on, the first link enrols the mailbox the service didn't know, then
+        /// activates the user.
         /// </summary>
         [Fact]
         public void FirstCloudLinkEnrolsTheMailboxAndActivatesTheUser()
@@ -170,8 +170,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 8: after the activation the local link table is refreshed from the cloud service,
-        /// so the folder linked there from elsewhere is in it.
+        /// After the activation the local link table is refreshed from the cloud service, so the
+        /// folder linked there from elsewhere is in it.
         /// </summary>
         [Fact]
         public void CloudLinksComeIntoTheLinkTable()
@@ -181,9 +181,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 9: the cloud link is tracked as a job, and its folder is painted once the job is
-        /// done; it keeps its icon when another folder's unlink job finishes, and at the next
-        /// start. Remove Link removes both the link on the service and the folder's row.
+        /// The cloud link is tracked as a job, and its folder is painted once the job is done; it
+        /// keeps its icon when another folder's unlink job finishes, and at the next start. Remove
+        /// Link removes both the link on the service and the folder's row.
         /// </summary>
         [Fact]
         public void CloudLinkJobIsTrackedUntilDoneAndUnlinkRemovesTheLink()

@@ -16,10 +16,10 @@ using Xunit;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 17 to 27: log in, the filing dialog, quick file, filing to a folder, location search,
-    /// the File-To location, suggestions, attachments to and from the server, the Attachment Manager.
+    /// Log in, the filing dialog, quick file, filing to a folder, location search, the File-To
+    /// location, suggestions, attachments to and from the server, the Attachment Manager.
     /// </summary>
-    public class JobsCTests
+    public class FilingCommandTests
     {
         private const string Budget = "Budget review for the Harbour project";
 
@@ -46,12 +46,12 @@ namespace teldeRa.Tests
             return HostRun.Start(commands);
         }
 
-        public JobsCTests()
+        public FilingCommandTests()
         {
             TestEnvironment.Ensure();
         }
 
-        /// <summary>Job 17: the Connect automation call logs the user in.</summary>
+        /// <summary>The Connect automation call logs the user in.</summary>
         [Fact]
         public void ConnectHostLogsIn()
         {
@@ -65,14 +65,14 @@ namespace teldeRa.Tests
             ConnectionMgr.Logout();
         }
 
-        /// <summary>Job 18: Browse and File from the ribbon files the explorer's selection.</summary>
+        /// <summary>Browse and File from the ribbon files the explorer's selection.</summary>
         [Fact]
         public void BrowseAndFileFilesTheSelection()
         {
             Assert.True(s_explorerRun.Value.HasDocument("ACTIVE!2", "Hearing date moved to January"), s_explorerRun.Value.Output);
         }
 
-        /// <summary>Job 19: Quick File in a mail window files the mail to its suggestion.</summary>
+        /// <summary>Quick File in a mail window files the mail to its suggestion.</summary>
         [Fact]
         public void QuickFileFilesToTheSuggestion()
         {
@@ -81,21 +81,21 @@ namespace teldeRa.Tests
             Assert.True(run.HasDocument("ACTIVE!5", Budget), run.Output);
         }
 
-        /// <summary>Job 20: the right-click action files the selection to the named folder.</summary>
+        /// <summary>The right-click action files the selection to the named folder.</summary>
         [Fact]
         public void RightClickFilesToTheNamedFolder()
         {
             Assert.True(s_explorerRun.Value.HasDocument("ACTIVE!3", "RE: " + Budget), s_explorerRun.Value.Output);
         }
 
-        /// <summary>Job 21: a workspace search in the open filing dialog lists the workspace.</summary>
+        /// <summary>A workspace search in the open filing dialog lists the workspace.</summary>
         [Fact]
         public void WorkspaceSearchListsTheWorkspace()
         {
             Assert.Contains("=> Globex - Litigation", s_explorerRun.Value.Output);
         }
 
-        /// <summary>Job 22: the File-To location set by automation is where Quick File files.</summary>
+        /// <summary>The File-To location set by automation is where Quick File files.</summary>
         [Fact]
         public void QuickFileUsesTheFileToLocation()
         {
@@ -104,14 +104,14 @@ namespace teldeRa.Tests
             Assert.True(run.HasDocument("ACTIVE!6", "Lunch on Friday?"), run.Output);
         }
 
-        /// <summary>Job 23: a mail window's suggestions come from what was filed before.</summary>
+        /// <summary>A mail window's suggestions come from what was filed before.</summary>
         [Fact]
         public void SuggestionsComeFromFilingHistory()
         {
             Assert.Contains("\"Moniker\":\"ACTIVE!5\"", s_inspectorRun.Value.Output);
         }
 
-        /// <summary>Job 24: ClearSuggestions empties the history and the recent locations.</summary>
+        /// <summary>ClearSuggestions empties the history and the recent locations.</summary>
         [Fact]
         public void ClearSuggestionsEmptiesTheHistory()
         {
@@ -122,8 +122,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 25: a mail's attachment saved as a new document in the folder the user browses to,
-        /// then as a new version of it.
+        /// A mail's attachment saved as a new document in the folder the user browses to, then as a
+        /// new version of it.
         /// </summary>
         [Fact]
         public void AttachmentSavedAsDocumentThenAsVersion()
@@ -138,7 +138,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 26: a server document the user chooses is attached to the message being written.
+        /// A server document the user chooses is attached to the message being written.
         /// </summary>
         [Fact]
         public void InsertAttachesServerDocument()
@@ -150,9 +150,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 27: the Attachment Manager button of a mail window reaches the window's presenter
-        /// (which stops there under Mono: it can't load WPF); its view model moves the second
-        /// attachment to the top, and Apply reorders the mail's attachments.
+        /// The Attachment Manager button of a mail window reaches the window's presenter (which stops
+        /// there under Mono: it can't load WPF); its view model moves the second attachment to the
+        /// top, and Apply reorders the mail's attachments.
         /// </summary>
         [Fact]
         public void AttachmentManagerMovesAnAttachmentToTheTop()

@@ -8,13 +8,13 @@ using Xunit;
 namespace teldeRa.Tests
 {
     /// <summary>
-    /// Jobs 28-42 through the host example: the folder menu (link, edit, remove, copy and move,
-    /// retry), filing errors, details and locations, the panes, plug-in actions, the ribbon's
-    /// housekeeping and the automation of the filing dialog.
+    /// Through the host example: the folder menu (link, edit, remove, copy and move, retry), filing
+    /// errors, details and locations, the panes, plug-in actions, the ribbon's housekeeping and the
+    /// automation of the filing dialog.
     /// </summary>
-    public class JobsDTests
+    public class FolderAndPaneCommandTests
     {
-        public JobsDTests()
+        public FolderAndPaneCommandTests()
         {
             TestEnvironment.Ensure();
         }
@@ -22,14 +22,14 @@ namespace teldeRa.Tests
         // The browse dialog's tree opened down to Acme Corp's Drafts (ACTIVE!3), and OK.
         private static readonly string[] s_browseToDrafts = { "keys Browse for location: Right", "keys Browse for location: Down Right", "keys Browse for location: Down Down", "press OK" };
 
-        // Jobs 28, 29 and 33: Inbox/Cases linked to Correspondence, then edited to Drafts, then a
-        // mail moved into it; its first mail marked as failed and reprocessed.
-        private static readonly Lazy<HostRun> s_linkRun = new Lazy<HostRun>(() => HostRun.Start(JobsATests.LinkCasesToCorrespondence
+        // Inbox/Cases linked to Correspondence, then edited to Drafts, then a mail moved into it; its
+        // first mail marked as failed and reprocessed.
+        private static readonly Lazy<HostRun> s_linkRun = new Lazy<HostRun>(() => HostRun.Start(BackgroundWorkTests.LinkCasesToCorrespondence
             .Concat(new[] { "folders", "click idEditLinkSettings Inbox/Cases [Work]", "press Browse..." }).Concat(s_browseToDrafts)
             .Concat(new[] { "press OK", "move 4 Inbox/Cases [Work]", "folder Inbox/Cases [Work]", "select 1",
                             "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error", "click idReprocess", "list" }).ToArray()));
 
-        // Jobs 33 and 42: a mail marked as failed, then the search folder of failed mails.
+        // A mail marked as failed, then the search folder of failed mails.
         private static readonly Lazy<HostRun> s_errorRun = new Lazy<HostRun>(() => HostRun.Start("select 2",
             "call EMMUIAutomation SetMessageClass IPM.Note.WorkSite.Ems.Error", "list", "call EMMUIAutomation ShowFilingErrors", "list"));
 
@@ -38,8 +38,8 @@ namespace teldeRa.Tests
         private static string[] Lines(HostRun run) => run.Output.Split('\n').Select(l => l.Trim()).ToArray();
 
         /// <summary>
-        /// Job 28: the folder menu's link command, answered in the link and browse dialogs, links
-        /// the folder on the server and in the link table, and marks its name.
+        /// The folder menu's link command, answered in the link and browse dialogs, links the folder
+        /// on the server and in the link table, and marks its name.
         /// </summary>
         [Fact]
         public void LinkFolderLinksIt()
@@ -52,9 +52,9 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 29: after the link is edited to point at another server folder, the link table holds
-        /// one row for the folder, naming the new server folder, and new mail in it is reported for
-        /// the new server folder only.
+        /// After the link is edited to point at another server folder, the link table holds one row
+        /// for the folder, naming the new server folder, and new mail in it is reported for the new
+        /// server folder only.
         /// </summary>
         [Fact]
         public void EditedLinkNamesTheNewServerFolder()
@@ -69,7 +69,7 @@ namespace teldeRa.Tests
 
             // A browse cancelled while editing keeps the linked folder, so an option changed
             // afterwards is saved with it.
-            HostRun cancelled = HostRun.Start(JobsATests.LinkCasesToCorrespondence
+            HostRun cancelled = HostRun.Start(BackgroundWorkTests.LinkCasesToCorrespondence
                 .Concat(new[] { "click idEditLinkSettings Inbox/Cases [Work]", "press Browse...", "press Cancel", "press File messages as private", "press OK" }).ToArray());
             JToken link = Json(cancelled.ServerStore)["FilingFolders"].Single();
             Assert.Equal("2", (string)link["FolderId"]);
@@ -77,14 +77,14 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 30: Yes in the remove dialog deletes the link and restores the folder's name; a
-        /// name that holds the suffix elsewhere than at its end is left as it is.
+        /// Yes in the remove dialog deletes the link and restores the folder's name; a name that
+        /// holds the suffix elsewhere than at its end is left as it is.
         /// </summary>
         [Fact]
         public void RemoveLinkRemovesIt()
         {
-            string[] linkOldCases = JobsATests.LinkCasesToCorrespondence.Select(c => c.Replace("Inbox/Cases", "Inbox/Cases [Work] old")).ToArray();
-            HostRun run = HostRun.Start(JobsATests.LinkCasesToCorrespondence.Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work]", "press Yes", "mkfolder Inbox/Cases [Work] old" })
+            string[] linkOldCases = BackgroundWorkTests.LinkCasesToCorrespondence.Select(c => c.Replace("Inbox/Cases", "Inbox/Cases [Work] old")).ToArray();
+            HostRun run = HostRun.Start(BackgroundWorkTests.LinkCasesToCorrespondence.Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work]", "press Yes", "mkfolder Inbox/Cases [Work] old" })
                 .Concat(linkOldCases).Concat(new[] { "click idUnLinkFromdaldaTia Inbox/Cases [Work] old", "press Yes", "folders" }).ToArray());
 
             Assert.Contains(Lines(run), l => l.StartsWith("Inbox/Cases\t"));
@@ -94,8 +94,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 31: copying a folder into a server folder files its mails and keeps it; moving it
-        /// files them and removes the emptied folder.
+        /// Copying a folder into a server folder files its mails and keeps it; moving it files them
+        /// and removes the emptied folder.
         /// </summary>
         [Fact]
         public void CopyKeepsAndMoveRemovesTheFolder()
@@ -110,8 +110,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 32: Retry Filing on Sent Items flags a sent mail whose filing failed and asks for the
-        /// server's sent-items filer, which files it.
+        /// Retry Filing on Sent Items flags a sent mail whose filing failed and asks for the server's
+        /// sent-items filer, which files it.
         /// </summary>
         [Fact]
         public void RetryFilingFilesTheFailedSentMail()
@@ -125,8 +125,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 33: Show Filing Errors opens the search folder of failed mails; in a linked folder,
-        /// a failed mail's Clear Error and Reprocess clears its mark and has the folder filed again.
+        /// Show Filing Errors opens the search folder of failed mails; in a linked folder, a failed
+        /// mail's Clear Error and Reprocess clears its mark and has the folder filed again.
         /// </summary>
         [Fact]
         public void FilingErrorsAreShownAndReprocessed()
@@ -140,7 +140,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 34: Show Filing Details of a filed (and kept) mail returns its server properties.
+        /// Show Filing Details of a filed (and kept) mail returns its server properties.
         /// </summary>
         [Fact]
         public void ShowFilingDetailsReturnsProperties()
@@ -161,8 +161,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 35: the filing-locations menu of a filed mail lists where it was filed; a location of
-        /// it, in the menu as last opened, opens the work pane there.
+        /// The filing-locations menu of a filed mail lists where it was filed; a location of it, in
+        /// the menu as last opened, opens the work pane there.
         /// </summary>
         [Fact]
         public void FilingLocationsMenuListsTheFolderAndGoesThere()
@@ -177,7 +177,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 36: the work pane opens docked at the file picker, then floats.
+        /// The work pane opens docked at the file picker, then floats.
         /// </summary>
         [Fact]
         public void WorkPaneOpensDockedThenFloats()
@@ -189,7 +189,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 37: filing refreshes the open work pane's view of that folder.
+        /// Filing refreshes the open work pane's view of that folder.
         /// </summary>
         [Fact]
         public void FilingRefreshesTheWorkPane()
@@ -200,7 +200,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 38: the ribbon's tracker button opens the tracker pane.
+        /// The ribbon's tracker button opens the tracker pane.
         /// </summary>
         [Fact]
         public void TrackerButtonOpensTheTrackerPane()
@@ -250,8 +250,8 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 39: a plug-in's action is on the mail context menu and runs when clicked; on the
-        /// toolbar, its first action runs from the button, the second from the drop-down arrow.
+        /// A plug-in's action is on the mail context menu and runs when clicked; on the toolbar, its
+        /// first action runs from the button, the second from the drop-down arrow.
         /// </summary>
         [Fact]
         public void PlugInActionOnRightClickMenuRuns()
@@ -278,7 +278,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 40: Change View opens the work pane docked, then floats it; Help gives its address.
+        /// Change View opens the work pane docked, then floats it; Help gives its address.
         /// </summary>
         [Fact]
         public void ChangeViewOpensThenFloatsAndHelpGivesItsAddress()
@@ -290,7 +290,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 41: a caller searches in the open filing dialog (reading results after) and files.
+        /// A caller searches in the open filing dialog (reading results after) and files.
         /// </summary>
         [Fact]
         public void AutomationDrivesTheFilingDialog()
@@ -304,7 +304,7 @@ namespace teldeRa.Tests
         }
 
         /// <summary>
-        /// Job 42: SetMessageClass gives the selected mail the class asked for.
+        /// SetMessageClass gives the selected mail the class asked for.
         /// </summary>
         [Fact]
         public void SetMessageClassMarksTheSelection()
