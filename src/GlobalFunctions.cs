@@ -523,11 +523,11 @@ namespace teldeRa
                     iwMessageBox.Show(LocalizableResources.LabelMappingNotExist, LocalizableResources.labeldaldaTiaConfirmation, MessageBoxButtons.OK);
                     // With no server mapping, only the local suffix and icon are undone. The
                     // suffix is removed only if the name ends with it.
-                    string resultSuffixLength = ConfigFileReader.FolderSuffix;
+                    string suffixString = ConfigFileReader.FolderSuffix;
                     if (pOutlookFolder.Name.EndsWith(ConfigFileReader.FolderSuffix))
                     {
                         pOutlookFolder.Name = pOutlookFolder.Name.Substring(0,
-                            (pOutlookFolder.Name.Length) - resultSuffixLength.Length);
+                            (pOutlookFolder.Name.Length) - suffixString.Length);
                     }
 
                     pOutlookFolder.SetCustomIcon(null);
@@ -549,7 +549,7 @@ namespace teldeRa
         private static void UpdateLinkInfoInAssociatdEmail(object objOutlookFolder, IWFilingFolder wffld)
         {
             Folder pOutlookFolder = objOutlookFolder as Folder;
-            string resultSuffixLength = ConfigFileReader.FolderSuffix;
+            string suffixString = ConfigFileReader.FolderSuffix;
             Interop.IMANMAPI.MAPIExFolder oMAPIFolder = (Interop.IMANMAPI.MAPIExFolder)daldaTia.iwObjects.MAPILoader.New_MAPIExFolder();
             StringBuilder strFilingLocation = new StringBuilder();
 
@@ -612,10 +612,10 @@ namespace teldeRa
                     //- If it's linked to multiple folders, then remove the existing one and keep the convention.
                     if (string.IsNullOrWhiteSpace(strfilLocation))
                     {
-                        if (pOutlookFolder.Name.EndsWith(resultSuffixLength))//remove folder naming convention 
+                        if (pOutlookFolder.Name.EndsWith(suffixString))//remove folder naming convention 
                         {
                             pOutlookFolder.Name = pOutlookFolder.Name.Substring(0,
-                            (pOutlookFolder.Name.Length) - resultSuffixLength.Length);
+                            (pOutlookFolder.Name.Length) - suffixString.Length);
 
                             pOutlookFolder.SetCustomIcon(null);
                         }
