@@ -594,14 +594,14 @@ namespace teldeRa
                     var strfilLocation = strFilingLocation.ToString();
                     if (strfilLocation.Length > 0)
                     {
-                        string findContent = wffld.Database + "!" + wffld.folder_id;
+                        string findContent = "(?<![^, ])" + System.Text.RegularExpressions.Regex.Escape(wffld.Database + "!" + wffld.folder_id);
                         // The link is removed in three passes. First "db!id," becomes a space,
                         // then a bare "db!id" (the last or only entry) becomes a space, then all
                         // spaces are stripped. For example, removing "A!1" from "A!1,B!2" gives "
                         // B!2" and then "B!2". findContent is escaped, matched only as a whole
                         // entry, and matched ignoring case.
-                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, "(?<![^, ])" + System.Text.RegularExpressions.Regex.Escape(findContent) + ",", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
-                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, "(?<![^, ])" + System.Text.RegularExpressions.Regex.Escape(findContent) + "(?![^, ])", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, findContent + ",", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                        strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, findContent + "(?![^, ])", " ", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         strfilLocation = System.Text.RegularExpressions.Regex.Replace(strfilLocation, " ", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                         assocMessage.FilingLocations = strfilLocation;
                         assocMessage.SaveChanges();
