@@ -248,9 +248,7 @@ namespace teldeRa
             Folder = browsedFolder;
             string folderPath = "";
             string sMsg = "";
-            IiClientV2 restClient = null;
-            if (Folder != null)
-                restClient = ConnectionMgr.GetRestClientByObjectID(Folder.ID);
+            IiClientV2 restClient = ConnectionMgr.GetRestClientByObjectID(Folder.ID);
             if (restClient != null)
             {
                 btnOK.Enabled = true;
