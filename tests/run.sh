@@ -5,6 +5,9 @@ cd "$(dirname "$0")/.."
 dotnet build tests/teldeRa.Tests.csproj -c Release -nologo -v q
 runner="$(dotnet nuget locals global-packages -l | sed 's/^[^:]*: *//')/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 export MONO_IOMAP=all
+# The interpreter, for the runner and the hosts it starts: Mono's JIT aborts on the failed COM creation of the
+# filing dialog's autocomplete object (see README).
+export MONO_ENV_OPTIONS=--interpreter
 # Mono keeps the registry under the home folder: each run gets a fresh one.
 export HOME="$(mktemp -d)"
 results=tests/bin/results.xml
