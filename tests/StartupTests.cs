@@ -27,6 +27,11 @@ namespace teldeRa.Tests
             var thread = new Thread(() =>
             {
                 SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                // Mono's WinForms context posts through one control, made by the first thread that
+                // used it (an earlier test's): this thread makes it anew, as Outlook's UI thread has it.
+                var invokeControl = new Control();
+                invokeControl.CreateControl();
+                typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, invokeControl);
                 try { body(); }
                 catch (Exception ex) { failure = ex; }
             });
