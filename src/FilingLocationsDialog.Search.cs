@@ -790,7 +790,7 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// A folder is valid only when it resolves to a plain folder with search or write rights; a
+        /// A folder is valid only when it resolves to a plain folder on which the user may save; a
         /// workspace is replaced by its default email folder and a shortcut by its target before
         /// the rights check.
         /// </summary>
@@ -855,10 +855,10 @@ namespace teldeRa
                             if (WSTypes.wsTypeFolder == currentFolder.WSType)
                             {
                                 var rights = currentFolder.EffectiveRights;
-                                // Rights must equal one of these two values exactly; any other
-                                // value, including a combined one, counts as no right to save.
-                                if (WSAccessRights.wsSearch != rights && 
-                                    WSAccessRights.wsWrite != rights)
+                                // Only no access and read-only count as no right to save; full
+                                // and combined rights include the right to save.
+                                if (WSAccessRights.wsarNoAccess == rights ||
+                                    WSAccessRights.wsarReadOnly == rights)
                                 {
                                     //no rights to save
                                     string message = String.Format(LocalizableResources.FolderPermissionWarningMessage,

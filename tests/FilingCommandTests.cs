@@ -70,6 +70,14 @@ namespace teldeRa.Tests
         public void BrowseAndFileFilesTheSelection()
         {
             Assert.True(s_explorerRun.Value.HasDocument("ACTIVE!2", "Hearing date moved to January"), s_explorerRun.Value.Output);
+
+            // A folder the user owns, as one the user created, is a recent location that takes mail
+            // too.
+            HostRun owned = new HostRun();
+            string folderId = new ServerStore(Path.Combine(owned.Folder, "server")).CreateFolder("ACTIVE!1", "Board minutes", null, null, null).Id;
+            owned.Again("select 1", "call EMMUIAutomation FileSelectedEmailToFolder " + folderId, "select 2", "call EMMUIAutomation ShowBrowseAndFile",
+                        "press labelAddToFilingLocations", "press FileButtonText");
+            Assert.True(owned.HasDocument(folderId, "Hearing date moved to January"), owned.Output);
         }
 
         /// <summary>Quick File in a mail window files the mail to its suggestion.</summary>
