@@ -443,10 +443,15 @@ namespace teldeRa
                     catch (OperationCanceledException)
                     {
                         Log.Debug("the expanding request being canceled!", TraceLevel.Info);
+                        // The placeholder goes back, so the node is fetched again at its next expand.
+                        item.Clear();
+                        item.AddItem(DUMMY, 6, null);
                     }
                     catch (Exception ex)
                     {
                         WProdCloudLog.PublishException(daldaTia.Utilities.ExceptionType.LOGIC_ERROR, ex);
+                        item.Clear();
+                        item.AddItem(DUMMY, 6, null);
                     }
 
                     // Same rule as for the search. A newer search or expand may own the field by

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using daldaTia.IWInterfaces;
 using daldaTia.iwCommands;
 using daldaTia.iwObjects;
 using FakeServer;
@@ -101,6 +103,33 @@ namespace teldeRa.Tests
         public void WorkspaceSearchListsTheWorkspace()
         {
             Assert.Contains("=> Globex - Litigation", s_explorerRun.Value.Output);
+        }
+
+        /// <summary>
+        /// In the toolbar's search results, a workspace whose expand a second one cut short loads
+        /// its folders at its next expand.
+        /// </summary>
+        [Fact]
+        public void ACutShortExpandLoadsAtTheNextOne()
+        {
+            Ui.Run(() =>
+            {
+                ConnectionMgr.Login();
+                var presenter = (WorkspaceSearchPresenter)WorkspaceSearchPresenter.CreateInstance();
+                var parameters = new WWorkspaceSearchParameters();
+                parameters.Add(WWorkspaceSearchAttributeID.wsaDescription, string.Empty);
+                presenter.Search(ConnectionMgr.CurrentServer.RestService, "ACTIVE", parameters);
+                var view = (IWWorkspaceSearchView)typeof(WorkspaceSearchPresenter).GetProperty("View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(presenter);
+                Assert.True(Ui.WaitFor(() => view.Items.Length == 2), "the workspaces were not listed");
+                MethodInfo expand = typeof(WorkspaceSearchPresenter).GetMethod("View_Expand", BindingFlags.NonPublic | BindingFlags.Instance);
+                ITreeListViewItem acme = view.Items.Single(i => i.Value.StartsWith("Acme")), globex = view.Items.Single(i => i.Value.StartsWith("Globex"));
+                expand.Invoke(presenter, new object[] { acme, EventArgs.Empty });
+                expand.Invoke(presenter, new object[] { globex, EventArgs.Empty });
+                Assert.True(Ui.WaitFor(() => globex.Items.Any(i => i.Value == "Emails")), "the second workspace did not load");
+                expand.Invoke(presenter, new object[] { acme, EventArgs.Empty });
+                Assert.True(Ui.WaitFor(() => acme.Items.Any(i => i.Value == "Correspondence")), "the first workspace did not load");
+                presenter.Dispose();
+            });
         }
 
         /// <summary>The File-To location set by automation is where Quick File files.</summary>
