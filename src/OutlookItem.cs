@@ -695,8 +695,8 @@ namespace teldeRa
         }
 
         /// <summary>
-        /// The method is virtual so that derived wrappers can change the save. All failures except
-        /// the one rethrown below are only logged.
+        /// The method is virtual so that derived wrappers can change the save. A failure is logged
+        /// and rethrown.
         /// </summary>
         public virtual void Save()
         {
@@ -729,11 +729,8 @@ namespace teldeRa
             catch (Exception x)
             {
                 WProdCloudLog.PublishException(ExceptionType.ERROR, x, "Save");
-                // Only this HRESULT is rethrown, so callers can react to it. 0x80070005 is the
-                // Win32 access-denied code. Every other failure is logged and swallowed, and the
-                // caller cannot tell that the save did not happen.
-                if (x.HResult == -2147024891)
-                    throw;
+                // Every failure is rethrown, so the caller can tell that the save did not happen.
+                throw;
             }
 
         }
