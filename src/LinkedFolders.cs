@@ -118,20 +118,9 @@ namespace teldeRa
 
                     string errMsg = "";
                     IiClientV2 clt = GlobalFunctions.GetServerUsingFolderID(newFolder.folder_entryid);
-                    string previous_linked_foldId = string.Empty;
-                    // The old filing folder record is deleted before the new one is inserted. Its
-                    // id, now qualified by the database, is later stripped out of the stored
-                    // locations so the list does not keep a stale entry.
-                    RemoveFilingFolder(clt, mapiFolder, ref previous_linked_foldId);
-                    if (previous_linked_foldId.Length > 0)
-                    {
-                        previous_linked_foldId = newFolder.Database + "!" + previous_linked_foldId;
-                    }
-
                     string user1 = WorkUser.GetWorkSiteUser(mapiFolder.StoreID, clientToLink);
                     // The store owner is tried first and the login user second. With neither,
-                    // linking stops before anything is inserted, but the old record has already
-                    // been removed.
+                    // linking stops before the old record is removed or anything is inserted.
                     if (string.IsNullOrEmpty(user1))
                     {
                         user1 = WorkUser.GetLoginWorkSiteUser(clientToLink);
@@ -143,6 +132,16 @@ namespace teldeRa
                         }
                     }
                     newFolder.mailbox_owner = user1;
+
+                    string previous_linked_foldId = string.Empty;
+                    // The old filing folder record is deleted before the new one is inserted. Its
+                    // id, now qualified by the database, is later stripped out of the stored
+                    // locations so the list does not keep a stale entry.
+                    RemoveFilingFolder(clt, mapiFolder, ref previous_linked_foldId);
+                    if (previous_linked_foldId.Length > 0)
+                    {
+                        previous_linked_foldId = newFolder.Database + "!" + previous_linked_foldId;
+                    }
 
                     if (clientToLink != null)
                         clientToLink.InsertFilingFolder(newFolder.Database, ref newFolder, ref errMsg);

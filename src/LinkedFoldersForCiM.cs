@@ -208,18 +208,6 @@ namespace teldeRa
 
                 IiClientV2 clt = GlobalFunctions.GetServerUsingFolderID(newfilingFolder.folder_entryid);
 
-                string previous_linked_foldId = string.Empty;
-                // The old link is removed before the mailbox owner is checked, so if the owner
-                // lookup then fails and the method returns early, the folder is left with no link
-                // at all.
-                RemoveFilingFolder(clt, outlookFolder, ref previous_linked_foldId);
-                if (previous_linked_foldId.Length > 0)
-                {
-                    // This prefixes the database of the new link, giving "database!folderid" for
-                    // the link-history message.
-                    previous_linked_foldId = newfilingFolder.Database + "!" + previous_linked_foldId;
-                }
-
                 // The owner comes from the store's user, or the login user as a fallback; with
                 // neither, the user is warned and false is returned.
                 string strMailboxOwner = WorkUser.GetWorkSiteUser(outlookFolder.StoreID, client);
@@ -234,6 +222,18 @@ namespace teldeRa
                     }
                 }
                 newfilingFolder.mailbox_owner = strMailboxOwner;
+
+                string previous_linked_foldId = string.Empty;
+                // The old link is removed only once the mailbox owner is known, so a failed owner
+                // lookup leaves the folder with its old link.
+                RemoveFilingFolder(clt, outlookFolder, ref previous_linked_foldId);
+                if (previous_linked_foldId.Length > 0)
+                {
+                    // This prefixes the database of the new link, giving "database!folderid" for
+                    // the link-history message.
+                    previous_linked_foldId = newfilingFolder.Database + "!" + previous_linked_foldId;
+                }
+
                 if (client != null)
                     client.InsertFilingFolder(newfilingFolder.Database, ref newfilingFolder, ref strError);
                 // The local suggestion database, subscription, name suffix and hidden history

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.IO;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using pelveVioEMMCommon;
@@ -74,6 +75,17 @@ namespace teldeRa.Tests
             JToken link = Json(cancelled.ServerStore)["FilingFolders"].Single();
             Assert.Equal("2", (string)link["FolderId"]);
             Assert.Contains("profile-shareaccess=private", link["OtherProperties"].Select(p => (string)p));
+
+            // An edit for a mailbox whose user the server no longer knows stops at the warning, and
+            // the folder keeps its link (a folder made with the suffix keeps it at the next start).
+            HostRun unknownUser = HostRun.Start(new[] { "mkfolder Inbox/Matters [Work]" }
+                .Concat(BackgroundWorkTests.LinkCasesToCorrespondence.Select(c => c.Replace("Inbox/Cases", "Inbox/Matters [Work]"))).ToArray());
+            string store = Path.Combine(unknownUser.Folder, "server", "store.json");
+            JObject data = Json(File.ReadAllText(store));
+            data["Users"][0]["Email"] = "jane@elsewhere.example";
+            File.WriteAllText(store, data.ToString());
+            unknownUser.Again("click idEditLinkSettings Inbox/Matters [Work]", "press File messages as private", "press OK", "press OK");
+            Assert.Equal("2", (string)Json(unknownUser.ServerStore)["FilingFolders"].Single()["FolderId"]);
         }
 
         /// <summary>
